@@ -1,0 +1,570 @@
+using Common;
+using Model;
+using Model.DIRUI;
+using System;
+
+using System.ComponentModel;
+
+
+namespace Bll.HL7
+{
+    /// <summary>
+    /// HL7 基本组件MSH
+    /// </summary>
+    public class MSH : InterfaceClassLibrary.IReadMsg
+    {
+        public object IReadInfo(string msg, char spliteChar)
+        {
+            Model.DIRUI.MSH mSH = new Model.DIRUI.MSH();
+            string[] ms = msg.Split(spliteChar);
+
+            if (ms.Length > 0)
+            {
+                mSH.FieldSeparator = ms[0];
+                mSH.EncodingCharacters = ms[1];
+                mSH.SendingApplication = ms[2];
+                mSH.SendingFacility = ms[3];
+                mSH.ReceivingApplication = ms[4];
+                mSH.ReceivingFacility = ms[5];
+                mSH.DateTimeOfMessage = DateTime.ParseExact(ms[6], "yyyyMMddHHmmss", System.Globalization.CultureInfo.CurrentCulture);
+                mSH.Security = ms[7];
+                mSH.MessageType = ms[8];
+                mSH.MessageControlID = int.Parse(ms[9]);
+                mSH.ProcessingID = ms[10];
+                mSH.VersionID = ms[11];
+                mSH.SequenceNumber = ms[12];
+                mSH.ContinuationPointer = ms[13];
+                mSH.AcceptAcknowledgmentType = ms[14];
+                mSH.ApplicationAcknowledgmentType = ms[15];
+                mSH.CountryCode = ms[16];
+                mSH.CharacterSet = ms[17];
+                mSH.PrincipalLanguageOfMessage = ms[18];
+            }
+            return mSH;
+        }
+    }
+    /// <summary>
+    /// HL7的OBR扩展段，02，通常出现在OBR<=2时
+    /// </summary>
+    public class OBR02 : InterfaceClassLibrary.IReadMsg
+    {
+
+        public object IReadInfo(string result, char spliteChar)
+        {
+            OBR_02 oBR_02 = new OBR_02();
+            string[] ms = result.Split(spliteChar);
+
+            if (ms.Length > 0)
+            {
+                if (ms[0].Equals("OBR"))
+                {
+                    oBR_02.SetIDOBR = ms[0];
+                    oBR_02.PlacerOrderNumber = ms[1];
+                    oBR_02.FillerOrderNumber = ms[2];
+                    oBR_02.UniversalServiceID = ms[3];
+                    oBR_02.Priority = ms[4];
+                    oBR_02.RequestedDateTime = DateTime.ParseExact(ms[5], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    oBR_02.ObservationDateTime = DateTime.ParseExact(ms[6], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    oBR_02.ObservationEndDateTime = DateTime.ParseExact(ms[7], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    oBR_02.CollectionVolume = ms[8];
+                    oBR_02.CollectorIdentifier = ms[9];
+                    oBR_02.SpecimenActionCode = ms[10];
+                    oBR_02.DangerCode = ms[11];
+                    oBR_02.RelevantClinicalInfo = ms[12];
+                    oBR_02.SpecimenReceivedDateTime = ms[13];
+                    oBR_02.SpecimenSource = ms[14];
+                    oBR_02.OrderingProvider = ms[15];
+                    oBR_02.OrderCallbackPhoneNumber = ms[16];
+                    oBR_02.PlacerField1 = ms[17];
+                    oBR_02.PlacerField2 = ms[18];
+                    oBR_02.FillerField1 = ms[19];
+                    oBR_02.FillerField2 = ms[20];
+                    oBR_02.ResultRptStatusChangeDateTime = DateTime.ParseExact(ms[21], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    oBR_02.ChargeToPractice = ms[22];
+                    oBR_02.DiagnosticServSectID = ms[23];
+                    oBR_02.ResultStatus = ms[24];
+                    oBR_02.ParentResult = ms[25];
+                    oBR_02.QuantityTiming = DateTime.ParseExact(ms[26], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    oBR_02.ResultCopiesTo = ms[27];
+                    oBR_02.Parent = ms[28];
+                    oBR_02.TransportationMode = ms[29];
+                    oBR_02.ReasonForStudy = ms[30];
+                    oBR_02.PrincipalResultInterpreter = ms[31];
+                    oBR_02.AssistantResultInterpreter = ms[32];
+                    oBR_02.Technician = ms[33];
+                    oBR_02.Transcriptionist = ms[34];
+                    oBR_02.ScheduledDateTime = ms[35];
+                    oBR_02.NumberOfSampleContainers = ms[36];
+                    oBR_02.TransportLogisticsOfCollectedSample = ms[37];
+                    oBR_02.CollectorsComment = ms[38];
+                    oBR_02.TransportArrangementResponsibility = ms[39];
+                    oBR_02.TransportArranged = ms[40];
+                    oBR_02.EscortRequired = ms[41];
+                    oBR_02.PlannedPatientTransportComment = ms[42];
+                }
+            }
+            return oBR_02;
+        }
+    }
+
+    /// <summary>
+    /// 03版HL7的OBR扩展段，4，200以前用02，之后用04
+    /// </summary>
+    public class OBR4 : InterfaceClassLibrary.IReadMsg
+    {
+        public object IReadInfo(string result, char spliteChar)
+        {
+            OBR_4 oBR_02 = new OBR_4();
+            string[] ms = result.Split(spliteChar);
+
+            if (ms.Length > 0)
+            {
+                if (ms[0].Equals("OBR"))
+                {
+                    oBR_02.SetIDOBR = ms[0];
+                    oBR_02.PlacerOrderNumber = ms[1];
+                    oBR_02.FillerOrderNumber = ms[2];
+                    oBR_02.UniversalServiceID = ms[3];
+                    oBR_02.Priority = ms[4];
+                    oBR_02.RequestedDateTime = DateTime.ParseExact(ms[5], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    oBR_02.ObservationDateTime = DateTime.ParseExact(ms[6], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    oBR_02.ObservationEndDateTime = DateTime.ParseExact(ms[7], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    oBR_02.CollectionVolume = ms[8];
+                    oBR_02.CollectorIdentifier = ms[9];
+                    oBR_02.SpecimenActionCode = ms[10];
+                    oBR_02.DangerCode = ms[11];
+                }
+            }
+            return oBR_02;
+        }
+    }
+    /// <summary>
+    /// HL7的OBX扩展段
+    /// </summary>
+    public class OBX : InterfaceClassLibrary.IReadMsg
+    {
+        //结构OBX|1|ST|2345-7^Glu^LN||152|mg/dL|70-105|HIGH|||F|||202205061416||||Dip1&抗凝管|
+
+        public object IReadInfo(string result, char spliteChar)
+        {
+            Model.DIRUI.OBX oBX = new Model.DIRUI.OBX();
+            string[] ms = result.Split(spliteChar);
+
+            if (ms.Length > 0)
+            {
+                if (ms[0].Equals("OBX"))
+                {
+                    oBX.SetID = ms[0];
+                    oBX.ValueType = ms[1];
+                    oBX.ObservationIdentifier = ms[2];
+                    oBX.ObservationSubID = ms[3];
+                    oBX.ObservationValue = ms[4];
+                    oBX.Units = ms[5];
+                    oBX.ReferencesRange = ms[6];
+                    oBX.AbnormalFlags = ms[7];
+                    oBX.Probability = ms[8];
+                    oBX.NatureOfAbnormalTest = ms[9];
+                    oBX.ObserveResultStatus = ms[10];
+                    oBX.DateLastObserveNormalValues = ms[11];
+                    oBX.UserDefinedAccessChecks = ms[12];
+                    oBX.DateTimeOfTheObservation = DateTime.ParseExact(ms[13], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.CurrentCulture);
+                    oBX.ProducersID = ms[14];
+                    oBX.ResponsibleObserver = ms[15];
+                    oBX.ObservationMethod = ms[16];
+                }
+            }
+            return oBX;
+        }
+    }
+    /// <summary>
+    /// HL7的QRD扩展段
+    /// </summary>
+    public class QRD : InterfaceClassLibrary.IReadMsg
+    {
+
+        public object IReadInfo(string result, char spliteChar)
+        {
+            Model.DIRUI.QRD qRD = new Model.DIRUI.QRD();
+            string[] ms = result.Split(spliteChar);
+
+            if (ms.Length > 0)
+            {
+                if (ms[0].Equals("QRD"))
+                {
+                    qRD.QueryDateTime = DateTime.ParseExact(ms[0], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    qRD.QueryFormatCode = ms[1];
+                    qRD.QueryPriority = ms[2];
+                    qRD.QueryID = ms[3];
+                    qRD.DeferredResponseType = ms[4];
+                    qRD.DeferredResponseDateTime = DateTime.ParseExact(ms[5], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    qRD.QuantityLimitedRequest = ms[6];
+                    qRD.WhoSubjectFilter = ms[7];
+                    qRD.WhatSubjectFilter = ms[8];
+                    qRD.WhatDepartmentDataCode = ms[9];
+                    qRD.WhatDataCodeValueQual = ms[10];
+                    qRD.QueryResultsLevel = ms[11];
+                }
+            }
+            return qRD;
+        }
+    }
+    /// <summary>
+    /// HL7的PID扩展段
+    /// </summary>
+    public class PID : InterfaceClassLibrary.IReadMsg
+    {
+        public object IReadInfo(string result, char spliteChar)
+        {
+            Model.DIRUI.PID oBX = new Model.DIRUI.PID();
+            string[] ms = result.Split(spliteChar);
+
+            if (ms.Length > 0)
+            {
+                if (ms[0].Equals("PID"))
+                {
+                    oBX.SetID = ms[0];
+                    oBX.PatientID = ms[1];
+                    oBX.PatientIdentifierList = ms[2];
+                    oBX.AlternatePatientID = ms[3];
+                    oBX.PatientName = ms[4];
+                    oBX.MothersMaidenName = ms[5];
+                    oBX.DateTimeofBirth = DateTime.ParseExact(ms[6], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    oBX.Sex = ms[7];
+                    oBX.PatientAlias = ms[8];
+                    oBX.Race = ms[9];
+                    oBX.PatientAddress = ms[10];
+                    oBX.CountyCode = ms[11];
+                    oBX.PhoneNumberHome = ms[12];
+                    oBX.PhoneNumberBusiness = ms[13];
+                    oBX.PrimaryLanguage = ms[14];
+                    oBX.MaritalStatus = ms[15];
+                    oBX.Religion = ms[16];
+                    oBX.PatientAccountNumber = ms[17];
+                    oBX.SSNNumberPatient = ms[18];
+                    oBX.DriversLicenseNumberPatient = ms[19];
+                    oBX.MothersIdentifier = ms[20];
+                    oBX.EthnicGroup = ms[21];
+                    oBX.BirthPlace = ms[22];
+                    oBX.MultipleBirthIndicator = ms[23];
+                    oBX.BirthOrder = int.Parse(string.IsNullOrEmpty(ms[24]) ? "18" : ms[24]);
+                    oBX.Citizenship = ms[25];
+                    oBX.VeteransMilitaryStatus = ms[26];
+                    oBX.Nationality = ms[27];
+                    oBX.PatientDeathDateAndTime = DateTime.ParseExact(ms[28], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    oBX.PatientDeathIndicator = ms[29];
+                }
+            }
+            return oBX;
+        }
+    }
+    /// <summary>
+    /// HL7的PV1扩展段
+    /// </summary>
+    public class PV1 : InterfaceClassLibrary.IReadMsg
+    {
+
+        public object IReadInfo(string result, char spliteChar)
+        {
+            Model.DIRUI.PV1 pV1 = new Model.DIRUI.PV1();
+            string[] ms = result.Split(spliteChar);
+
+            if (ms.Length > 0)
+            {
+                if (ms[0].Equals("PV1"))
+                {
+                    pV1.SetID = ms[0];
+                    pV1.PatientClass = ms[1];
+                    pV1.AssignedPatientLocation = ms[2];
+                    pV1.AdmissionType = ms[3];
+                    pV1.PreadmitNumber = ms[4];
+                    pV1.PriorTemporaryLocation = ms[5];
+                    pV1.AttendingDoctor = ms[6];
+                    pV1.ReferringDoctor = ms[7];
+                    pV1.ConsultingDoctor = ms[8];
+                    pV1.HospitalService = ms[9];
+                    pV1.TemporaryLocation = ms[10];
+                    pV1.PreadmitTestIndicator = ms[11];
+                    pV1.ReAdmissionIndicator = ms[12];
+                    pV1.AdmitSource = ms[13];
+                    pV1.AmbulatoryStatus = ms[14];
+                    pV1.VIPIndicator = ms[15];
+                    pV1.AdmittingDoctor = ms[16];
+                    pV1.PatientType = ms[17];
+                    pV1.VisitNumber = ms[18];
+                    pV1.FinancialClass = ms[19];
+                    pV1.ChargePriceIndicator = ms[20];
+                    pV1.CourtesyCode = ms[21];
+                    pV1.CreditRating = ms[22];
+                    pV1.ContractCode = ms[23];
+                    pV1.ContractEffectiveDate = ms[24];
+                    pV1.ContractAmount = ms[25];
+                    pV1.ContractPeriod = ms[26];
+                    pV1.InterestCode = ms[27];
+                    pV1.TransferToBadDebtCode = ms[28];
+                    pV1.TransferToBadDebtDate = DateTime.ParseExact(ms[29], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    pV1.BadDebtAgencyCode = ms[30];
+                    pV1.BadDebtTransferAmount = ms[31];
+                    pV1.BadDebtRecoveryAmount = ms[32];
+                    pV1.DeleteAccountIndicator = ms[33];
+                    pV1.DeleteAccountDate = DateTime.ParseExact(ms[34], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    pV1.DischargeDisposition = ms[35];
+                    pV1.DischargedToLocation = ms[36];
+                    pV1.DietType = ms[37];
+                    pV1.ServicingFacility = ms[38];
+                    pV1.BedStatus = ms[39];
+                    pV1.AccountStatus = ms[40];
+                    pV1.PendingLocation = ms[41];
+                    pV1.PriorTemporaryLocation = ms[42];
+                    pV1.AdmitDateTime = DateTime.ParseExact(ms[43], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    pV1.DischargeDateTime = DateTime.ParseExact(ms[44], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    pV1.CurrentPatientBalance = ms[45];
+                    pV1.TotalCharges = ms[46];
+                    pV1.TotalAdjustments = ms[47];
+                    pV1.TotalPayments = decimal.Parse(string.IsNullOrEmpty(ms[48]) ? "0" : ms[48]);
+                    pV1.AlternateVisitID = ms[49];
+                    pV1.VisitIndicator = ms[50];
+                    pV1.OtherHealthcareProvider = ms[51];
+                }
+            }
+            return pV1;
+        }
+    }
+    /// <summary>
+    /// HL7的QRF扩展段
+    /// </summary>
+    public class QRF : InterfaceClassLibrary.IReadMsg
+    {
+        public object IReadInfo(string result, char spliteChar)
+        {
+            Model.DIRUI.QRF oBX = new Model.DIRUI.QRF();
+            string[] ms = result.Split(spliteChar);
+
+            if (ms.Length > 0)
+            {
+                if (ms[0].Equals("QRF"))
+                {
+                    oBX.WhereSubjectFilter = ms[0];
+                    oBX.WhenDataStartDateTime = DateTime.ParseExact(ms[1], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    oBX.WhenDataEndDateTime = DateTime.ParseExact(ms[2], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    oBX.WhatUserQualifier = ms[3];
+                    oBX.OtherQRYSubjectFilter = ms[4];
+                    oBX.WhichDateTimeQualifier = ms[5];
+                    oBX.WhichDateTimeQualifier = ms[6];
+                    oBX.DateTimeSelectionQualifier = ms[7];
+                    oBX.WhenQuantityTimingQualifier = ms[8];
+                }
+            }
+            return oBX;
+        }
+    }
+    /// <summary>
+    /// HL7的QAK扩展段
+    /// </summary>
+    public class QAK : InterfaceClassLibrary.IReadMsg
+    {
+        public object IReadInfo(string result, char spliteChar)
+        {
+            Model.DIRUI.QAK oBX = new Model.DIRUI.QAK();
+            string[] ms = result.Split(spliteChar);
+
+            if (ms.Length > 0)
+            {
+                if (ms[0].Equals("QAK"))
+                {
+                    oBX.QueryTag = ms[0];
+                    oBX.QueryResponseStatus = ms[1];
+                }
+            }
+            return oBX;
+        }
+    }
+
+    /// <summary>
+    /// HL7的MSA扩展段
+    /// </summary>
+    public class MSA : InterfaceClassLibrary.IReadMsg
+    {
+        public MSA()
+        {
+
+        }
+        public object IReadInfo(string msg, char spliteChar)
+        {
+            Model.DIRUI.MSA mSA = new Model.DIRUI.MSA();
+            if (!string.IsNullOrEmpty(msg) && msg.Contains("MSA"))
+            {
+                string[] ms = msg.Split(spliteChar);
+
+                if (ms.Length > 0)
+                {
+                    mSA.AcknowledgmentCode = ms[0];
+                    mSA.MessageControlID = int.Parse(ms[1]);
+                    mSA.TextMessage = ms[2];
+                    mSA.ExpectedSequenceNumber = ms[3];
+                    mSA.DelayedAcknowledgmentType = ms[4];
+                    switch (int.Parse(ms[5]))
+                    {
+                        case 0:
+                            mSA.ErrorCondition = GetEnumDescription(MSACode.MessageAccepted);
+                            break;
+                        case 100:
+                            mSA.ErrorCondition = GetEnumDescription(MSACode.SegmentSequenceError);
+                            break;
+                        case 101:
+                            mSA.ErrorCondition = GetEnumDescription(MSACode.RequiredFieldMissing);
+                            break;
+                        case 102:
+                            mSA.ErrorCondition = GetEnumDescription(MSACode.DataTypeError);
+                            break;
+                        case 103:
+                            mSA.ErrorCondition = GetEnumDescription(MSACode.TableValueNotFound);
+                            break;
+                        case 200:
+                            mSA.ErrorCondition = GetEnumDescription(MSACode.UnsupportedMessageType);
+                            break;
+                        case 201:
+                            mSA.ErrorCondition = GetEnumDescription(MSACode.UnsupportedEventCode);
+                            break;
+                        case 202:
+                            mSA.ErrorCondition = GetEnumDescription(MSACode.Unsupported);
+                            break;
+                        case 203:
+                            mSA.ErrorCondition = GetEnumDescription(MSACode.UnsupportedVersionId);
+                            break;
+                        case 204:
+                            mSA.ErrorCondition = GetEnumDescription(MSACode.UnknownKeyIdentifier);
+                            break;
+                        case 205:
+                            mSA.ErrorCondition = GetEnumDescription(MSACode.DuplicateKeyIdentifier);
+                            break;
+                        case 206:
+                            mSA.ErrorCondition = GetEnumDescription(MSACode.ApplicationRecordLocked);
+                            break;
+                        case 207:
+                            mSA.ErrorCondition = GetEnumDescription(MSACode.ApplicationInternalError);
+                            break;
+                        default:
+                            break;
+                    }
+                }
+            }
+
+            return mSA;
+        }
+
+        /// <summary>
+        /// 获取特性枚举的描述文本
+        /// </summary>
+        public string GetEnumDescription(MSACode myEnum)
+        {
+            var type = myEnum.GetType();
+            var valueName = Enum.GetName(typeof(MSACode), myEnum);
+            var field = type.GetField(valueName);
+            return (Attribute.GetCustomAttribute(field, typeof(DescriptionAttribute), false) as DescriptionAttribute).Description;
+        }
+    }
+
+    public class mydata : System.Attribute
+    {
+
+    }
+
+
+    public class HL7MsgAck
+    {
+
+    }
+
+
+    public class HL7MsgResult
+    {
+        /// <summary>
+        /// 读取HL7单组分消息体
+        /// </summary>
+        public void readResult(string result, char spliteChar)
+        {
+            Model.DIRUI.MSH mSH = new Model.DIRUI.MSH();
+            Model.DIRUI.MSA mSA = new Model.DIRUI.MSA();
+            Model.DIRUI.OBX oBX = new Model.DIRUI.OBX();
+            Model.DIRUI.QRD qRD = new Model.DIRUI.QRD();
+            Model.DIRUI.PID pID = new Model.DIRUI.PID();
+            Model.DIRUI.PV1 pV1 = new Model.DIRUI.PV1();
+            Model.DIRUI.QRF qRF = new Model.DIRUI.QRF();
+            OBR_02 oBR02 = new OBR_02();
+            OBR_4 oBR = new OBR_4();
+            Model.DIRUI.QAK qAK = new Model.DIRUI.QAK();
+            Automation automation = new Automation();
+            Instrument instrument = new Instrument();
+
+
+            #region 读取标本基本信息并存储
+
+            string[] info = result.Split(spliteChar); //分段解析
+            bool isAna = false;
+            for (int i = 0; i < info.Length; i++) //info.Length=节点数
+            {
+                string[] data = info[i].Split('|');
+                switch (data[0])
+                {
+                    case "MSH":
+                        mSH = (Model.DIRUI.MSH)new MSH().IReadInfo(info[i], '|');
+                        if (data[14] == "2")
+                        {
+                            isAna = true;
+                        }
+                        else
+                        {
+                            isAna = false;
+                        }
+                        break;
+                    case "PID":
+                        pID = (Model.DIRUI.PID)new PID().IReadInfo(info[i], '|');
+                        break;
+                    case "PV1":
+                        pV1 = (Model.DIRUI.PV1)new PV1().IReadInfo(info[i], '|');
+                        break;
+                    case "OBR":
+                        if (data[15] == "0" || data[15] == "2")
+                        {
+                            oBR02 = (OBR_02)new OBR02().IReadInfo(info[i], '|');
+                            if (isAna)
+                            {
+                                var v = oBR02.FillerOrderNumber;
+                                var kv = oBR02.RelevantClinicalInfo;
+                            }
+                        }
+                        if (data[15] == "4")
+                        {
+                            oBR = (OBR_4)new OBR4().IReadInfo(info[i], '|');
+                        }
+                        break;
+                    case "OBX":
+                        oBX = (Model.DIRUI.OBX)new OBX().IReadInfo(info[i], '|');
+                        break;
+                    case "QRD":
+                        qRD = (Model.DIRUI.QRD)new QRD().IReadInfo(info[i], '|');
+                        break;
+                    case "QRF":
+                        qRF = (Model.DIRUI.QRF)new QRF().IReadInfo(info[i], '|');
+                        break;
+                    case "QAK":
+                        qAK = (Model.DIRUI.QAK)new QAK().IReadInfo(info[i], '|');
+                        break;
+                    case "MSA":
+                        mSA = (Model.DIRUI.MSA)new MSA().IReadInfo(info[i], '|');
+                        break;
+                    default:
+                        break;
+                }
+            }
+
+            #endregion
+
+            if (isAna)
+            {
+                QcResult qcresult = new QcResult();
+                qcresult.Instrument_ID = 0;
+            }
+        }
+    }
+}

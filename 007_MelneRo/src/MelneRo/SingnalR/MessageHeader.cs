@@ -1,0 +1,9 @@
+namespace MelneRo
+{
+	public class MessageHeader
+	{
+		public int MessageLength { get; set; }
+		public int MessageID { get; set; }
+		public int TransactionID { get; set; }
+	}
+}

@@ -1,0 +1,12 @@
+namespace Model.DIRUI
+{
+    public class QAK
+    {
+        public QAK()
+        {
+
+        }
+        public string QueryTag { get; set; }
+        public string QueryResponseStatus { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+namespace Model
+{
+    public class ScheduleType : BaseModel
+    {
+        /// <summary>
+        /// 日程类型名
+        /// </summary>
+        public string Type_Name { get; set; }
+        /// <summary>
+        /// 是否可用
+        /// </summary>
+        public bool Enable { get; set; }
+    }
+
+
+}

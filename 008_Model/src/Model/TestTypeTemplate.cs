@@ -1,0 +1,10 @@
+namespace Model
+{
+    public class TestType : BaseModel
+    {
+        /// <summary>
+        /// project名
+        /// </summary>
+        public string Test_Type_Name { get; set; }
+    }
+}

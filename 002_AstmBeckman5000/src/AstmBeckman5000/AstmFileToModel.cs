@@ -1,7 +1,7 @@
-using SimensASTMModel;
+using static AstmBeckman5000.SimensASTMModel;
 using System;
 using System.Globalization;
-using static SimensASTMModel.Result;
+using static AstmBeckman5000.SimensASTMModel.Result;
 
 namespace AstmBeckman5000
 {

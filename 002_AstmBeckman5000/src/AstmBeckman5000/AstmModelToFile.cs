@@ -11,7 +11,7 @@ namespace AstmBeckman5000
         /// </summary>
         public string ModelToFileHeader()
         {  
-            var HeaderM = new Model.MessageHeaderModel
+            var HeaderM = new MessageHeaderModel
             {
                 RecordIdentifier = "H",
                 Delimiters = @"\^&",
@@ -36,7 +36,7 @@ namespace AstmBeckman5000
         /// </summary>
         public string ModelToFilePatient(Model.QcSample s)
         {
-            var patientInfM = new Model.PatientInfModel
+            var patientInfM = new AstmBeckmanPE.PatientInfModel
             {
                 RecordIdentifier = "P",
                 SequenceNumber = "1",
@@ -65,7 +65,7 @@ namespace AstmBeckman5000
         }
         public string ModelToFilePatient(Model.APIModel.QCSample s)
         {
-            var patientInfM = new Model.PatientInfModel
+            var patientInfM = new AstmBeckmanPE.PatientInfModel
             {
                 RecordIdentifier = "P",
                 SequenceNumber = "1",
@@ -95,7 +95,7 @@ namespace AstmBeckman5000
         public string ModelToFilePatient1(Model.QcSample s)
         {
 
-            var patientInfM = new Model.PatientInfModel
+            var patientInfM = new AstmBeckmanPE.PatientInfModel
             {
                 RecordIdentifier = "P",
                 SequenceNumber = "1",
@@ -124,7 +124,7 @@ namespace AstmBeckman5000
         /// <summary>生成病人信息</summary>
         public string ModelToFilePatientNoPatientID(Model.QcSample s)
         {
-            var patientInfM = new Model.PatientInfModel
+            var patientInfM = new AstmBeckmanPE.PatientInfModel
             {
                 RecordIdentifier = "P",
                 SequenceNumber = "1",
@@ -155,7 +155,7 @@ namespace AstmBeckman5000
         /// </summary>
         public string ModelToOrder(string barcode, List<Model.TestProgram> list, string Priority, string ActionCode)
         {
-            var testOrderM = new Model.TestOrderModel
+            var testOrderM = new TestOrderModel
             {
                 RecordIdentifier = "O",
                 SequenceNumber = "1",
@@ -201,7 +201,7 @@ namespace AstmBeckman5000
 
         public string ModelToOrder1(string barcode, List<Model.TestProgram> list, string Priority, string ActionCode)
         {
-            var testOrderM = new Model.TestOrderModel
+            var testOrderM = new TestOrderModel
             {
                 RecordIdentifier = "O",
                 SequenceNumber = "1",
@@ -248,7 +248,7 @@ namespace AstmBeckman5000
         public string ModelToOrder(string barcode, List<Model.TestProgram> list,
             List<Model.TestProgram> listVir, string Priority, string ActionCode)
         {
-            var testOrderM = new Model.TestOrderModel
+            var testOrderM = new TestOrderModel
             {
                 RecordIdentifier = "O",
                 SequenceNumber = "1",
@@ -299,7 +299,7 @@ namespace AstmBeckman5000
         public string ModelToOrder(string barcode, List<Model.RunTask> listruntask,
             List<Model.TestProgram> listVir, string Priority, string ActionCode, bool OnlySendVir)
         {
-            var testOrderM = new Model.TestOrderModel
+            var testOrderM = new TestOrderModel
             {
                 RecordIdentifier = "O",
                 SequenceNumber = "1",
@@ -353,7 +353,7 @@ namespace AstmBeckman5000
 
         public string ModelToOrder(string barcode, List<Model.RunTask> listruntask, string Priority, string ActionCode, string sampletype, bool OnlySendVir = false)
         {
-            var testOrderM = new Model.TestOrderModel
+            var testOrderM = new TestOrderModel
             {
                 RecordIdentifier = "O",
                 SequenceNumber = "1",

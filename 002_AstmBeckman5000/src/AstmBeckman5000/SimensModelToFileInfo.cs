@@ -1,4 +1,4 @@
-using SimensASTMModel;
+using static AstmBeckman5000.SimensASTMModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -146,7 +146,7 @@ namespace AstmBeckman5000
         public string ModelToOrder(string barcode, List<Model.TestProgram> list,
             List<Model.TestProgram> listVir, string Priority, string ActionCode)
         {
-            var testOrderM = new Model.TestOrderModel
+            var testOrderM = new TestOrderModel
             {
                 RecordIdentifier = "O",
                 SequenceNumber = "1",
@@ -197,7 +197,7 @@ namespace AstmBeckman5000
         public string ModelToOrder(string barcode, List<Model.RunTask> listruntask,
             List<Model.TestProgram> listVir, string Priority, string ActionCode, bool OnlySendVir)
         {
-            var testOrderM = new Model.TestOrderModel
+            var testOrderM = new TestOrderModel
             {
                 RecordIdentifier = "O",
                 SequenceNumber = "1",
@@ -250,7 +250,7 @@ namespace AstmBeckman5000
         }
         public string ModelToOrder(string barcode, List<Model.RunTask> listruntask, string Priority, string ActionCode, string sampletype)
         {
-            var testOrderM = new Model.TestOrderModel
+            var testOrderM = new TestOrderModel
             {
                 RecordIdentifier = "O",
                 SequenceNumber = "1",

@@ -615,7 +615,7 @@ namespace SMARTQC.Services
             Model.QcSample qcSample = new Model.QcSample() { QC_Sample_Code = info.SampleID, QC_Sample_Name = "" };
             List<TestProgram> listTestPrograme = new List<TestProgram> { new TestProgram { Lis_Code = "OUTR"} };
             List<RunTask> listruntask = new List<RunTask>();
-            string result = new AstmBeckmanPE.AstmModelToFile().TestRequestNoPatientID(qcSample, listruntask, listTestPrograme, AppData.Instance.Configuration.Order_Priority, AppData.Instance.Configuration.Order_ActionCode, true);
+            string result = new AstmBeckman5000.AstmModelToFile().TestRequestNoPatientID(qcSample, listruntask, listTestPrograme, AppData.Instance.Configuration.Order_Priority, AppData.Instance.Configuration.Order_ActionCode, true);
             var filepath = AppData.Instance.Configuration.GetOrderFileName(info.SampleID);
             var filepathyes = AppData.Instance.Configuration.GetOrderOkFileName(info.SampleID);
             FileHelper.WriteOrderFile(filepath, result, filepathyes);
@@ -718,7 +718,7 @@ namespace SMARTQC.Services
                     List<RunTask> listruntask = new List<RunTask>();
                     RunTask ruuntask = new RunTask() { Lis_Code = auto_Retrive_Code };
                     listruntask.Add(ruuntask);
-                    var result = new AstmBeckmanPE.AstmModelToFile().APITestRequest(listQC[0], listruntask, "C", false);
+                    var result = new AstmBeckman5000.AstmModelToFile().APITestRequest(listQC[0], listruntask, "C", false);
                     //根据系统类型做不同处理
                     var filepath = AppData.Instance.Configuration.Order_File_Path + listQC[0].qc_sample_code + auto_Retrive_Code + AppData.Instance.Configuration.Order_File_ExtendName;
                     var filepathyes = AppData.Instance.Configuration.Order_File_Path + listQC[0].qc_sample_code + auto_Retrive_Code + AppData.Instance.Configuration.Okfile_ExtendName;

@@ -118,12 +118,12 @@ namespace SMARTQC.Services
                             if (qcSample.only_send_vir && param.Split(',').Contains(qcSample.instrument_code))
                             {
                                 logger.Info($"【AutoRunQCService】删除虚拟项目{qcSample.qc_sample_code} ,仪器代码:{qcSample.instrument_code} 是否只发送虚拟项目:{qcSample.only_send_vir}");
-                                msgOrder = new AstmBeckmanPE.AstmModelToFile().APITestRequest(qcSample, new Bll.LocalSQLite.LocalRunTask().IListRunTask(tempRunTask), AppData.Instance.Configuration.Order_ActionCode, true);
+                                msgOrder = new AstmBeckman5000.AstmModelToFile().APITestRequest(qcSample, new Bll.LocalSQLite.LocalRunTask().IListRunTask(tempRunTask), AppData.Instance.Configuration.Order_ActionCode, true);
                             }
                             else
                             {
                                 logger.Info($"【AutoRunQCService】发送测试{qcSample.qc_sample_code} ,仪器代码:{qcSample.instrument_code} 是否只发送虚拟项目:{qcSample.only_send_vir}");
-                                msgOrder = new AstmBeckmanPE.AstmModelToFile().APITestRequest(qcSample, new Bll.LocalSQLite.LocalRunTask().IListRunTask(tempRunTask), AppData.Instance.Configuration.Order_ActionCode, false);
+                                msgOrder = new AstmBeckman5000.AstmModelToFile().APITestRequest(qcSample, new Bll.LocalSQLite.LocalRunTask().IListRunTask(tempRunTask), AppData.Instance.Configuration.Order_ActionCode, false);
                             }
 
                             logger.Info("【AutoRunQCService】strMsg:" + msgOrder);

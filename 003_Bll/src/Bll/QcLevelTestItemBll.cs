@@ -33,7 +33,7 @@ namespace Bll
             }
 
             // 缓存未命中，调用API
-            string url = "https://smartx.valvoto.com/smartqcApi//bus/qc/levelTestItem/get";
+            string url = Common.Utils.GetConfig("ApiBaseUrl", "https://smartx.valvoto.com/smartqcApi/") + "/bus/qc/levelTestItem/get";
             List<QCLevelTestItem> qC_Level_Test_Items = new List<QCLevelTestItem>();
             Dictionary<string, string> dicModel = new Dictionary<string, string>();
             dicModel.Add("qc_level_test_item_id", qcLevelTestItemID.ToString());

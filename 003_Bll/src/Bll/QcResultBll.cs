@@ -11,7 +11,7 @@ namespace Bll
     {
         public List<QcResult> APIGetResultList(string instruentID,string sampleID,string testnameID,string completetime, params Dictionary<string, string>[] dicHeaders)
         {
-            string url = "https://smartx.valvoto.com/smartqcApi//bus/qc/result/get";
+            string url = Common.Utils.GetConfig("ApiBaseUrl", "https://smartx.valvoto.com/smartqcApi/") + "/bus/qc/result/get";
             Dictionary<string, string> dicModel = new Dictionary<string, string>();
             dicModel.Add("instrument_id", instruentID.ToString());
             dicModel.Add("sample_id", sampleID.ToString());
@@ -33,7 +33,7 @@ namespace Bll
         /// </summary>
         public APIResult GetAPIResultModel(string instruentID, string sampleID,string testnameID, string completetime, params Dictionary<string, string>[] dicHeaders)
         {
-            string url = "https://smartx.valvoto.com/smartqcApi//bus/qc/result/get";
+            string url = Common.Utils.GetConfig("ApiBaseUrl", "https://smartx.valvoto.com/smartqcApi/") + "/bus/qc/result/get";
             Dictionary<string, string> dicModel = new Dictionary<string, string>();
             dicModel.Add("instrument_id", instruentID.ToString());
             dicModel.Add("sample_id", sampleID.ToString());
@@ -52,7 +52,7 @@ namespace Bll
         }
         public List<APIResult> APIGetResultModelList(string instruentID, string sampleID, string testnameID, string completetime, params Dictionary<string, string>[] dicHeaders)
         {
-            string url = "https://smartx.valvoto.com/smartqcApi//bus/qc/result/get";
+            string url = Common.Utils.GetConfig("ApiBaseUrl", "https://smartx.valvoto.com/smartqcApi/") + "/bus/qc/result/get";
             Dictionary<string, string> dicModel = new Dictionary<string, string>();
             dicModel.Add("instrument_id", instruentID.ToString());
             dicModel.Add("sample_id", sampleID.ToString());

@@ -26,7 +26,7 @@ namespace Bll
             }
 
             // 缓存未命中，调用API
-            string url = "https://smartx.valvoto.com/smartqcApi//bus/qc/sample/get";
+            string url = Common.Utils.GetConfig("ApiBaseUrl", "https://smartx.valvoto.com/smartqcApi/") + "/bus/qc/sample/get";
             List<QCSample> qcSamples = new List<QCSample>();
             Dictionary<string, string> dicModel = new Dictionary<string, string>();
             dicModel.Add("instrument_id", instrumentsID);
@@ -78,7 +78,7 @@ namespace Bll
         }
         public string UpdateQCSampleRunCount(QCSample qcSamples, params Dictionary<string,string>[] dicHeaders)
         {
-            string url = "https://smartx.valvoto.com/smartqcApi//bus/qc/sample/updateRunCount";
+            string url = Common.Utils.GetConfig("ApiBaseUrl", "https://smartx.valvoto.com/smartqcApi/") + "/bus/qc/sample/updateRunCount";
             QCSampleUpdateModel qc = new QCSampleUpdateModel();
             qc.qc_sample_code = int.Parse(qcSamples.qc_sample_code);
             qc.instrument_id = int.Parse(qcSamples.instrument_code);

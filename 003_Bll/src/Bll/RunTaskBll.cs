@@ -11,7 +11,7 @@ namespace Bll
 
         public ReturnJson APIPostRunTask(string instrumentID, string qcsamplesID, string testprogramID,string liscode,string runTime ,params Dictionary<string, string>[] dicHeaders)
         {
-            string url = "https://smartx.valvoto.com/smartqcApi//bus/runTask/create";
+            string url = Common.Utils.GetConfig("ApiBaseUrl", "https://smartx.valvoto.com/smartqcApi/") + "/bus/runTask/create";
             var rt = new CreatRunTask();
             rt.sample_code = int.Parse(qcsamplesID);
             rt.instrument_code = int.Parse(instrumentID);

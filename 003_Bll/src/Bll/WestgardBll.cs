@@ -40,7 +40,7 @@ namespace Bll
         public Model.Westgard APIGetWestgard(string testProgramID, params Dictionary<string, string>[] dicHeaders)
         {
             Westgard wd = new Westgard();
-            string url = "https://qc.example/smartqcApi//bus/qc/rule/get";
+            string url = Common.Utils.GetConfig("ApiBaseUrl", "https://qc.example/smartqcApi/") + "/bus/qc/rule/get";
 
             Dictionary<string, string> parms = new Dictionary<string, string>();
             parms.Add("test_program_id", testProgramID);//示例参数

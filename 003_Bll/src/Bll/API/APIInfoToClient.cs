@@ -13,7 +13,7 @@ namespace Bll.APIInfoToClient
         private string baseUrl;
         public GetModelByUrlJson()
         {
-            this.baseUrl = "https://qcserver.example/smartqcApi/";
+            this.baseUrl = Utils.GetConfig("ApiBaseUrl", "https://qcserver.example/smartqcApi/");
         }
 
         /// <summary>
@@ -43,13 +43,13 @@ namespace Bll.APIInfoToClient
         {
             return Newtonsoft.Json.JsonConvert.DeserializeObject<Model.APIModel.JsonBaseData<T>>(jsonStr);
         }
-        public object GetJsonData(string apiUrl, Dictionary<string, string> dicParameters)
+        public Model.APIModel.JsonBaseData<T> GetJsonData(string apiUrl, Dictionary<string, string> dicParameters)
         {
             string respstr = Utils.Get(apiUrl, dicParameters);
-            return GetJsonBaseFromJson(respstr);
+            return (Model.APIModel.JsonBaseData<T>)GetJsonBaseFromJson(respstr);
         }
 
-        public object GetJsonData(string apiUrl, Dictionary<string, string> dicParameters, params Dictionary<string, string>[] dicHeaders)
+        public Model.APIModel.JsonBaseData<T> GetJsonData(string apiUrl, Dictionary<string, string> dicParameters, params Dictionary<string, string>[] dicHeaders)
         {
             string respstr;
             if (dicHeaders.Length > 0)
@@ -60,7 +60,7 @@ namespace Bll.APIInfoToClient
             {
                 respstr = Utils.Get(apiUrl, dicParameters);
             }
-            return GetJsonBaseFromJson(respstr);
+            return (Model.APIModel.JsonBaseData<T>)GetJsonBaseFromJson(respstr);
         }
     }
     /// <summary>
@@ -96,10 +96,10 @@ namespace Bll.APIInfoToClient
         MQ.ConFactory ConFactory = new MQ.ConFactory();
         public RabbitMQ.Client.IConnection connection()
         {
-            ConFactory.HostName = "203.0.113.10";
-            ConFactory.Port = 5672;
-            ConFactory.UserName = "mquser";
-            ConFactory.Password = "<mq-password>";
+            ConFactory.HostName = Utils.GetConfig("MQHostName", "203.0.113.10");
+            ConFactory.Port = Utils.GetConfig("MQPort", 5672);
+            ConFactory.UserName = Utils.GetConfig("MQUserName", "mquser");
+            ConFactory.Password = Utils.GetConfig("MQPassword", "<mq-password>");
             return new MQ.MQServer().ConnMQ(ConFactory);
         }
 

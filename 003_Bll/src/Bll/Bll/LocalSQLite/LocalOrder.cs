@@ -19,7 +19,7 @@ namespace Bll.LocalSQLite
         }
         public int Add(Model.APIModel.LocalOrder model)
         {
-            string strSql = @"insert into order(ordercontent,addTime,updateTime,isUpload) values(@ordercontent,@addTime,@updateTime,@isUpload)";
+            string strSql = @"insert into [order](ordercontent,addTime,updateTime,isUpload) values(@ordercontent,@addTime,@updateTime,@isUpload)";
 
             SQLiteParameter[] parameters =
             {
@@ -34,7 +34,7 @@ namespace Bll.LocalSQLite
 
         public bool Update(Model.APIModel.LocalOrder model)
         {
-            string strSql = @"update order set isUpload=@isUpload,updateTime=@updateTime where ID=@ID";
+            string strSql = @"update [order] set isUpload=@isUpload,updateTime=@updateTime where ID=@ID";
 
             SQLiteParameter[] parameters =
             {
@@ -48,7 +48,7 @@ namespace Bll.LocalSQLite
 
         public List<Model.APIModel.LocalOrder> IListResult()
         {
-            string strSql = @"select * from order";
+            string strSql = @"select * from [order]";
 
             DataTable dt = new DataTable();
             dt = SQLiteHelper.ExecuteDataSet(connstr, strSql, CommandType.Text).Tables[0];

@@ -26,7 +26,7 @@ namespace Bll.LocalSQLite
         public int Add(Model.APIResult model)
         {
 
-            string strSql = @"insert into result(sample_no,test_name_code,result,complete_data_time,instrument_code,run_id,range_code,x_count,units,flag,status,reagent_lot,reagent_serial,receive_time,result_sd,is_reject,comment,rule_status,reagent_factory_id,si_result,addTime,updateTime,isUpload) values(@sample_no,@test_name_code,@result,@complete_data_time,@instrument_code,@run_id,@range_code,@x_count,@units,@flag,@status,@reagent_lot,@reagent_serial,@receive_time,@result_sd,@is_reject,@comment,@rule_status,@reagent_factory_id,@si_result,@addTime,@updateTime,@isUpload)";
+            string strSql = @"insert into result(sample_no,test_name_code,result,complete_date_time,instrument_code,run_id,range_code,x_count,units,flag,status,reagent_lot,reagent_serial,receive_time,result_sd,is_reject,comment,rule_status,reagent_factory_id,si_result,addTime,updateTime,isUpload) values(@sample_no,@test_name_code,@result,@complete_data_time,@instrument_code,@run_id,@range_code,@x_count,@units,@flag,@status,@reagent_lot,@reagent_serial,@receive_time,@result_sd,@is_reject,@comment,@rule_status,@reagent_factory_id,@si_result,@addTime,@updateTime,@isUpload)";
 
             SQLiteParameter[] parameters =
             {

@@ -32,7 +32,7 @@ namespace Bll
                 return cachedResult;
             }
 
-            var apiAddress = "https://smartqc.example/smartqcApi//busAutomation/get";
+            var apiAddress = Common.Utils.GetConfig("ApiBaseUrl", "https://smartqc.example/smartqcApi/") + "/busAutomation/get";
             Model.APIModel.Automation model = new Model.APIModel.Automation();
 
             // 生成Dictionary集合

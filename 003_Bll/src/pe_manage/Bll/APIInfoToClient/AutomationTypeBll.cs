@@ -29,7 +29,7 @@ namespace Bll
                 return cachedResult;
             }
 
-            var apiAddress = "https://smartqc.example/smartqcApi//autoType/get";
+            var apiAddress = Common.Utils.GetConfig("ApiBaseUrl", "https://smartqc.example/smartqcApi/") + "/autoType/get";
             Model.APIModel.AutoMationType model = new Model.APIModel.AutoMationType();
 
             // 生成Dictionary集合

@@ -26,7 +26,7 @@ namespace Bll
                 return cachedResult;
             }
 
-            var apiAddress = "https://smartqc.example/smartqcApi//automationConfiguration/get";
+            var apiAddress = Common.Utils.GetConfig("ApiBaseUrl", "https://smartqc.example/smartqcApi/") + "/automationConfiguration/get";
             Model.Configuration model = new Model.Configuration();
 
             // 生成Dictionary集合

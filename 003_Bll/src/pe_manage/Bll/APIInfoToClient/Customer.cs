@@ -26,7 +26,7 @@ namespace Bll
                 return cachedResult;
             }
 
-            var apiAddress = "https://smartqc.example/smartqcApi//customer/get";
+            var apiAddress = Common.Utils.GetConfig("ApiBaseUrl", "https://smartqc.example/smartqcApi/") + "/customer/get";
             Model.APIModel.Customer model = new Model.APIModel.Customer();
 
             // 生成Dictionary集合

@@ -93,7 +93,7 @@ namespace Bll
                 return cachedResult;
             }
 
-            var apiAddress = "https://smartqc.example/smartqcApi//bus/instrument/get";
+            var apiAddress = Common.Utils.GetConfig("ApiBaseUrl", "https://smartqc.example/smartqcApi/") + "/bus/instrument/get";
             List<Model.APIModel.Instrument> model = new List<Model.APIModel.Instrument>();
 
             // 生成Dictionary集合
@@ -165,7 +165,7 @@ namespace Bll
                 return cachedResult;
             }
 
-            var apiAddress = "https://smartqc.example/smartqcApi//instrument-model/get";
+            var apiAddress = Common.Utils.GetConfig("ApiBaseUrl", "https://smartqc.example/smartqcApi/") + "/instrument-model/get";
             Model.InstrumentModel instrumentModel = new Model.InstrumentModel();
 
             // 生成Dictionary集合

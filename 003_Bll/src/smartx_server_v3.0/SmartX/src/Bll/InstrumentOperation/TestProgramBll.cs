@@ -116,7 +116,7 @@ namespace Bll
                 return cachedResult;
             }
 
-            string url = @"https://qc-api.example/smartqcApi//bus/qc/testProgram/get";
+            string url = Common.Utils.GetConfig("ApiBaseUrl", "https://qc-api.example/smartqcApi/") + "/bus/qc/testProgram/get";
             List<Model.TestProgram> Programs = new List<Model.TestProgram>();
             Dictionary<string, string> dicParas = new Dictionary<string, string>();
             dicParas.Add("instrument_id", instrumentID.ToString());
@@ -186,7 +186,7 @@ namespace Bll
     string sampleID,
     params Dictionary<string, string>[] dicHeaders)
         {
-            const string url = @"https://qc-api.example/smartqcApi//bus/qc/testProgram/updateTestProgramStatus";
+            string url = Common.Utils.GetConfig("ApiBaseUrl", "https://qc-api.example/smartqcApi/") + "/bus/qc/testProgram/updateTestProgramStatus";
 
             var dicParas = new Dictionary<string, string>
     {

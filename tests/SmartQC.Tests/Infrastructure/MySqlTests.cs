@@ -5,7 +5,7 @@ using Common;
 using MySql.Data.MySqlClient;
 using Xunit;
 
-namespace SmartQC.Tests.Common
+namespace SmartQC.Tests.Infrastructure
 {
     /// <summary>The MySQL data layer against MariaDB (connection string MySqlConnStr).</summary>
     public class MySqlTests

@@ -3,7 +3,7 @@ using System.Linq;
 using Bll.LocalSQLite;
 using Xunit;
 
-namespace SmartQC.Tests.Common
+namespace SmartQC.Tests.Infrastructure
 {
     /// <summary>The client's own SQLite store (connection string localsqliteconnstr, schema LocalDb/schema.sql).</summary>
     public class LocalStoreTests

@@ -6,7 +6,7 @@ using System.Text;
 using Common;
 using Xunit;
 
-namespace SmartQC.Tests.Common
+namespace SmartQC.Tests.Infrastructure
 {
     public class UtilsTests
     {

@@ -4,7 +4,7 @@ using Bll.APIInfoToClient;
 using Model.APIModel;
 using Xunit;
 
-namespace SmartQC.Tests.Common
+namespace SmartQC.Tests.Infrastructure
 {
     /// <summary>RabbitMQ through the program's MyRabbitMQ (MQHostName/MQPort/MQUserName/MQPassword from config).</summary>
     public class MqTests

@@ -138,7 +138,7 @@ namespace SmartQC.Tests.HL7
         [Fact]
         public void ReadResultDispatchesAWholeMessage()
         {
-            var msg = string.Join("\r", Msh, Pid(), Pv1(), Obr("2"), Obr("4"), Obx, Qrd(), Qrf(), Qak, Msa, "") ;
+            var msg = string.Join("\r", Msh, Pid(), Pv1(), Obr("2"), Obr("4"), Obx, Qrd(), Qrf(), Qak, Msa, "");
             new R.HL7MsgResult().readResult(msg, '\r');
             // a short segment inside the message reaches its reader
             Assert.Throws<IndexOutOfRangeException>(() => new R.HL7MsgResult().readResult(Msh + "\rOBX|1|ST\r", '\r'));

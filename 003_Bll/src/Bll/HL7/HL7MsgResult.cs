@@ -58,49 +58,49 @@ namespace Bll.HL7
             {
                 if (ms[0].Equals("OBR"))
                 {
-                    oBR_02.SetIDOBR = ms[0];
-                    oBR_02.PlacerOrderNumber = ms[1];
-                    oBR_02.FillerOrderNumber = ms[2];
-                    oBR_02.UniversalServiceID = ms[3];
-                    oBR_02.Priority = ms[4];
-                    oBR_02.RequestedDateTime = DateTime.ParseExact(ms[5], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                    oBR_02.ObservationDateTime = DateTime.ParseExact(ms[6], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                    oBR_02.ObservationEndDateTime = DateTime.ParseExact(ms[7], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                    oBR_02.CollectionVolume = ms[8];
-                    oBR_02.CollectorIdentifier = ms[9];
-                    oBR_02.SpecimenActionCode = ms[10];
-                    oBR_02.DangerCode = ms[11];
-                    oBR_02.RelevantClinicalInfo = ms[12];
-                    oBR_02.SpecimenReceivedDateTime = ms[13];
-                    oBR_02.SpecimenSource = ms[14];
-                    oBR_02.OrderingProvider = ms[15];
-                    oBR_02.OrderCallbackPhoneNumber = ms[16];
-                    oBR_02.PlacerField1 = ms[17];
-                    oBR_02.PlacerField2 = ms[18];
-                    oBR_02.FillerField1 = ms[19];
-                    oBR_02.FillerField2 = ms[20];
-                    oBR_02.ResultRptStatusChangeDateTime = DateTime.ParseExact(ms[21], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                    oBR_02.ChargeToPractice = ms[22];
-                    oBR_02.DiagnosticServSectID = ms[23];
-                    oBR_02.ResultStatus = ms[24];
-                    oBR_02.ParentResult = ms[25];
-                    oBR_02.QuantityTiming = DateTime.ParseExact(ms[26], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                    oBR_02.ResultCopiesTo = ms[27];
-                    oBR_02.Parent = ms[28];
-                    oBR_02.TransportationMode = ms[29];
-                    oBR_02.ReasonForStudy = ms[30];
-                    oBR_02.PrincipalResultInterpreter = ms[31];
-                    oBR_02.AssistantResultInterpreter = ms[32];
-                    oBR_02.Technician = ms[33];
-                    oBR_02.Transcriptionist = ms[34];
-                    oBR_02.ScheduledDateTime = ms[35];
-                    oBR_02.NumberOfSampleContainers = ms[36];
-                    oBR_02.TransportLogisticsOfCollectedSample = ms[37];
-                    oBR_02.CollectorsComment = ms[38];
-                    oBR_02.TransportArrangementResponsibility = ms[39];
-                    oBR_02.TransportArranged = ms[40];
-                    oBR_02.EscortRequired = ms[41];
-                    oBR_02.PlannedPatientTransportComment = ms[42];
+                    oBR_02.SetIDOBR = ms[1];
+                    oBR_02.PlacerOrderNumber = ms[2];
+                    oBR_02.FillerOrderNumber = ms[3];
+                    oBR_02.UniversalServiceID = ms[4];
+                    oBR_02.Priority = ms[5];
+                    oBR_02.RequestedDateTime = DateTime.ParseExact(ms[6], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    oBR_02.ObservationDateTime = DateTime.ParseExact(ms[7], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    oBR_02.ObservationEndDateTime = DateTime.ParseExact(ms[8], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    oBR_02.CollectionVolume = ms[9];
+                    oBR_02.CollectorIdentifier = ms[10];
+                    oBR_02.SpecimenActionCode = ms[11];
+                    oBR_02.DangerCode = ms[12];
+                    oBR_02.RelevantClinicalInfo = ms[13];
+                    oBR_02.SpecimenReceivedDateTime = ms[14];
+                    oBR_02.SpecimenSource = ms[15];
+                    oBR_02.OrderingProvider = ms[16];
+                    oBR_02.OrderCallbackPhoneNumber = ms[17];
+                    oBR_02.PlacerField1 = ms[18];
+                    oBR_02.PlacerField2 = ms[19];
+                    oBR_02.FillerField1 = ms[20];
+                    oBR_02.FillerField2 = ms[21];
+                    oBR_02.ResultRptStatusChangeDateTime = DateTime.ParseExact(ms[22], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    oBR_02.ChargeToPractice = ms[23];
+                    oBR_02.DiagnosticServSectID = ms[24];
+                    oBR_02.ResultStatus = ms[25];
+                    oBR_02.ParentResult = ms[26];
+                    oBR_02.QuantityTiming = DateTime.ParseExact(ms[27], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    oBR_02.ResultCopiesTo = ms[28];
+                    oBR_02.Parent = ms[29];
+                    oBR_02.TransportationMode = ms[30];
+                    oBR_02.ReasonForStudy = ms[31];
+                    oBR_02.PrincipalResultInterpreter = ms[32];
+                    oBR_02.AssistantResultInterpreter = ms[33];
+                    oBR_02.Technician = ms[34];
+                    oBR_02.Transcriptionist = ms[35];
+                    oBR_02.ScheduledDateTime = ms[36];
+                    oBR_02.NumberOfSampleContainers = ms[37];
+                    oBR_02.TransportLogisticsOfCollectedSample = ms[38];
+                    oBR_02.CollectorsComment = ms[39];
+                    oBR_02.TransportArrangementResponsibility = ms[40];
+                    oBR_02.TransportArranged = ms[41];
+                    oBR_02.EscortRequired = ms[42];
+                    oBR_02.PlannedPatientTransportComment = ms[43];
                 }
             }
             return oBR_02;
@@ -121,18 +121,18 @@ namespace Bll.HL7
             {
                 if (ms[0].Equals("OBR"))
                 {
-                    oBR_02.SetIDOBR = ms[0];
-                    oBR_02.PlacerOrderNumber = ms[1];
-                    oBR_02.FillerOrderNumber = ms[2];
-                    oBR_02.UniversalServiceID = ms[3];
-                    oBR_02.Priority = ms[4];
-                    oBR_02.RequestedDateTime = DateTime.ParseExact(ms[5], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                    oBR_02.ObservationDateTime = DateTime.ParseExact(ms[6], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                    oBR_02.ObservationEndDateTime = DateTime.ParseExact(ms[7], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                    oBR_02.CollectionVolume = ms[8];
-                    oBR_02.CollectorIdentifier = ms[9];
-                    oBR_02.SpecimenActionCode = ms[10];
-                    oBR_02.DangerCode = ms[11];
+                    oBR_02.SetIDOBR = ms[1];
+                    oBR_02.PlacerOrderNumber = ms[2];
+                    oBR_02.FillerOrderNumber = ms[3];
+                    oBR_02.UniversalServiceID = ms[4];
+                    oBR_02.Priority = ms[5];
+                    oBR_02.RequestedDateTime = DateTime.ParseExact(ms[6], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    oBR_02.ObservationDateTime = DateTime.ParseExact(ms[7], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    oBR_02.ObservationEndDateTime = DateTime.ParseExact(ms[8], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    oBR_02.CollectionVolume = ms[9];
+                    oBR_02.CollectorIdentifier = ms[10];
+                    oBR_02.SpecimenActionCode = ms[11];
+                    oBR_02.DangerCode = ms[12];
                 }
             }
             return oBR_02;
@@ -154,23 +154,23 @@ namespace Bll.HL7
             {
                 if (ms[0].Equals("OBX"))
                 {
-                    oBX.SetID = ms[0];
-                    oBX.ValueType = ms[1];
-                    oBX.ObservationIdentifier = ms[2];
-                    oBX.ObservationSubID = ms[3];
-                    oBX.ObservationValue = ms[4];
-                    oBX.Units = ms[5];
-                    oBX.ReferencesRange = ms[6];
-                    oBX.AbnormalFlags = ms[7];
-                    oBX.Probability = ms[8];
-                    oBX.NatureOfAbnormalTest = ms[9];
-                    oBX.ObserveResultStatus = ms[10];
-                    oBX.DateLastObserveNormalValues = ms[11];
-                    oBX.UserDefinedAccessChecks = ms[12];
-                    oBX.DateTimeOfTheObservation = DateTime.ParseExact(ms[13], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.CurrentCulture);
-                    oBX.ProducersID = ms[14];
-                    oBX.ResponsibleObserver = ms[15];
-                    oBX.ObservationMethod = ms[16];
+                    oBX.SetID = ms[1];
+                    oBX.ValueType = ms[2];
+                    oBX.ObservationIdentifier = ms[3];
+                    oBX.ObservationSubID = ms[4];
+                    oBX.ObservationValue = ms[5];
+                    oBX.Units = ms[6];
+                    oBX.ReferencesRange = ms[7];
+                    oBX.AbnormalFlags = ms[8];
+                    oBX.Probability = ms[9];
+                    oBX.NatureOfAbnormalTest = ms[10];
+                    oBX.ObserveResultStatus = ms[11];
+                    oBX.DateLastObserveNormalValues = ms[12];
+                    oBX.UserDefinedAccessChecks = ms[13];
+                    oBX.DateTimeOfTheObservation = DateTime.ParseExact(ms[14], "yyyyMMddHHmm", System.Globalization.CultureInfo.CurrentCulture);
+                    oBX.ProducersID = ms[15];
+                    oBX.ResponsibleObserver = ms[16];
+                    oBX.ObservationMethod = ms[17];
                 }
             }
             return oBX;
@@ -191,18 +191,18 @@ namespace Bll.HL7
             {
                 if (ms[0].Equals("QRD"))
                 {
-                    qRD.QueryDateTime = DateTime.ParseExact(ms[0], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                    qRD.QueryFormatCode = ms[1];
-                    qRD.QueryPriority = ms[2];
-                    qRD.QueryID = ms[3];
-                    qRD.DeferredResponseType = ms[4];
-                    qRD.DeferredResponseDateTime = DateTime.ParseExact(ms[5], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                    qRD.QuantityLimitedRequest = ms[6];
-                    qRD.WhoSubjectFilter = ms[7];
-                    qRD.WhatSubjectFilter = ms[8];
-                    qRD.WhatDepartmentDataCode = ms[9];
-                    qRD.WhatDataCodeValueQual = ms[10];
-                    qRD.QueryResultsLevel = ms[11];
+                    qRD.QueryDateTime = DateTime.ParseExact(ms[1], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    qRD.QueryFormatCode = ms[2];
+                    qRD.QueryPriority = ms[3];
+                    qRD.QueryID = ms[4];
+                    qRD.DeferredResponseType = ms[5];
+                    qRD.DeferredResponseDateTime = DateTime.ParseExact(ms[6], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    qRD.QuantityLimitedRequest = ms[7];
+                    qRD.WhoSubjectFilter = ms[8];
+                    qRD.WhatSubjectFilter = ms[9];
+                    qRD.WhatDepartmentDataCode = ms[10];
+                    qRD.WhatDataCodeValueQual = ms[11];
+                    qRD.QueryResultsLevel = ms[12];
                 }
             }
             return qRD;
@@ -222,36 +222,36 @@ namespace Bll.HL7
             {
                 if (ms[0].Equals("PID"))
                 {
-                    oBX.SetID = ms[0];
-                    oBX.PatientID = ms[1];
-                    oBX.PatientIdentifierList = ms[2];
-                    oBX.AlternatePatientID = ms[3];
-                    oBX.PatientName = ms[4];
-                    oBX.MothersMaidenName = ms[5];
-                    oBX.DateTimeofBirth = DateTime.ParseExact(ms[6], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                    oBX.Sex = ms[7];
-                    oBX.PatientAlias = ms[8];
-                    oBX.Race = ms[9];
-                    oBX.PatientAddress = ms[10];
-                    oBX.CountyCode = ms[11];
-                    oBX.PhoneNumberHome = ms[12];
-                    oBX.PhoneNumberBusiness = ms[13];
-                    oBX.PrimaryLanguage = ms[14];
-                    oBX.MaritalStatus = ms[15];
-                    oBX.Religion = ms[16];
-                    oBX.PatientAccountNumber = ms[17];
-                    oBX.SSNNumberPatient = ms[18];
-                    oBX.DriversLicenseNumberPatient = ms[19];
-                    oBX.MothersIdentifier = ms[20];
-                    oBX.EthnicGroup = ms[21];
-                    oBX.BirthPlace = ms[22];
-                    oBX.MultipleBirthIndicator = ms[23];
-                    oBX.BirthOrder = int.Parse(string.IsNullOrEmpty(ms[24]) ? "18" : ms[24]);
-                    oBX.Citizenship = ms[25];
-                    oBX.VeteransMilitaryStatus = ms[26];
-                    oBX.Nationality = ms[27];
-                    oBX.PatientDeathDateAndTime = DateTime.ParseExact(ms[28], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                    oBX.PatientDeathIndicator = ms[29];
+                    oBX.SetID = ms[1];
+                    oBX.PatientID = ms[2];
+                    oBX.PatientIdentifierList = ms[3];
+                    oBX.AlternatePatientID = ms[4];
+                    oBX.PatientName = ms[5];
+                    oBX.MothersMaidenName = ms[6];
+                    oBX.DateTimeofBirth = DateTime.ParseExact(ms[7], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    oBX.Sex = ms[8];
+                    oBX.PatientAlias = ms[9];
+                    oBX.Race = ms[10];
+                    oBX.PatientAddress = ms[11];
+                    oBX.CountyCode = ms[12];
+                    oBX.PhoneNumberHome = ms[13];
+                    oBX.PhoneNumberBusiness = ms[14];
+                    oBX.PrimaryLanguage = ms[15];
+                    oBX.MaritalStatus = ms[16];
+                    oBX.Religion = ms[17];
+                    oBX.PatientAccountNumber = ms[18];
+                    oBX.SSNNumberPatient = ms[19];
+                    oBX.DriversLicenseNumberPatient = ms[20];
+                    oBX.MothersIdentifier = ms[21];
+                    oBX.EthnicGroup = ms[22];
+                    oBX.BirthPlace = ms[23];
+                    oBX.MultipleBirthIndicator = ms[24];
+                    oBX.BirthOrder = int.Parse(string.IsNullOrEmpty(ms[25]) ? "18" : ms[25]);
+                    oBX.Citizenship = ms[26];
+                    oBX.VeteransMilitaryStatus = ms[27];
+                    oBX.Nationality = ms[28];
+                    oBX.PatientDeathDateAndTime = DateTime.ParseExact(ms[29], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    oBX.PatientDeathIndicator = ms[30];
                 }
             }
             return oBX;
@@ -272,58 +272,58 @@ namespace Bll.HL7
             {
                 if (ms[0].Equals("PV1"))
                 {
-                    pV1.SetID = ms[0];
-                    pV1.PatientClass = ms[1];
-                    pV1.AssignedPatientLocation = ms[2];
-                    pV1.AdmissionType = ms[3];
-                    pV1.PreadmitNumber = ms[4];
-                    pV1.PriorTemporaryLocation = ms[5];
-                    pV1.AttendingDoctor = ms[6];
-                    pV1.ReferringDoctor = ms[7];
-                    pV1.ConsultingDoctor = ms[8];
-                    pV1.HospitalService = ms[9];
-                    pV1.TemporaryLocation = ms[10];
-                    pV1.PreadmitTestIndicator = ms[11];
-                    pV1.ReAdmissionIndicator = ms[12];
-                    pV1.AdmitSource = ms[13];
-                    pV1.AmbulatoryStatus = ms[14];
-                    pV1.VIPIndicator = ms[15];
-                    pV1.AdmittingDoctor = ms[16];
-                    pV1.PatientType = ms[17];
-                    pV1.VisitNumber = ms[18];
-                    pV1.FinancialClass = ms[19];
-                    pV1.ChargePriceIndicator = ms[20];
-                    pV1.CourtesyCode = ms[21];
-                    pV1.CreditRating = ms[22];
-                    pV1.ContractCode = ms[23];
-                    pV1.ContractEffectiveDate = ms[24];
-                    pV1.ContractAmount = ms[25];
-                    pV1.ContractPeriod = ms[26];
-                    pV1.InterestCode = ms[27];
-                    pV1.TransferToBadDebtCode = ms[28];
-                    pV1.TransferToBadDebtDate = DateTime.ParseExact(ms[29], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                    pV1.BadDebtAgencyCode = ms[30];
-                    pV1.BadDebtTransferAmount = ms[31];
-                    pV1.BadDebtRecoveryAmount = ms[32];
-                    pV1.DeleteAccountIndicator = ms[33];
-                    pV1.DeleteAccountDate = DateTime.ParseExact(ms[34], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                    pV1.DischargeDisposition = ms[35];
-                    pV1.DischargedToLocation = ms[36];
-                    pV1.DietType = ms[37];
-                    pV1.ServicingFacility = ms[38];
-                    pV1.BedStatus = ms[39];
-                    pV1.AccountStatus = ms[40];
-                    pV1.PendingLocation = ms[41];
-                    pV1.PriorTemporaryLocation = ms[42];
-                    pV1.AdmitDateTime = DateTime.ParseExact(ms[43], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                    pV1.DischargeDateTime = DateTime.ParseExact(ms[44], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                    pV1.CurrentPatientBalance = ms[45];
-                    pV1.TotalCharges = ms[46];
-                    pV1.TotalAdjustments = ms[47];
-                    pV1.TotalPayments = decimal.Parse(string.IsNullOrEmpty(ms[48]) ? "0" : ms[48]);
-                    pV1.AlternateVisitID = ms[49];
-                    pV1.VisitIndicator = ms[50];
-                    pV1.OtherHealthcareProvider = ms[51];
+                    pV1.SetID = ms[1];
+                    pV1.PatientClass = ms[2];
+                    pV1.AssignedPatientLocation = ms[3];
+                    pV1.AdmissionType = ms[4];
+                    pV1.PreadmitNumber = ms[5];
+                    pV1.PriorTemporaryLocation = ms[6];
+                    pV1.AttendingDoctor = ms[7];
+                    pV1.ReferringDoctor = ms[8];
+                    pV1.ConsultingDoctor = ms[9];
+                    pV1.HospitalService = ms[10];
+                    pV1.TemporaryLocation = ms[11];
+                    pV1.PreadmitTestIndicator = ms[12];
+                    pV1.ReAdmissionIndicator = ms[13];
+                    pV1.AdmitSource = ms[14];
+                    pV1.AmbulatoryStatus = ms[15];
+                    pV1.VIPIndicator = ms[16];
+                    pV1.AdmittingDoctor = ms[17];
+                    pV1.PatientType = ms[18];
+                    pV1.VisitNumber = ms[19];
+                    pV1.FinancialClass = ms[20];
+                    pV1.ChargePriceIndicator = ms[21];
+                    pV1.CourtesyCode = ms[22];
+                    pV1.CreditRating = ms[23];
+                    pV1.ContractCode = ms[24];
+                    pV1.ContractEffectiveDate = ms[25];
+                    pV1.ContractAmount = ms[26];
+                    pV1.ContractPeriod = ms[27];
+                    pV1.InterestCode = ms[28];
+                    pV1.TransferToBadDebtCode = ms[29];
+                    pV1.TransferToBadDebtDate = DateTime.ParseExact(ms[30], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    pV1.BadDebtAgencyCode = ms[31];
+                    pV1.BadDebtTransferAmount = ms[32];
+                    pV1.BadDebtRecoveryAmount = ms[33];
+                    pV1.DeleteAccountIndicator = ms[34];
+                    pV1.DeleteAccountDate = DateTime.ParseExact(ms[35], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    pV1.DischargeDisposition = ms[36];
+                    pV1.DischargedToLocation = ms[37];
+                    pV1.DietType = ms[38];
+                    pV1.ServicingFacility = ms[39];
+                    pV1.BedStatus = ms[40];
+                    pV1.AccountStatus = ms[41];
+                    pV1.PendingLocation = ms[42];
+                    pV1.PriorTemporaryLocation = ms[43];
+                    pV1.AdmitDateTime = DateTime.ParseExact(ms[44], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    pV1.DischargeDateTime = DateTime.ParseExact(ms[45], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    pV1.CurrentPatientBalance = ms[46];
+                    pV1.TotalCharges = ms[47];
+                    pV1.TotalAdjustments = ms[48];
+                    pV1.TotalPayments = decimal.Parse(string.IsNullOrEmpty(ms[49]) ? "0" : ms[49]);
+                    pV1.AlternateVisitID = ms[50];
+                    pV1.VisitIndicator = ms[51];
+                    pV1.OtherHealthcareProvider = ms[52];
                 }
             }
             return pV1;
@@ -343,15 +343,15 @@ namespace Bll.HL7
             {
                 if (ms[0].Equals("QRF"))
                 {
-                    oBX.WhereSubjectFilter = ms[0];
-                    oBX.WhenDataStartDateTime = DateTime.ParseExact(ms[1], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                    oBX.WhenDataEndDateTime = DateTime.ParseExact(ms[2], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                    oBX.WhatUserQualifier = ms[3];
-                    oBX.OtherQRYSubjectFilter = ms[4];
-                    oBX.WhichDateTimeQualifier = ms[5];
+                    oBX.WhereSubjectFilter = ms[1];
+                    oBX.WhenDataStartDateTime = DateTime.ParseExact(ms[2], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    oBX.WhenDataEndDateTime = DateTime.ParseExact(ms[3], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    oBX.WhatUserQualifier = ms[4];
+                    oBX.OtherQRYSubjectFilter = ms[5];
                     oBX.WhichDateTimeQualifier = ms[6];
-                    oBX.DateTimeSelectionQualifier = ms[7];
-                    oBX.WhenQuantityTimingQualifier = ms[8];
+                    oBX.WhichDateTimeQualifier = ms[7];
+                    oBX.DateTimeSelectionQualifier = ms[8];
+                    oBX.WhenQuantityTimingQualifier = ms[9];
                 }
             }
             return oBX;
@@ -371,8 +371,8 @@ namespace Bll.HL7
             {
                 if (ms[0].Equals("QAK"))
                 {
-                    oBX.QueryTag = ms[0];
-                    oBX.QueryResponseStatus = ms[1];
+                    oBX.QueryTag = ms[1];
+                    oBX.QueryResponseStatus = ms[2];
                 }
             }
             return oBX;
@@ -397,12 +397,12 @@ namespace Bll.HL7
 
                 if (ms.Length > 0)
                 {
-                    mSA.AcknowledgmentCode = ms[0];
-                    mSA.MessageControlID = int.Parse(ms[1]);
-                    mSA.TextMessage = ms[2];
-                    mSA.ExpectedSequenceNumber = ms[3];
-                    mSA.DelayedAcknowledgmentType = ms[4];
-                    switch (int.Parse(ms[5]))
+                    mSA.AcknowledgmentCode = ms[1];
+                    mSA.MessageControlID = int.Parse(ms[2]);
+                    mSA.TextMessage = ms[3];
+                    mSA.ExpectedSequenceNumber = ms[4];
+                    mSA.DelayedAcknowledgmentType = ms[5];
+                    switch (int.Parse(ms[6]))
                     {
                         case 0:
                             mSA.ErrorCondition = GetEnumDescription(MSACode.MessageAccepted);

@@ -16,9 +16,7 @@ using MessageBox = System.Windows.MessageBox;
 using Window = System.Windows.Window;
 using System.Linq;
 using MelneRo;
-using static MelneRo.Telegrams;
 using RALMETECBll;
-using SMARTQC.Page;
 using Model.APIModel;
 using Register;
 
@@ -326,6 +324,9 @@ namespace SMARTQC
 
             // 实时监控并清理70天之前的数据
             auxiliaryTasks.Add(System.Threading.Tasks.Task.Run(() => DeleRMSScheduler.Instance.Start()));
+
+            // 本地定时创建质控任务
+            auxiliaryTasks.Add(System.Threading.Tasks.Task.Run(() => LocalQCTaskScheduler.Instance.Start()));
 
             // 监控实时轨道队列是否存在空的
             auxiliaryTasks.Add(System.Threading.Tasks.Task.Run(() =>
@@ -750,7 +751,7 @@ namespace SMARTQC
             string folderPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "logs");
             if (System.IO.Directory.Exists(folderPath))
             {
-                System.Diagnostics.Process.Start(folderPath);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(folderPath) { UseShellExecute = true });
             }
             else
             {
@@ -763,7 +764,7 @@ namespace SMARTQC
             string folderPath = AppData.Instance.Configuration.Order_File_Path;
             if (System.IO.Directory.Exists(folderPath))
             {
-                System.Diagnostics.Process.Start(folderPath);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(folderPath) { UseShellExecute = true });
             }
             else
             {
@@ -776,7 +777,7 @@ namespace SMARTQC
             string folderPath = AppData.Instance.Configuration.Result_File_Path;
             if (System.IO.Directory.Exists(folderPath))
             {
-                System.Diagnostics.Process.Start(folderPath);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(folderPath) { UseShellExecute = true });
             }
             else
             {
@@ -968,13 +969,13 @@ namespace SMARTQC
                 startupLoader.UpdateStatus("正在备份配置文件...", 90);
 
                 // 将当前配置文件拷贝到新版本目录
-                System.IO.File.Copy(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SMARTQC.exe.config"),
-                    System.IO.Path.Combine(targetDir, "SMARTQC.exe.config"), true);
+                string configFile = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).FilePath;
+                System.IO.File.Copy(configFile, System.IO.Path.Combine(targetDir, System.IO.Path.GetFileName(configFile)), true);
 
                 startupLoader.UpdateStatus("下载完成！正在打开文件夹...", 95);
 
                 // 打开新版本目录
-                System.Diagnostics.Process.Start(targetDir);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(targetDir) { UseShellExecute = true });
 
                 startupLoader.UpdateStatus("新版本已准备就绪，请手动启动新版本程序", 100);
                 await System.Threading.Tasks.Task.Delay(2000);

@@ -1,5 +1,5 @@
 using Bll.APIInfoToClient;
-using SMARTQC.Common;
+using Common;
 using Model;
 using NLog;
 using System;

@@ -1,4 +1,4 @@
-using SMARTQC.Common;
+using Common;
 using Bll;
 using RALMETECBll;
 using NLog;

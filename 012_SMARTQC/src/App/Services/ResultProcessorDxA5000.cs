@@ -1,5 +1,5 @@
 using NLog;
-using SMARTQC.Common;
+using Common;
 using Model.APIModel;
 using Bll;
 using System;
@@ -9,7 +9,6 @@ using System.Windows;
 using Model;
 using RMSModel;
 using AstmBeckman5000;
-using SMARTQC.ViewModels;
 
 namespace SMARTQC.Services
 {

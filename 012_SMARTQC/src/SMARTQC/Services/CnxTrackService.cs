@@ -2,6 +2,7 @@ using RALMETECBll;
 using MelneRo;
 using Model;
 using Model.APIModel;
+using Instrument = Model.APIModel.Instrument;
 using RMSBll;
 using RMSModel;
 using System;

@@ -43,7 +43,7 @@ namespace SMARTQC.Services
             try
             {
                 Stop();
-                var heartbeatUrl = "https://api.example/api/instrument/@SubmitHeartbeat";
+                var heartbeatUrl = Utils.GetConfig("HeartbeatUrl", "https://api.example/api/instrument/@SubmitHeartbeat");
                 var cts = new CancellationTokenSource();
                 var token = cts.Token;
                 lock (_stateLock)

@@ -42,17 +42,19 @@ namespace SMARTQC.Services
         public void Initialize()
         {
             AppData.Instance.DicGetHeaders.Clear();
+            AppData.Instance.ListTestProgram.Clear();
+            AppData.Instance.ListInstrumentModel.Clear();
             AppData.Instance.DicGetHeaders.Add("key_data", Utils.GetConfig("tokenkey"));
             string customerCode = Utils.GetConfig("customerCode");
             string automationCode = Utils.GetConfig("AutomationCode");
             var customerTask = Task.Run(() =>
             {
-                var customerModel = new Bll.Customer().APIGetCustomer(customerCode,AppData.Instance.DicGetHeaders);
-                if (customerModel != null)
+                var result = new Bll.Customer().APIGetCustomer(customerCode,AppData.Instance.DicGetHeaders);
+                if (result != null)
                 {
-                    AppData.Instance.CustomerModel = customerModel;
+                    AppData.Instance.CustomerModel = result;
                 }
-                return customerModel;
+                return result;
             });
             var customerModel = customerTask.Result;
             //读取自动线设置

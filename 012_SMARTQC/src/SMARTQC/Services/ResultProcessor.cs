@@ -4,6 +4,7 @@ using Bll.APIInfoToClient;
 using Common;
 using Model;
 using Model.APIModel;
+using Instrument = Model.APIModel.Instrument;
 using NLog;
 using RMSBll;
 using System;

@@ -1,5 +1,6 @@
 using MelneRo;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Model;
@@ -19,7 +20,7 @@ namespace SMARTQC
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            List<QcOffline> qO = bll.GetQCOffLines();
+            List<QcOffline> qO = bll.GetQCOffLines()?.ToList();
             this.dgQCOffline.ItemsSource = qO;
             if (qO == null)
             {

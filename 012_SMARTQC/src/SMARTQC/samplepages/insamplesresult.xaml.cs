@@ -1,6 +1,7 @@
 using Bll;
 using Model;
 using Model.APIModel;
+using Instrument = Model.APIModel.Instrument;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -6,7 +6,7 @@ using Bll.APIInfoToClient;
 using Bll.LocalSQLite;
 using Common;
 using Model;
-using Model.APIModel.MQMsg;
+using static Model.APIModel.MQMsg;
 using NLog;
 
 namespace SMARTQC.Services

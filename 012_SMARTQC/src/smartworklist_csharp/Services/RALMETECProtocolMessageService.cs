@@ -117,14 +117,22 @@ namespace SMARTQC.Services
         }
 
         /// <summary>
+        /// 写消息头：长度、消息ID、事务ID(小端int32)
+        /// </summary>
+        internal static void WriteHeader(byte[] buffer, MessageHeader header)
+        {
+            Array.Copy(BitConverter.GetBytes(header.MessageLength), 0, buffer, 0, 4);
+            Array.Copy(BitConverter.GetBytes(header.MessageID), 0, buffer, 4, 4);
+            Array.Copy(BitConverter.GetBytes(header.TransactionID), 0, buffer, 8, 4);
+        }
+
+        /// <summary>
         /// 将测试可用性更新对象转换为字节数组
         /// </summary>
         private static byte[] ToBuffer(TestAvailabilityUpdate test)
         {
             var buffer = new byte[1048576];
-            Array.Copy(BitConverter.GetBytes(test.MsgHeader.MessageLength), 0, buffer, 0, 4);
-            Array.Copy(BitConverter.GetBytes(test.MsgHeader.MessageID), 0, buffer, 4, 4);
-            Array.Copy(BitConverter.GetBytes(test.MsgHeader.TransactionID), 0, buffer, 8, 4);
+            WriteHeader(buffer, test.MsgHeader);
             Array.Copy(BitConverter.GetBytes(test.InstrumentType), 0, buffer, 12, 4);
             Array.Copy(BitConverter.GetBytes(test.AnalyzerNumber), 0, buffer, 16, 4);
             Array.Copy(BitConverter.GetBytes(test.TestsNumber), 0, buffer, 20, 4);
@@ -205,9 +213,7 @@ namespace SMARTQC.Services
         {
             var buffer = new byte[2048];
 
-            Array.Copy(BitConverter.GetBytes(td.MsgHeader.MessageLength), 0, buffer, 0, 4);
-            Array.Copy(BitConverter.GetBytes(td.MsgHeader.MessageID), 0, buffer, 4, 4);
-            Array.Copy(BitConverter.GetBytes(td.MsgHeader.TransactionID), 0, buffer, 8, 4);
+            WriteHeader(buffer, td.MsgHeader);
             Array.Copy(BitConverter.GetBytes(td.InstrumentType), 0, buffer, 12, 4);
             Array.Copy(BitConverter.GetBytes(td.AnalyzerNumber), 0, buffer, 16, 4);
 

@@ -12,7 +12,7 @@ namespace RMSBll
             string strSql = @"SELECT ProgID,Tubid,AnalyseurID,ProgDateTime,HQAnswer,lastdatetime,progtype,progstatus,sampleid,aliquotid,SourceModuleId FROM beckman.Programmation where DATEDIFF(Minute,progdatetime,getdate()) < 400000 and AnalyseurID in (34,35,28)";
 
             ProgrammationDal rmsdal = new RMSDal.ProgrammationDal();
-            return rmsdal.GetProgrammations(strSql);
+            return (List<ProgrammationModel>)rmsdal.GetProgrammations(strSql);
         }
     }
 }

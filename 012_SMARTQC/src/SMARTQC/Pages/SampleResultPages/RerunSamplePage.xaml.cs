@@ -291,62 +291,118 @@ namespace SMARTQC
                         }
                         else
                         {
-                            // Store local variables for async use
-                            string instrumentCode = Ins.instrument_code;
-                            string sampleCode = qc.qc_sample_code;
-                            int testCount = list.Count;
-                            List<TestProgram> testList = new List<TestProgram>(list); // Create a copy
-                            
-                            Task.Run(async () =>
-                            {
-                                try
-                                {
-                                    // Step 2: Preparing for submission
-                                    if (startupLoader != null)
-                                    {
-                                        startupLoader.UpdateStatus($"正在提交重做任务 ({testCount} 个测试项目)...", 20);
-                                        await Task.Delay(200); // Small delay for visual feedback
-                                    }
-
-                                    for (int j = 0; j < testList.Count; j++)
-                                    {
-                                        // Update progress for submission - scaled from 20% to 100%
-                                        if (startupLoader != null)
-                                        {
-                                            double progressPercent = 20 + ((j + 1) * 80.0 / testList.Count);
-                                            startupLoader.UpdateStatus($"正在提交重做任务 ({j + 1}/{testList.Count})", progressPercent);
-                                        }
-                                    
-                                        var res1 = new RunTaskBll().APIPostRunTask(instrumentCode, sampleCode, testList[j].ID.ToString(), testList[j].Lis_Code, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), dicGetHeaders);
-                                        logger.Info($"重做指控给任务:code-{res1.code},msg:{res1.msg}");
-                                        await Task.Delay(1000);
-                                    }
-                                    
-                                    // Step 3: Finalizing
-                                    if (startupLoader != null)
-                                    {
-                                        startupLoader.UpdateStatus("重做任务提交完成", 100);
-                                        await Task.Delay(500); // Show completion briefly
-                                        startupLoader.Hide();
-                                    }
-                                    
-                                    logger.Info("完成重做" + Ins.instrument_name + "下" + qc.qc_sample_name + "的质控任务");
-                                }
-                                catch (Exception ex)
-                                {
-                                    startupLoader?.Hide();
-                                    logger.Error(ex, "重做单个质控样本时发生错误");
-                                    Application.Current.Dispatcher.Invoke(() => 
-                                    {
-                                        MessageBox.Show("重做任务时发生错误: " + ex.Message, "错误", MessageBoxButton.OK, MessageBoxImage.Error);
-                                    });
-                                }
-                            });
+                            string doneMsg = "完成重做" + Ins.instrument_name + "下" + qc.qc_sample_name + "的质控任务";
+                            var testList = list.Select(p => (Ins.instrument_code, qc.qc_sample_code, p)).ToList();
+                            Task.Run(() => PostRunTasks(startupLoader, testList, doneMsg));
                         }
                     }
                 }
             }
         }
 
+        /// <summary>
+        /// 多台仪器下所有质控重做
+        /// </summary>
+        private void RerunQc(StartupLoader startupLoader)
+        {
+            RerunSamples(startupLoader, () => InsList.SelectMany(i => new QcSampleBll().APIGetQCSamples(i.instrument_code, dicGetHeaders).Where(x => x.enable)).ToList(), "完成重做" + InsList.Count + "台仪器下所有质控任务");
+        }
+
+        /// <summary>
+        /// 单个仪器下所有质控重做
+        /// </summary>
+        private void RerunQcOneIns(StartupLoader startupLoader)
+        {
+            RerunSamples(startupLoader, () => new QcSampleBll().APIGetQCSamples(Ins.instrument_code, dicGetHeaders).Where(x => x.enable).ToList(), "完成重做" + Ins.instrument_name + "下所有质控任务");
+        }
+
+        /// <summary>
+        /// 单个仪器下所选多个质控重做
+        /// </summary>
+        private void RerunQcOneMulitySamples(StartupLoader startupLoader)
+        {
+            RerunSamples(startupLoader, () => samples, "完成重做" + Ins.instrument_name + "下" + samples.Count + "个质控品的质控任务");
+        }
+
+        /// <summary>
+        /// 重做各质控品下所有启用的测试（仅发虚拟测试的质控品只重做虚拟测试）
+        /// </summary>
+        private void RerunSamples(StartupLoader startupLoader, Func<List<Model.APIModel.QCSample>> getSamples, string doneMsg)
+        {
+            var testList = new List<(string, string, TestProgram)>();
+            try
+            {
+                startupLoader?.UpdateStatus("正在检查质控品的测试项目...", 10);
+                foreach (var qc in getSamples())
+                {
+                    var tests = new TestProgramBll().APIGetListTestProgram(int.Parse(qc.instrument_code), "", dicGetHeaders).Where(x => x.Enable && x.Sample_ID == int.Parse(qc.qc_sample_code) && (!qc.only_send_vir || x.Is_Vir_Test)).OrderBy(x => x.Create_Time).ThenBy(x => x.clientOrder);
+                    testList.AddRange(tests.Select(t => (qc.instrument_code, qc.qc_sample_code, t)));
+                }
+            }
+            catch (Exception ex)
+            {
+                startupLoader?.Hide();
+                logger.Error(ex, "读取重做测试项目时发生错误");
+                Application.Current.Dispatcher.Invoke(() => MessageBox.Show("重做任务时发生错误: " + ex.Message, "错误", MessageBoxButton.OK, MessageBoxImage.Error));
+                return;
+            }
+            string error = testList.Count <= 0 ? "没有可重做的测试" : testList.Any(o => string.IsNullOrEmpty(o.Item3.Lis_Code)) ? "通道号为空，请检查" : null;
+            if (error != null)
+            {
+                startupLoader?.Hide();
+                Application.Current.Dispatcher.Invoke(() => MessageBox.Show(error));
+                return;
+            }
+            PostRunTasks(startupLoader, testList, doneMsg).Wait();
+        }
+
+        /// <summary>
+        /// 逐个提交重做任务 (仪器, 质控品, 测试)
+        /// </summary>
+        private async Task PostRunTasks(StartupLoader startupLoader, List<(string, string, TestProgram)> testList, string doneMsg)
+        {
+            try
+            {
+                // Step 2: Preparing for submission
+                if (startupLoader != null)
+                {
+                    startupLoader.UpdateStatus($"正在提交重做任务 ({testList.Count} 个测试项目)...", 20);
+                    await Task.Delay(200); // Small delay for visual feedback
+                }
+
+                for (int j = 0; j < testList.Count; j++)
+                {
+                    // Update progress for submission - scaled from 20% to 100%
+                    if (startupLoader != null)
+                    {
+                        double progressPercent = 20 + ((j + 1) * 80.0 / testList.Count);
+                        startupLoader.UpdateStatus($"正在提交重做任务 ({j + 1}/{testList.Count})", progressPercent);
+                    }
+
+                    var res1 = new RunTaskBll().APIPostRunTask(testList[j].Item1, testList[j].Item2, testList[j].Item3.ID.ToString(), testList[j].Item3.Lis_Code, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), dicGetHeaders);
+                    logger.Info($"重做指控给任务:code-{res1.code},msg:{res1.msg}");
+                    await Task.Delay(1000);
+                }
+
+                // Step 3: Finalizing
+                if (startupLoader != null)
+                {
+                    startupLoader.UpdateStatus("重做任务提交完成", 100);
+                    await Task.Delay(500); // Show completion briefly
+                    startupLoader.Hide();
+                }
+
+                logger.Info(doneMsg);
+            }
+            catch (Exception ex)
+            {
+                startupLoader?.Hide();
+                logger.Error(ex, "重做质控任务时发生错误");
+                Application.Current.Dispatcher.Invoke(() =>
+                {
+                    MessageBox.Show("重做任务时发生错误: " + ex.Message, "错误", MessageBoxButton.OK, MessageBoxImage.Error);
+                });
+            }
+        }
     }
 }

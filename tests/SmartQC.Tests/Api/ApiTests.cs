@@ -52,7 +52,6 @@ namespace SmartQC.Tests.Api
 
             var reply = new TestProgramBll().UpdateTestProgramStatus("O", true, "1001", "201", ApiEnv.Headers);
             Assert.Equal(200, reply.code);
-            Common.FileCacheHelper.Clear();
             glu = new TestProgramBll().APIGetListTestProgram(101, "1", ApiEnv.Headers).Single(p => p.test_program_code == "1001");
             Assert.Equal("O", glu.Result_Status);
             Assert.True(glu.Auto_Rerun);

@@ -44,6 +44,8 @@ namespace SMARTQC.Services
             AppData.Instance.DicGetHeaders.Clear();
             AppData.Instance.ListTestProgram.Clear();
             AppData.Instance.ListInstrumentModel.Clear();
+            AppData.Instance.InstrumentAndTests.Clear();
+            AppData.Instance.DoneMessageAndSamples.Clear();
             AppData.Instance.DicGetHeaders.Add("key_data", Utils.GetConfig("tokenkey"));
             string customerCode = Utils.GetConfig("customerCode");
             string automationCode = Utils.GetConfig("AutomationCode");
@@ -59,7 +61,10 @@ namespace SMARTQC.Services
             var customerModel = customerTask.Result;
             //读取自动线设置
             if (customerModel == null)
+            {
+                AppData.Instance.AutomationModel = null;
                 return;
+            }
             var automationTask = Task.Run(() =>
             {
                 var result = new AutomationBll().APIGetAutomation(customerModel.id, automationCode,AppData.Instance.DicGetHeaders);
@@ -71,7 +76,10 @@ namespace SMARTQC.Services
             });
             var automationModel = automationTask.Result;
             if (automationModel == null)
+            {
+                AppData.Instance.AutomationModel = null;
                 return;
+            }
 
             if (!string.IsNullOrEmpty(automationModel.automation_code))
             {

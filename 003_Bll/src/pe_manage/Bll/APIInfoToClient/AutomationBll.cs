@@ -33,7 +33,7 @@ namespace Bll
             }
 
             var apiAddress = Common.Utils.GetConfig("ApiBaseUrl", "https://smartqc.example/smartqcApi/") + "/busAutomation/get";
-            Model.APIModel.Automation model = new Model.APIModel.Automation();
+            Model.APIModel.Automation model = null;
 
             // 生成Dictionary集合
             Dictionary<string, string> reqParamsDic = new Dictionary<string, string>();

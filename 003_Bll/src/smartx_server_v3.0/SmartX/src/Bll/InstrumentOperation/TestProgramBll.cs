@@ -109,12 +109,7 @@ namespace Bll
         {
             string cacheKey = GenerateCacheKey(instrumentID, type, dicHeaders);
             
-            // 尝试从缓存获取数据
-            var cachedResult = Common.FileCacheHelper.Get<List<Model.TestProgram>>(cacheKey);
-            if (cachedResult != null)
-            {
-                return cachedResult;
-            }
+            // 质控状态(result_status)随结果变化，不从缓存读取
 
             string url = Common.Utils.GetConfig("ApiBaseUrl", "https://qc-api.example/smartqcApi/") + "/bus/qc/testProgram/get";
             List<Model.TestProgram> Programs = new List<Model.TestProgram>();

@@ -51,6 +51,7 @@ namespace AstmBeckmanPE
             result.RecordTypeID = results[0].Trim();
             result.SequenceNumber = int.Parse(results[1].Trim());
             result.UniversalTestID = results[2].Trim();
+            result.ManufacturersCode = results[2].Split('^')[3];
             result.DataValue = double.Parse(results[3].Trim());
             result.Units = results[4].Trim();
             result.ReferenceRanges = results[5].Trim();

@@ -453,7 +453,7 @@ namespace Bll
             ///2_2s:同一水平的相邻两个质控品值超过2s
             else if (westgard.R3 == true)
             {
-                listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].Result_SD.Value > 0 && Math.Abs(listQcResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
                 {
                     apiResult.comment = "O:2_2s";
@@ -482,12 +482,12 @@ namespace Bll
             else if (westgard.R4 == true)
             {
                 //不同水平的相邻的质控结果
-                List<Model.APIModel.QCSample> listQCsample = ListQCSample.Where(x => (x.instrument_code == instrument.automation_code && x.qc_sample_no != sampleno)).ToList();
+                List<Model.APIModel.QCSample> listQCsample = ListQCSample.Where(x => (x.instrument_code == instrument.instrument_code && x.qc_sample_no != sampleno)).ToList();
                 if (listQCsample != null)
                 {
                     for (int i = 0; i < listQCsample.Count; i++)
                     {
-                        listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                        listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                         if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].Result_SD.Value < 0 && Math.Abs(listQcResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
                         {
                             apiResult.comment = "O:R_4s";
@@ -503,7 +503,7 @@ namespace Bll
             {
                 if (listQcResult == null)
                 {
-                    listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID == thisqcSample.id && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                    listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 }
                 if (listQcResult != null && listQcResult.Count > 3 && (apiResult.result_sd < -1 && listQcResult[0].Result_SD < -1 && listQcResult[1].Result_SD < -1 && listQcResult[2].Result_SD < -1 || (apiResult.result_sd > 1 && listQcResult[0].Result_SD > 1 && listQcResult[1].Result_SD > 1 && listQcResult[2].Result_SD > 1)))
                 {
@@ -518,7 +518,7 @@ namespace Bll
             {
                 if (listQcResult == null)
                 {
-                    listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                    listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 }
                 if (listQcResult != null && listQcResult.Count > 9 && (apiResult.result_sd < -1 && listQcResult[0].Result_SD < -1 && listQcResult[1].Result_SD < -1 && listQcResult[2].Result_SD < -1 && listQcResult[3].Result_SD < -1 && listQcResult[4].Result_SD < -1 && listQcResult[5].Result_SD < -1 && listQcResult[6].Result_SD < -1 && listQcResult[7].Result_SD < -1 && listQcResult[8].Result_SD < -1 && listQcResult[9].Result_SD < -1 || (apiResult.result_sd > 1 && listQcResult[0].Result_SD > 1 && listQcResult[1].Result_SD > 1 && listQcResult[2].Result_SD > 1 && listQcResult[3].Result_SD > 1 && listQcResult[4].Result_SD > 1 && listQcResult[5].Result_SD > 1 && listQcResult[6].Result_SD > 1 && listQcResult[7].Result_SD > 1 && listQcResult[8].Result_SD > 1 && listQcResult[9].Result_SD > 1)))
                 {
@@ -606,7 +606,7 @@ namespace Bll
             ///2_2s:同一水平的相邻两个质控品值超过2s
             else if (westgard.R3 == true)
             {
-                listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].Result_SD.Value > 0 && Math.Abs(listQcResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
                 {
                     apiResult.comment = "O:2_2s";
@@ -636,12 +636,12 @@ namespace Bll
             else if (westgard.R4 == true)
             {
                 //不同水平的相邻的质控结果
-                List<Model.APIModel.QCSample> listQCsample = ListQCSample.Where(x => (x.instrument_code == instrument.automation_code && x.qc_sample_no != sampleno)).ToList();
+                List<Model.APIModel.QCSample> listQCsample = ListQCSample.Where(x => (x.instrument_code == instrument.instrument_code && x.qc_sample_no != sampleno)).ToList();
                 if (listQCsample != null)
                 {
                     for (int i = 0; i < listQCsample.Count; i++)
                     {
-                        listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                        listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                         if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].Result_SD.Value < 0 && Math.Abs(listQcResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
                         {
                             apiResult.comment = "O:R_4s";
@@ -657,7 +657,7 @@ namespace Bll
             {
                 if (listQcResult == null)
                 {
-                    listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID == thisqcSample.id && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                    listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 }
 
                 if (listQcResult != null && listQcResult.Count > 3 && (apiResult.result_sd < -1 && listQcResult[0].Result_SD < -1 && listQcResult[1].Result_SD < -1 && listQcResult[2].Result_SD < -1 || (apiResult.result_sd > 1 && listQcResult[0].Result_SD > 1 && listQcResult[1].Result_SD > 1 && listQcResult[2].Result_SD > 1)))
@@ -673,7 +673,7 @@ namespace Bll
             {
                 if (listQcResult == null)
                 {
-                    listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                    listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 }
                 if (listQcResult != null && listQcResult.Count > 9 && (apiResult.result_sd < -1 && listQcResult[0].Result_SD < -1 && listQcResult[1].Result_SD < -1 && listQcResult[2].Result_SD < -1 && listQcResult[3].Result_SD < -1 && listQcResult[4].Result_SD < -1 && listQcResult[5].Result_SD < -1 && listQcResult[6].Result_SD < -1 && listQcResult[7].Result_SD < -1 && listQcResult[8].Result_SD < -1 && listQcResult[9].Result_SD < -1 || (apiResult.result_sd > 1 && listQcResult[0].Result_SD > 1 && listQcResult[1].Result_SD > 1 && listQcResult[2].Result_SD > 1 && listQcResult[3].Result_SD > 1 && listQcResult[4].Result_SD > 1 && listQcResult[5].Result_SD > 1 && listQcResult[6].Result_SD > 1 && listQcResult[7].Result_SD > 1 && listQcResult[8].Result_SD > 1 && listQcResult[9].Result_SD > 1)))
                 {
@@ -765,7 +765,7 @@ namespace Bll
             ///2_2s:同一水平的相邻两个质控品值超过2s
             else if (westgard.R3 == true)
             {
-                listQcResult = qcResults.Where(x => (x.instrument_code == instrument.id && x.sample_no.ToString() == thisqcSample.qc_sample_code && x.test_name_code.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                listQcResult = qcResults.Where(x => (x.instrument_code.ToString() == instrument.instrument_code && x.sample_no.ToString() == thisqcSample.qc_sample_code && x.test_name_code.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].result_sd.Value > 0 && Math.Abs(listQcResult[0].result_sd.Value) > 2.00)//当前质控结果超过2S
                 {
                     apiResult.comment = "O:2_2s";
@@ -796,12 +796,12 @@ namespace Bll
             else if (westgard.R4 == true)
             {
                 //不同水平的相邻的质控结果
-                List<Model.APIModel.QCSample> listQCsample = qcSamples.Where(x => (x.instrument_code == instrument.automation_code && x.qc_sample_no != sampleno)).ToList();
+                List<Model.APIModel.QCSample> listQCsample = qcSamples.Where(x => (x.instrument_code == instrument.instrument_code && x.qc_sample_no != sampleno)).ToList();
                 if (listQCsample != null)
                 {
                     for (int i = 0; i < listQCsample.Count; i++)
                     {
-                        listQcResult = qcResults.Where(x => (x.instrument_code == instrument.id && x.sample_no.ToString() == thisqcSample.qc_sample_code && x.test_name_code.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                        listQcResult = qcResults.Where(x => (x.instrument_code.ToString() == instrument.instrument_code && x.sample_no.ToString() == thisqcSample.qc_sample_code && x.test_name_code.ToString() == qcLevelTestItem.test_name_id)).ToList();
                         if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].result_sd.Value < 0 && Math.Abs(listQcResult[0].result_sd.Value) > 2.00)//当前质控结果超过2S
                         {
                             apiResult.comment = "O:R_4s";
@@ -817,7 +817,7 @@ namespace Bll
             {
                 if (listQcResult == null)
                 {
-                    listQcResult = qcResults.Where(x => (x.instrument_code == instrument.id && x.sample_no.ToString() == thisqcSample.qc_sample_code && x.test_name_code.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                    listQcResult = qcResults.Where(x => (x.instrument_code.ToString() == instrument.instrument_code && x.sample_no.ToString() == thisqcSample.qc_sample_code && x.test_name_code.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 }
 
                 if (listQcResult != null && listQcResult.Count > 3 && (apiResult.result_sd < -1 && listQcResult[0].result_sd < -1 && listQcResult[1].result_sd < -1 && listQcResult[2].result_sd < -1 || (apiResult.result_sd > 1 && listQcResult[0].result_sd > 1 && listQcResult[1].result_sd > 1 && listQcResult[2].result_sd > 1)))
@@ -833,7 +833,7 @@ namespace Bll
             {
                 if (listQcResult == null)
                 {
-                    listQcResult = qcResults.Where(x => (x.instrument_code == instrument.id && x.sample_no.ToString() == thisqcSample.qc_sample_code && x.test_name_code.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                    listQcResult = qcResults.Where(x => (x.instrument_code.ToString() == instrument.instrument_code && x.sample_no.ToString() == thisqcSample.qc_sample_code && x.test_name_code.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 }
                 if (listQcResult != null && listQcResult.Count > 9 && (apiResult.result_sd < -1 && listQcResult[0].result_sd < -1 && listQcResult[1].result_sd < -1 && listQcResult[2].result_sd < -1 && listQcResult[3].result_sd < -1 && listQcResult[4].result_sd < -1 && listQcResult[5].result_sd < -1 && listQcResult[6].result_sd < -1 && listQcResult[7].result_sd < -1 && listQcResult[8].result_sd < -1 && listQcResult[9].result_sd < -1 || (apiResult.result_sd > 1 && listQcResult[0].result_sd > 1 && listQcResult[1].result_sd > 1 && listQcResult[2].result_sd > 1 && listQcResult[3].result_sd > 1 && listQcResult[4].result_sd > 1 && listQcResult[5].result_sd > 1 && listQcResult[6].result_sd > 1 && listQcResult[7].result_sd > 1 && listQcResult[8].result_sd > 1 && listQcResult[9].result_sd > 1)))
                 {
@@ -925,7 +925,7 @@ namespace Bll
             ///2_2s:同一水平的相邻两个质控品值超过2s
             else if (westgard.R3 == true)
             {
-                listQcResult = qcResults.Where(x => (x.instrument_code == instrument.id && x.sample_no.ToString() == thisqcSample.qc_sample_code && x.test_name_code.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                listQcResult = qcResults.Where(x => (x.instrument_code.ToString() == instrument.instrument_code && x.sample_no.ToString() == thisqcSample.qc_sample_code && x.test_name_code.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].result_sd.Value > 0 && Math.Abs(listQcResult[0].result_sd.Value) > 2.00)//当前质控结果超过2S
                 {
                     apiResult.comment = "O:2_2s";
@@ -956,12 +956,12 @@ namespace Bll
             else if (westgard.R4 == true)
             {
                 //不同水平的相邻的质控结果
-                List<Model.APIModel.QCSample> listQCsample = qcSamples.Where(x => (x.instrument_code == instrument.automation_code && x.qc_sample_no != sampleno)).ToList();
+                List<Model.APIModel.QCSample> listQCsample = qcSamples.Where(x => (x.instrument_code == instrument.instrument_code && x.qc_sample_no != sampleno)).ToList();
                 if (listQCsample != null)
                 {
                     for (int i = 0; i < listQCsample.Count; i++)
                     {
-                        listQcResult = qcResults.Where(x => (x.instrument_code == instrument.id && x.sample_no.ToString() == thisqcSample.qc_sample_code && x.test_name_code.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                        listQcResult = qcResults.Where(x => (x.instrument_code.ToString() == instrument.instrument_code && x.sample_no.ToString() == thisqcSample.qc_sample_code && x.test_name_code.ToString() == qcLevelTestItem.test_name_id)).ToList();
                         if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].result_sd.Value < 0 && Math.Abs(listQcResult[0].result_sd.Value) > 2.00)//当前质控结果超过2S
                         {
                             apiResult.comment = "O:R_4s";
@@ -977,7 +977,7 @@ namespace Bll
             {
                 if (listQcResult == null)
                 {
-                    listQcResult = qcResults.Where(x => (x.instrument_code == instrument.id && x.sample_no.ToString() == thisqcSample.qc_sample_code && x.test_name_code.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                    listQcResult = qcResults.Where(x => (x.instrument_code.ToString() == instrument.instrument_code && x.sample_no.ToString() == thisqcSample.qc_sample_code && x.test_name_code.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 }
 
                 if (listQcResult != null && listQcResult.Count > 3 && (apiResult.result_sd < -1 && listQcResult[0].result_sd < -1 && listQcResult[1].result_sd < -1 && listQcResult[2].result_sd < -1 || (apiResult.result_sd > 1 && listQcResult[0].result_sd > 1 && listQcResult[1].result_sd > 1 && listQcResult[2].result_sd > 1)))
@@ -993,7 +993,7 @@ namespace Bll
             {
                 if (listQcResult == null)
                 {
-                    listQcResult = qcResults.Where(x => (x.instrument_code == instrument.id && x.sample_no.ToString() == thisqcSample.qc_sample_code && x.test_name_code.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                    listQcResult = qcResults.Where(x => (x.instrument_code.ToString() == instrument.instrument_code && x.sample_no.ToString() == thisqcSample.qc_sample_code && x.test_name_code.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 }
                 if (listQcResult != null && listQcResult.Count > 9 && (apiResult.result_sd < -1 && listQcResult[0].result_sd < -1 && listQcResult[1].result_sd < -1 && listQcResult[2].result_sd < -1 && listQcResult[3].result_sd < -1 && listQcResult[4].result_sd < -1 && listQcResult[5].result_sd < -1 && listQcResult[6].result_sd < -1 && listQcResult[7].result_sd < -1 && listQcResult[8].result_sd < -1 && listQcResult[9].result_sd < -1 || (apiResult.result_sd > 1 && listQcResult[0].result_sd > 1 && listQcResult[1].result_sd > 1 && listQcResult[2].result_sd > 1 && listQcResult[3].result_sd > 1 && listQcResult[4].result_sd > 1 && listQcResult[5].result_sd > 1 && listQcResult[6].result_sd > 1 && listQcResult[7].result_sd > 1 && listQcResult[8].result_sd > 1 && listQcResult[9].result_sd > 1)))
                 {
@@ -1026,7 +1026,7 @@ namespace Bll
             Model.APIResult apiResult = new APIResult();
             apiResult.complete_date_time = rm.DateTest.ToString("yyyy-MM-dd HH:mm:ss");
             apiResult.flag = rm.ResultAbnormalFlags;
-            apiResult.instrument_code = instrument.id;//仪器ID
+            apiResult.instrument_code = int.Parse(instrument.instrument_code);//仪器ID
             apiResult.range_code = testProgram.Range_ID;//项目范围ID
             apiResult.reagent_lot = null; //试剂批号
             apiResult.reagent_serial = null;// 试剂瓶号
@@ -1081,7 +1081,7 @@ namespace Bll
             ///2_2s:同一水平的相邻两个质控品值超过2s
             else if (westgard.R3 == true)
             {
-                listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].Result_SD.Value > 0 && Math.Abs(listQcResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
                 {
                     apiResult.comment = "O:2_2s";
@@ -1110,12 +1110,12 @@ namespace Bll
             else if (westgard.R4 == true)
             {
                 //不同水平的相邻的质控结果
-                List<Model.APIModel.QCSample> listQCsample = ListQCSample.Where(x => (x.instrument_code == instrument.automation_code && x.qc_sample_no != sampleno)).ToList();
+                List<Model.APIModel.QCSample> listQCsample = ListQCSample.Where(x => (x.instrument_code == instrument.instrument_code && x.qc_sample_no != sampleno)).ToList();
                 if (listQCsample != null)
                 {
                     for (int i = 0; i < listQCsample.Count; i++)
                     {
-                        listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                        listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                         if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].Result_SD.Value < 0 && Math.Abs(listQcResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
                         {
                             apiResult.comment = "O:R_4s";
@@ -1131,7 +1131,7 @@ namespace Bll
             {
                 if (listQcResult == null)
                 {
-                    listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                    listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 }
 
                 if (listQcResult != null && listQcResult.Count > 3 && (apiResult.result_sd < -1 && listQcResult[0].Result_SD < -1 && listQcResult[1].Result_SD < -1 && listQcResult[2].Result_SD < -1 || (apiResult.result_sd > 1 && listQcResult[0].Result_SD > 1 && listQcResult[1].Result_SD > 1 && listQcResult[2].Result_SD > 1)))
@@ -1147,7 +1147,7 @@ namespace Bll
             {
                 if (listQcResult == null)
                 {
-                    listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                    listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 }
                 if (listQcResult != null && listQcResult.Count > 9 && (apiResult.result_sd < -1 && listQcResult[0].Result_SD < -1 && listQcResult[1].Result_SD < -1 && listQcResult[2].Result_SD < -1 && listQcResult[3].Result_SD < -1 && listQcResult[4].Result_SD < -1 && listQcResult[5].Result_SD < -1 && listQcResult[6].Result_SD < -1 && listQcResult[7].Result_SD < -1 && listQcResult[8].Result_SD < -1 && listQcResult[9].Result_SD < -1 || (apiResult.result_sd > 1 && listQcResult[0].Result_SD > 1 && listQcResult[1].Result_SD > 1 && listQcResult[2].Result_SD > 1 && listQcResult[3].Result_SD > 1 && listQcResult[4].Result_SD > 1 && listQcResult[5].Result_SD > 1 && listQcResult[6].Result_SD > 1 && listQcResult[7].Result_SD > 1 && listQcResult[8].Result_SD > 1 && listQcResult[9].Result_SD > 1)))
                 {

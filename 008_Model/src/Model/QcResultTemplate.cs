@@ -1,4 +1,5 @@
 using System;
+using Newtonsoft.Json;
 
 namespace Model
 {
@@ -7,11 +8,11 @@ namespace Model
         /// <summary>
         /// 质控/样本ID
         /// </summary>
-        public int Sample_ID { get; set; }
+        [JsonProperty("sample_no")] public int Sample_ID { get; set; }
         /// <summary>
         /// 测试项目ID
         /// </summary>
-        public int Test_Name_ID { get; set; }
+        [JsonProperty("test_name_code")] public int Test_Name_ID { get; set; }
         /// <summary>
         /// 结果
         /// </summary>
@@ -23,7 +24,7 @@ namespace Model
         /// <summary>
         /// 仪器ID
         /// </summary>
-        public int Instrument_ID { get; set; }
+        [JsonProperty("instrument_code")] public int Instrument_ID { get; set; }
         public int Run_ID { get; set; }
         /// <summary>
         /// 参考范围Id

@@ -158,6 +158,7 @@ namespace SMARTQC.Services
                         try
                         {
                             length = socket.Receive(result, 0, result.Length, SocketFlags.None);
+                            if (length == 0) { UpdateMessage("Cennexus连接退出"); socket.Close(); return; }
                             if (length == 1)
                             {
                                 var onemsg = result[0];
@@ -182,7 +183,6 @@ namespace SMARTQC.Services
                                         socket.Send(ack);
                                         break;
                                 }
-                                socket.Send(ack);
                             }
                             if (length > 1)
                             {
@@ -558,7 +558,7 @@ namespace SMARTQC.Services
         private void HandleRefrigerated(TrackMessageInfo tk_info)
         {
             //进冰箱
-            if (tk_info.Location.IndexOf("Refrigerated Storage") > 0)
+            if (tk_info.Location.IndexOf("Refrigerated Storage") >= 0)
             {
 
                 //冰箱更新
@@ -599,7 +599,7 @@ namespace SMARTQC.Services
                 logger.Info("【绕圈样本】项目列表:" + string.Join(",", testnames));
                 for (int j = 0; j < testnames.Length - 1; j++)
                 {
-                    if (!testnames.Contains("A") && !testnames.Contains("OUTR"))
+                    if (testnames[j] != "A" && testnames[j] != "OUTR")
                     {
                         TestDoneBody tdbody = new TestDoneBody()
                         {
@@ -713,7 +713,7 @@ namespace SMARTQC.Services
             try
             {
                 var listQC = AppData.Instance.QcSamples.Count > 0 ?
-                    AppData.Instance.QcSamples.Where(x => x.qc_sample_code == strsampleid).ToList() : null;
+                    AppData.Instance.QcSamples.Where(x => x.qc_sample_no == strsampleid).ToList() : null;
                 if (listQC != null && listQC.Count > 0 && listQC[0].retrive_status)
                 {
                     List<RunTask> listruntask = new List<RunTask>();

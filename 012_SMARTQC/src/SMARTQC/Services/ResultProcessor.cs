@@ -525,7 +525,7 @@ namespace SMARTQC.Services
                         lb.APIInsertIntoAbbottTrackMessage(AppData.Instance.MQConn,
                             int.Parse(AppData.Instance.AutomationModel.automation_code), samplecode, raotmm);
 
-                        var currentQCModel = AppData.Instance.QcSamples.Where(x => x.qc_sample_code == samplecode).ToList();
+                        var currentQCModel = AppData.Instance.QcSamples.Where(x => x.qc_sample_no == samplecode).ToList();
                         if (currentQCModel != null && currentQCModel.Count > 0)
                         {
                             if (currentQCModel != null && currentQCModel[0].retrive_status == true)
@@ -674,7 +674,7 @@ namespace SMARTQC.Services
                         }
                         else
                         {
-                            ReturnJson rj = new RunTaskBll().APIPostRunTask(thisinstrument.id.ToString(),
+                            ReturnJson rj = new RunTaskBll().APIPostRunTask(thisinstrument.instrument_code,
                                 qcsamples[0].qc_sample_code.ToString(),
                                 thistestprogram.test_program_code.ToString(), thistestprogram.Lis_Code,
                                 thistestprogram.First_Run_Time.ToString(), AppData.Instance.DicGetHeaders);
@@ -831,7 +831,7 @@ namespace SMARTQC.Services
                         }
                         else
                         {
-                            ReturnJson rj = new RunTaskBll().APIPostRunTask(currentInstrument.id.ToString(),
+                            ReturnJson rj = new RunTaskBll().APIPostRunTask(currentInstrument.instrument_code,
                                 qcsamples[0].qc_sample_code.ToString(),
                                 currenttestprogram.test_program_code.ToString(), currenttestprogram.Lis_Code,
                                 currenttestprogram.First_Run_Time.ToString(), AppData.Instance.DicGetHeaders);
@@ -903,7 +903,7 @@ namespace SMARTQC.Services
 
                 AstmBeckmanPE.AstmFileToModel af = new AstmBeckmanPE.AstmFileToModel();
                 var rm = af.ResultFileToModelSimens(temp, AppData.Instance.Configuration.Result_Complete_DateTime);
-                string icode = rm.ManufacturersCode;
+                string icode = rm.SystemSerialNumber;
                 logger.Info("结果行数组为{result}", temp);
 
                 var instrumentList = AppData.Instance.Instruments.Where(x => x.instrument_no == icode).ToList();
@@ -980,7 +980,7 @@ namespace SMARTQC.Services
                     new WestgardBll().APIGetWestgard(thistestprogram.test_program_code.ToString(),
                         AppData.Instance.DicGetHeaders);
                 List<QcResult> qcresult = new QcResultBll().APIGetResultList(thisinstrument.instrument_code,
-                    qcsamples[0].id.ToString(), currentqcleveltestitem.test_name_id.ToString(),
+                    qcsamples[0].qc_sample_code, currentqcleveltestitem.test_name_id.ToString(),
                     rm.DateTest.ToString(), AppData.Instance.DicGetHeaders);
                 APIResult atmp = new WestgardBll().APIAddResultSimens(rm, thisinstrument,
                     AppData.Instance.QcSamples,
@@ -996,15 +996,15 @@ namespace SMARTQC.Services
                         }
                         else
                         {
-                            ReturnJson rj = new RunTaskBll().APIPostRunTask(thisinstrument.id.ToString(),
-                                qcsamples[0].id.ToString(),
-                                thistestprogram.ID.ToString(), thistestprogram.Lis_Code,
+                            ReturnJson rj = new RunTaskBll().APIPostRunTask(thisinstrument.instrument_code,
+                                qcsamples[0].qc_sample_code,
+                                thistestprogram.test_program_code, thistestprogram.Lis_Code,
                                 thistestprogram.First_Run_Time.ToString(), AppData.Instance.DicGetHeaders);
                             logger.Info(rj.msg);
 
                         }
                         //更改这个testprogram的状态为重做
-                        new TestProgramBll().UpdateTestProgramStatus("R", true, thistestprogram.ID.ToString(),
+                        new TestProgramBll().UpdateTestProgramStatus("R", true, thistestprogram.test_program_code,
                             thistestprogram.Sample_ID.ToString(), AppData.Instance.DicGetHeaders);
                     }
                 }
@@ -1017,7 +1017,7 @@ namespace SMARTQC.Services
                 if (atmp.is_reject)
                 {
                     new TestProgramBll().UpdateTestProgramStatus("O", thistestprogram.Auto_Rerun,
-                        thistestprogram.ID.ToString(),
+                        thistestprogram.test_program_code,
                         thistestprogram.Sample_ID.ToString(), AppData.Instance.DicGetHeaders);
                     logger.Info("更新TestProgram中" + thistestprogram.ID.ToString() + "," +
                                 thistestprogram.Sample_ID.ToString() + "的result_status结果状态为\"O\"");
@@ -1027,7 +1027,7 @@ namespace SMARTQC.Services
                     if (atmp.result_sd > 2)
                     {
                         new TestProgramBll().UpdateTestProgramStatus("W", thistestprogram.Auto_Rerun,
-                            thistestprogram.ID.ToString(),
+                            thistestprogram.test_program_code,
                             thistestprogram.Sample_ID.ToString(), AppData.Instance.DicGetHeaders);
                         logger.Info("更新TestProgram中" + thistestprogram.ID.ToString() + "," +
                                     thistestprogram.Sample_ID.ToString() + "的result_status结果状态为\"W\"");
@@ -1035,7 +1035,7 @@ namespace SMARTQC.Services
                     else
                     {
                         new TestProgramBll().UpdateTestProgramStatus("I", thistestprogram.Auto_Rerun,
-                            thistestprogram.ID.ToString(),
+                            thistestprogram.test_program_code,
                             thistestprogram.Sample_ID.ToString(), AppData.Instance.DicGetHeaders);
                         logger.Info("更新TestProgram中" + thistestprogram.ID.ToString() + "," +
                                     thistestprogram.Sample_ID.ToString() + "的result_status结果状态为\"I\"");

@@ -110,7 +110,7 @@ namespace SMARTQC.Services
                                 UpdateMessage(Message111);
                             }
                             // 发送测试预约信息
-                            new TestProgBll().DeleteVirTestExceptCNM3000(qcSample.qc_sample_code);
+                            new TestProgBll().DeleteVirTestExceptCNM3000(qcSample.qc_sample_no);
                             Task.Delay(1000).Wait();
                             string msgOrder = string.Empty;
                             var param = Utils.GetConfig<string>("AU_List_Code", "");

@@ -90,11 +90,11 @@ namespace SMARTQC.Services.Jobs
 
                     foreach (var sample in instrumentSamples)
                     {
-                        foreach (var testProgram in testPrograms)
+                        foreach (var testProgram in testPrograms.Where(t => t.Sample_ID.ToString() == sample.qc_sample_code))
                         {
                             try
                             {
-                                new RunTaskBll().APIPostRunTask(instrument.instrument_code, sample.qc_sample_no, testProgram.ID.ToString(), testProgram.Lis_Code, testProgram.First_Run_Time.ToString());
+                                new RunTaskBll().APIPostRunTask(instrument.instrument_code, sample.qc_sample_code, testProgram.test_program_code, testProgram.Lis_Code, testProgram.First_Run_Time.ToString());
 
                                 logger.Info($"任务创建成功 - 仪器：{instrument.instrument_name}，样本：{sample.qc_sample_name}，测试：{testProgram.Test_Code}");
                             }

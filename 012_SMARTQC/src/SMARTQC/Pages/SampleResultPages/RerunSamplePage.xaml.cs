@@ -379,7 +379,7 @@ namespace SMARTQC
                         startupLoader.UpdateStatus($"正在提交重做任务 ({j + 1}/{testList.Count})", progressPercent);
                     }
 
-                    var res1 = new RunTaskBll().APIPostRunTask(testList[j].Item1, testList[j].Item2, testList[j].Item3.ID.ToString(), testList[j].Item3.Lis_Code, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), dicGetHeaders);
+                    var res1 = new RunTaskBll().APIPostRunTask(testList[j].Item1, testList[j].Item2, testList[j].Item3.test_program_code, testList[j].Item3.Lis_Code, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), dicGetHeaders);
                     logger.Info($"重做指控给任务:code-{res1.code},msg:{res1.msg}");
                     await Task.Delay(1000);
                 }

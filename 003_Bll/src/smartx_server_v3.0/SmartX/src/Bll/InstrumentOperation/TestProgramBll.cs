@@ -107,10 +107,7 @@ namespace Bll
         public List<Model.TestProgram> APIGetListTestProgram(int instrumentID, string type,
             params Dictionary<string, string>[] dicHeaders)
         {
-            string cacheKey = GenerateCacheKey(instrumentID, type, dicHeaders);
-            
-            // 质控状态(result_status)随结果变化，不从缓存读取
-
+            // 质控状态(result_status)随结果变化，不缓存
             string url = Common.Utils.GetConfig("ApiBaseUrl", "https://qc-api.example/smartqcApi/") + "/bus/qc/testProgram/get";
             List<Model.TestProgram> Programs = new List<Model.TestProgram>();
             Dictionary<string, string> dicParas = new Dictionary<string, string>();
@@ -124,45 +121,7 @@ namespace Bll
                 jsonBaseData = new Bll.APIInfoToClient.GetModelFromJson<List<Model.TestProgram>>().GetJsonData(url, dicParas);
 
             Programs.AddRange(jsonBaseData.Data);
-            
-            // 缓存结果
-            if (Programs != null)
-            {
-                Common.FileCacheHelper.Set(cacheKey, Programs, TimeSpan.FromDays(30), null);
-            }
-            
             return Programs;
-        }
-
-        /// <summary>
-        /// 生成缓存键
-        /// </summary>
-        /// <param name="instrumentID">仪器ID</param>
-        /// <param name="type">测试类型</param>
-        /// <param name="dicHeaders">请求头</param>
-        /// <returns>缓存键</returns>
-        private string GenerateCacheKey(int instrumentID, string type, Dictionary<string, string>[] dicHeaders)
-        {
-            var keyBuilder = new System.Text.StringBuilder();
-            keyBuilder.Append("APIGetListTestProgram_");
-            keyBuilder.Append(instrumentID);
-            keyBuilder.Append("_");
-            keyBuilder.Append(type ?? "");
-            
-            // 使用请求头中的关键信息作为缓存区分
-            if (dicHeaders != null && dicHeaders.Length > 0 && dicHeaders[0] != null)
-            {
-                var sortedHeaders = dicHeaders[0].OrderBy(x => x.Key);
-                foreach (var header in sortedHeaders)
-                {
-                    keyBuilder.Append("_");
-                    keyBuilder.Append(header.Key);
-                    keyBuilder.Append(":");
-                    keyBuilder.Append(header.Value ?? "");
-                }
-            }
-            
-            return keyBuilder.ToString();
         }
 
         /// <summary>

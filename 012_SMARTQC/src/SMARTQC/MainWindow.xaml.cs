@@ -724,19 +724,19 @@ namespace SMARTQC
 
         public void ShowInSamples(System.Object obj, EventArgs args)
         {
-            var inSamplesResult = new InSamplesResult(AppData.Instance.DicGetHeaders, AppData.Instance.Instruments, AppData.Instance.QcSamples, AppData.Instance.ListTestProgram);
+            var inSamplesResult = new InSamplesResult(AppData.Instance.DicGetHeaders, AppData.Instance.Instruments, AppData.Instance.QcSamples, listInControl);
             inSamplesResult.ShowDialog();
         }
 
         public void ShowOutSamples(System.Object obj, EventArgs args)
         {
-            var outSamplesResult = new OutSamplesResult(AppData.Instance.DicGetHeaders, AppData.Instance.Instruments, AppData.Instance.QcSamples, AppData.Instance.ListTestProgram);
+            var outSamplesResult = new OutSamplesResult(AppData.Instance.DicGetHeaders, AppData.Instance.Instruments, AppData.Instance.QcSamples, listOutControl);
             outSamplesResult.ShowDialog();
         }
 
         public void ShowPSamples(System.Object obj, EventArgs args)
         {
-            var pSamples = new PSamples(AppData.Instance.DicGetHeaders, AppData.Instance.Instruments, AppData.Instance.QcSamples, AppData.Instance.ListTestProgram);
+            var pSamples = new PSamples(AppData.Instance.DicGetHeaders, AppData.Instance.Instruments, AppData.Instance.QcSamples, listPendingControl);
             pSamples.ShowDialog();
         }
 
@@ -899,7 +899,7 @@ namespace SMARTQC
                 startupLoader.Show();
                 startupLoader.UpdateStatus("正在准备下载新版本...", 0);
 
-                string link = "https://downloads.example/s.zip";
+                string link = Utils.GetConfig<string>("NewVersionUrl", "https://downloads.example/s.zip");
 
                 // 下载文件到SMARTQC父目录
                 string currentDir = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\', '/');

@@ -110,4 +110,20 @@ namespace SmartQC.Tests.Startup
             Assert.Equal("1001:I,1002:P,1003:O", Codes(tests, p => p.test_program_code + ":" + p.Result_Status));
         }
     }
+
+    /// <summary>The start: App.xaml's StartupUri names a page the build put in SMARTQC.g.resources.</summary>
+    public class StartupUriTests
+    {
+        [Fact]
+        public void StartupUriNamesTheCompiledMainWindow()
+        {
+            var dir = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(dir.FullName, "SmartQC.sln"))) dir = dir.Parent;
+            var appXaml = System.Xml.Linq.XElement.Load(Path.Combine(dir.FullName, "012_SMARTQC/src/SMARTQC/App.xaml"));
+            string baml = Path.ChangeExtension((string)appXaml.Attribute("StartupUri"), ".baml").ToLowerInvariant();
+            using (var stream = typeof(AppData).Assembly.GetManifestResourceStream("SMARTQC.g.resources"))
+            using (var reader = new System.Resources.ResourceReader(stream))
+                Assert.Contains(baml, reader.Cast<System.Collections.DictionaryEntry>().Select(e => (string)e.Key));
+        }
+    }
 }

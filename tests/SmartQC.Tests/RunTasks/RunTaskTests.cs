@@ -211,6 +211,7 @@ namespace SmartQC.Tests.RunTasks
                     Thread.Sleep(500);
                     var tasks = Store(app, "runTasks", "instrument_code", "sample_code", "test_program_code", "lis_code").Split(',').OrderBy(x => x);
                     Assert.Equal("101:201:1001:GLU,101:201:1003:CREA,101:202:1002:GLU,102:203:1004:TSH", string.Join(",", tasks));
+                    Assert.Equal(new[] { "token:3" }, app.Api.Server.Requests.Where(r => r.Endpoint == "bus/runTask/create").Select(r => r.Headers["key_data"] + ":" + r.Headers["automationcode"]).Distinct());
                 }
                 finally
                 {

@@ -77,8 +77,9 @@ namespace SmartQC.Tests.Services
         }
 
         [Fact]
-        public void RemoteControlRunsUploadLogsAndReportsAnUnknownCommand()
+        public void RemoteControlRunsUploadLogsUpdateConfigAndReportsAnUnknownCommand()
         {
+            using (var app = new AppEnv().Start())
             using (var rec = new HttpRecorder())
             {
                 Utils.SetConfig("RemoteControlServerUrl", rec.BaseUrl + "/");
@@ -92,6 +93,12 @@ namespace SmartQC.Tests.Services
                 Assert.Equal("/api/logs/upload", up.Url);
                 Assert.Contains(DateTime.Now.ToString("yyyy-MM-dd") + ".log=", Zip(up.Body)); // the program's own logs folder
                 Assert.Equal(new[] { "收到远程命令：上传日志", "远程命令：上传日志完成" }, msgs);
+                msgs.Clear();
+                app.Api.Server.Collection("qcSamples")[0]["run_count"] = 2; // changed in the API after the start
+                command = "update_config";
+                Assert.Equal("update_config", RemoteControlService.Instance.PollOnce(msgs.Add));
+                Assert.Equal(2, SMARTQC.AppData.Instance.QcSamples.First(q => q.qc_sample_code == "201").run_count);
+                Assert.Equal(new[] { "收到远程命令：更新配置", "远程命令：更新配置完成" }, msgs);
                 msgs.Clear();
                 command = "reboot";
                 Assert.Equal("reboot", RemoteControlService.Instance.PollOnce(msgs.Add));

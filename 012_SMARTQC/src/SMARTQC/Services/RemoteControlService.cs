@@ -59,6 +59,7 @@ namespace SMARTQC.Services
                 {
                     case "update_config":
                         report("收到远程命令：更新配置");
+                        FileCacheHelper.Clear();
                         InitializeAppDataFromAPI.Instance.Initialize();
                         InitializeConfigurationService.Instance.InitializeWithoutProgress();
                         report("远程命令：更新配置完成");

@@ -80,7 +80,7 @@ namespace SMARTQC.Services.Jobs
                     }
 
                     // 获取仪器专属测试项目
-                    var testPrograms = new TestProgramBll().APIGetListTestProgram(int.Parse(instrument.instrument_code), "");
+                    var testPrograms = new TestProgramBll().APIGetListTestProgram(int.Parse(instrument.instrument_code), "", AppData.Instance.DicGetHeaders);
 
                     if (testPrograms == null || testPrograms.Count == 0)
                     {
@@ -94,7 +94,7 @@ namespace SMARTQC.Services.Jobs
                         {
                             try
                             {
-                                new RunTaskBll().APIPostRunTask(instrument.instrument_code, sample.qc_sample_code, testProgram.test_program_code, testProgram.Lis_Code, testProgram.First_Run_Time.ToString());
+                                new RunTaskBll().APIPostRunTask(instrument.instrument_code, sample.qc_sample_code, testProgram.test_program_code, testProgram.Lis_Code, testProgram.First_Run_Time.ToString(), AppData.Instance.DicGetHeaders);
 
                                 logger.Info($"任务创建成功 - 仪器：{instrument.instrument_name}，样本：{sample.qc_sample_name}，测试：{testProgram.Test_Code}");
                             }

@@ -147,7 +147,7 @@ namespace Bll
             }
             ///R2:判断当前样本前一个值
             ///2_2s:同一水平的相邻两个质控品值超过2s
-            else if (westgard.R3 == true)
+            if (westgard.R3 == true)
             {
                 listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == ListQCSample[0].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 if (listQcResult != null && listQcResult.Count > 0 && qc.Result_SD.Value * listQcResult[0].Result_SD.Value > 0 && Math.Abs(listQcResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
@@ -163,8 +163,8 @@ namespace Bll
                 {
                     for (int i = 0; i < listQCsample.Count; i++)
                     {
-                        listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == ListQCSample[0].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
-                        if (listQcResult != null && listQcResult.Count > 0 && qc.Result_SD.Value * listQcResult[0].Result_SD.Value > 0 && Math.Abs(listQcResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
+                        var listLevelResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == listQCsample[i].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                        if (listLevelResult != null && listLevelResult.Count > 0 && qc.Result_SD.Value * listLevelResult[0].Result_SD.Value > 0 && Math.Abs(listLevelResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
                         {
                             qc.Comment = "O:2_2s";
                             qc.Rule_Status = (int)RuleStatus.O2_2S_CROSS_LEVEL;
@@ -175,16 +175,16 @@ namespace Bll
                 }
             }
             ///R4:R_4s,相邻的质控结果分别在mean的两侧且超过2s。
-            else if (westgard.R4 == true)
+            if (westgard.R4 == true)
             {
                 //不同水平的相邻的质控结果
-                List<Model.APIModel.QCSample> listQCsample = ListQCSample.Where(x => (x.instrument_code == instrument.automation_code)).ToList();
+                List<Model.APIModel.QCSample> listQCsample = ListQCSample.Where(x => (x.instrument_code == instrument.instrument_code)).ToList();
                 if (listQCsample != null)
                 {
                     for (int i = 0; i < listQCsample.Count; i++)
                     {
-                        listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == ListQCSample[0].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
-                        if (listQcResult != null && listQcResult.Count > 0 && qc.Result_SD.Value * listQcResult[0].Result_SD.Value < 0 && Math.Abs(listQcResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
+                        var listLevelResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == listQCsample[i].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                        if (listLevelResult != null && listLevelResult.Count > 0 && qc.Result_SD.Value * listLevelResult[0].Result_SD.Value < 0 && Math.Abs(listLevelResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
                         {
                             qc.Comment = "O:R_4s";
                             qc.Rule_Status = (int)RuleStatus.OR_4S;
@@ -195,13 +195,13 @@ namespace Bll
                 }
             }
             ///R5:4_1s,出现连续4个点在mean的同一侧且超过1s。
-            else if (westgard.R5 == true)
+            if (westgard.R5 == true)
             {
                 if (listQcResult == null)
                 {
                     listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID == ListQCSample[0].id && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 }
-                if (listQcResult != null && listQcResult.Count > 3 && (qc.Result_SD < -1 && listQcResult[0].Result_SD < -1 && listQcResult[1].Result_SD < -1 && listQcResult[2].Result_SD < -1 || (qc.Result_SD > 1 && listQcResult[0].Result_SD > 1 && listQcResult[1].Result_SD > 1 && listQcResult[2].Result_SD > 1)))
+                if (listQcResult != null && listQcResult.Count > 2 && (qc.Result_SD < -1 && listQcResult[0].Result_SD < -1 && listQcResult[1].Result_SD < -1 && listQcResult[2].Result_SD < -1 || (qc.Result_SD > 1 && listQcResult[0].Result_SD > 1 && listQcResult[1].Result_SD > 1 && listQcResult[2].Result_SD > 1)))
                 {
                     qc.Comment = "O:R_41s";
                     qc.Rule_Status = (int)RuleStatus.OR_41S;
@@ -210,7 +210,7 @@ namespace Bll
                 }
             }
             ///R6:10x,出现连续10个点在mean的一侧。
-            else if (westgard.R6 == true)
+            if (westgard.R6 == true)
             {
                 if (listQcResult == null)
                 {
@@ -297,7 +297,7 @@ namespace Bll
             }
             ///R2:判断当前样本前一个值
             ///2_2s:同一水平的相邻两个质控品值超过2s
-            else if (westgard.R3 == true)
+            if (westgard.R3 == true)
             {
                 listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == ListQCSample[0].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 if (listQcResult != null && listQcResult.Count > 0 && qc.Result_SD.Value * listQcResult[0].Result_SD.Value > 0 && Math.Abs(listQcResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
@@ -308,13 +308,13 @@ namespace Bll
                     return qc;
                 }
                 //不同水平的相邻的质控结果
-                List<Model.APIModel.QCSample> listQCsample = ListQCSample.Where(x => (x.instrument_code == instrument.automation_code)).ToList();
+                List<Model.APIModel.QCSample> listQCsample = ListQCSample.Where(x => (x.instrument_code == instrument.instrument_code)).ToList();
                 if (listQCsample != null)
                 {
                     for (int i = 0; i < listQCsample.Count; i++)
                     {
-                        listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == ListQCSample[0].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
-                        if (listQcResult != null && listQcResult.Count > 0 && qc.Result_SD.Value * listQcResult[0].Result_SD.Value > 0 && Math.Abs(listQcResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
+                        var listLevelResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == listQCsample[i].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                        if (listLevelResult != null && listLevelResult.Count > 0 && qc.Result_SD.Value * listLevelResult[0].Result_SD.Value > 0 && Math.Abs(listLevelResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
                         {
                             qc.Comment = "O:2_2s";
                             qc.Rule_Status = (int)RuleStatus.O2_2S_CROSS_LEVEL;
@@ -325,16 +325,16 @@ namespace Bll
                 }
             }
             ///R4:R_4s,相邻的质控结果分别在mean的两侧且超过2s。
-            else if (westgard.R4 == true)
+            if (westgard.R4 == true)
             {
                 //不同水平的相邻的质控结果
-                List<Model.APIModel.QCSample> listQCsample = ListQCSample.Where(x => (x.instrument_code == instrument.automation_code)).ToList();
+                List<Model.APIModel.QCSample> listQCsample = ListQCSample.Where(x => (x.instrument_code == instrument.instrument_code)).ToList();
                 if (listQCsample != null)
                 {
                     for (int i = 0; i < listQCsample.Count; i++)
                     {
-                        listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == ListQCSample[0].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
-                        if (listQcResult != null && listQcResult.Count > 0 && qc.Result_SD.Value * listQcResult[0].Result_SD.Value < 0 && Math.Abs(listQcResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
+                        var listLevelResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == listQCsample[i].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                        if (listLevelResult != null && listLevelResult.Count > 0 && qc.Result_SD.Value * listLevelResult[0].Result_SD.Value < 0 && Math.Abs(listLevelResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
                         {
                             qc.Comment = "O:R_4s";
                             qc.Rule_Status = (int)RuleStatus.OR_4S;
@@ -345,14 +345,14 @@ namespace Bll
                 }
             }
             ///R5:4_1s,出现连续4个点在mean的同一侧且超过1s。
-            else if (westgard.R5 == true)
+            if (westgard.R5 == true)
             {
                 if (listQcResult == null)
                 {
                     listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == ListQCSample[0].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 }
 
-                if (listQcResult != null && listQcResult.Count > 3 && (qc.Result_SD < -1 && listQcResult[0].Result_SD < -1 && listQcResult[1].Result_SD < -1 && listQcResult[2].Result_SD < -1 || (qc.Result_SD > 1 && listQcResult[0].Result_SD > 1 && listQcResult[1].Result_SD > 1 && listQcResult[2].Result_SD > 1)))
+                if (listQcResult != null && listQcResult.Count > 2 && (qc.Result_SD < -1 && listQcResult[0].Result_SD < -1 && listQcResult[1].Result_SD < -1 && listQcResult[2].Result_SD < -1 || (qc.Result_SD > 1 && listQcResult[0].Result_SD > 1 && listQcResult[1].Result_SD > 1 && listQcResult[2].Result_SD > 1)))
                 {
                     qc.Comment = "O:R_41s";
                     qc.Rule_Status = (int)RuleStatus.OR_41S;
@@ -361,7 +361,7 @@ namespace Bll
                 }
             }
             ///R6:10x,出现连续10个点在mean的一侧。
-            else if (westgard.R6 == true)
+            if (westgard.R6 == true)
             {
                 if (listQcResult == null)
                 {
@@ -451,7 +451,7 @@ namespace Bll
             }
             ///R2:判断当前样本前一个值
             ///2_2s:同一水平的相邻两个质控品值超过2s
-            else if (westgard.R3 == true)
+            if (westgard.R3 == true)
             {
                 listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].Result_SD.Value > 0 && Math.Abs(listQcResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
@@ -462,13 +462,13 @@ namespace Bll
                     return apiResult;
                 }
                 //2_2s:不同水平的相邻的质控结果 需要自动重测
-                List<Model.APIModel.QCSample> listQCsample = ListQCSample.Where(x => (x.instrument_code == instrument.automation_code && x.qc_sample_no != sampleno)).ToList();
+                List<Model.APIModel.QCSample> listQCsample = ListQCSample.Where(x => (x.instrument_code == instrument.instrument_code && x.qc_sample_no != sampleno)).ToList();
                 if (listQCsample != null)
                 {
                     for (int i = 0; i < listQCsample.Count; i++)
                     {
-                        listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
-                        if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].Result_SD.Value > 0 && Math.Abs(listQcResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
+                        var listLevelResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == listQCsample[i].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                        if (listLevelResult != null && listLevelResult.Count > 0 && apiResult.result_sd.Value * listLevelResult[0].Result_SD.Value > 0 && Math.Abs(listLevelResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
                         {
                             apiResult.comment = "O:2_2s";
                             apiResult.rule_status = (int)RuleStatus.O2_2S_CROSS_LEVEL;
@@ -479,7 +479,7 @@ namespace Bll
                 }
             }
             ///R4:R_4s,相邻的质控结果分别在mean的两侧且超过2s。
-            else if (westgard.R4 == true)
+            if (westgard.R4 == true)
             {
                 //不同水平的相邻的质控结果
                 List<Model.APIModel.QCSample> listQCsample = ListQCSample.Where(x => (x.instrument_code == instrument.instrument_code && x.qc_sample_no != sampleno)).ToList();
@@ -487,8 +487,8 @@ namespace Bll
                 {
                     for (int i = 0; i < listQCsample.Count; i++)
                     {
-                        listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
-                        if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].Result_SD.Value < 0 && Math.Abs(listQcResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
+                        var listLevelResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == listQCsample[i].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                        if (listLevelResult != null && listLevelResult.Count > 0 && apiResult.result_sd.Value * listLevelResult[0].Result_SD.Value < 0 && Math.Abs(listLevelResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
                         {
                             apiResult.comment = "O:R_4s";
                             apiResult.rule_status = (int)RuleStatus.OR_4S;
@@ -499,13 +499,13 @@ namespace Bll
                 }
             }
             ///R5:4_1s,出现连续4个点在mean的同一侧且超过1s。
-            else if (westgard.R5 == true)
+            if (westgard.R5 == true)
             {
                 if (listQcResult == null)
                 {
                     listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 }
-                if (listQcResult != null && listQcResult.Count > 3 && (apiResult.result_sd < -1 && listQcResult[0].Result_SD < -1 && listQcResult[1].Result_SD < -1 && listQcResult[2].Result_SD < -1 || (apiResult.result_sd > 1 && listQcResult[0].Result_SD > 1 && listQcResult[1].Result_SD > 1 && listQcResult[2].Result_SD > 1)))
+                if (listQcResult != null && listQcResult.Count > 2 && (apiResult.result_sd < -1 && listQcResult[0].Result_SD < -1 && listQcResult[1].Result_SD < -1 && listQcResult[2].Result_SD < -1 || (apiResult.result_sd > 1 && listQcResult[0].Result_SD > 1 && listQcResult[1].Result_SD > 1 && listQcResult[2].Result_SD > 1)))
                 {
                     apiResult.comment = "O:R_41s";
                     apiResult.rule_status = (int)RuleStatus.OR_41S;
@@ -514,7 +514,7 @@ namespace Bll
                 }
             }
             ///R6:10x,出现连续10个点在mean的一侧。
-            else if (westgard.R6 == true)
+            if (westgard.R6 == true)
             {
                 if (listQcResult == null)
                 {
@@ -604,7 +604,7 @@ namespace Bll
             }
             ///R2:判断当前样本前一个值
             ///2_2s:同一水平的相邻两个质控品值超过2s
-            else if (westgard.R3 == true)
+            if (westgard.R3 == true)
             {
                 listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].Result_SD.Value > 0 && Math.Abs(listQcResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
@@ -616,13 +616,13 @@ namespace Bll
                 }
 
                 //2_2s:不同水平的相邻的质控结果 需要自动重测
-                List<Model.APIModel.QCSample> listQCsample = ListQCSample.Where(x => (x.instrument_code == instrument.automation_code && x.qc_sample_no != sampleno)).ToList();
+                List<Model.APIModel.QCSample> listQCsample = ListQCSample.Where(x => (x.instrument_code == instrument.instrument_code && x.qc_sample_no != sampleno)).ToList();
                 if (listQCsample != null)
                 {
                     for (int i = 0; i < listQCsample.Count; i++)
                     {
-                        listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
-                        if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].Result_SD.Value > 0 && Math.Abs(listQcResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
+                        var listLevelResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == listQCsample[i].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                        if (listLevelResult != null && listLevelResult.Count > 0 && apiResult.result_sd.Value * listLevelResult[0].Result_SD.Value > 0 && Math.Abs(listLevelResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
                         {
                             apiResult.comment = "O:2_2s";
                             apiResult.rule_status = (int)RuleStatus.O2_2S_CROSS_LEVEL;
@@ -633,7 +633,7 @@ namespace Bll
                 }
             }
             ///R4:R_4s,相邻的质控结果分别在mean的两侧且超过2s。
-            else if (westgard.R4 == true)
+            if (westgard.R4 == true)
             {
                 //不同水平的相邻的质控结果
                 List<Model.APIModel.QCSample> listQCsample = ListQCSample.Where(x => (x.instrument_code == instrument.instrument_code && x.qc_sample_no != sampleno)).ToList();
@@ -641,8 +641,8 @@ namespace Bll
                 {
                     for (int i = 0; i < listQCsample.Count; i++)
                     {
-                        listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
-                        if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].Result_SD.Value < 0 && Math.Abs(listQcResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
+                        var listLevelResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == listQCsample[i].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                        if (listLevelResult != null && listLevelResult.Count > 0 && apiResult.result_sd.Value * listLevelResult[0].Result_SD.Value < 0 && Math.Abs(listLevelResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
                         {
                             apiResult.comment = "O:R_4s";
                             apiResult.rule_status = (int)RuleStatus.OR_4S;
@@ -653,14 +653,14 @@ namespace Bll
                 }
             }
             ///R5:4_1s,出现连续4个点在mean的同一侧且超过1s。
-            else if (westgard.R5 == true)
+            if (westgard.R5 == true)
             {
                 if (listQcResult == null)
                 {
                     listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 }
 
-                if (listQcResult != null && listQcResult.Count > 3 && (apiResult.result_sd < -1 && listQcResult[0].Result_SD < -1 && listQcResult[1].Result_SD < -1 && listQcResult[2].Result_SD < -1 || (apiResult.result_sd > 1 && listQcResult[0].Result_SD > 1 && listQcResult[1].Result_SD > 1 && listQcResult[2].Result_SD > 1)))
+                if (listQcResult != null && listQcResult.Count > 2 && (apiResult.result_sd < -1 && listQcResult[0].Result_SD < -1 && listQcResult[1].Result_SD < -1 && listQcResult[2].Result_SD < -1 || (apiResult.result_sd > 1 && listQcResult[0].Result_SD > 1 && listQcResult[1].Result_SD > 1 && listQcResult[2].Result_SD > 1)))
                 {
                     apiResult.comment = "O:R_41s";
                     apiResult.rule_status = (int)RuleStatus.OR_41S;
@@ -669,7 +669,7 @@ namespace Bll
                 }
             }
             ///R6:10x,出现连续10个点在mean的一侧。
-            else if (westgard.R6 == true)
+            if (westgard.R6 == true)
             {
                 if (listQcResult == null)
                 {
@@ -763,7 +763,7 @@ namespace Bll
             }
             ///R2:判断当前样本前一个值
             ///2_2s:同一水平的相邻两个质控品值超过2s
-            else if (westgard.R3 == true)
+            if (westgard.R3 == true)
             {
                 listQcResult = qcResults.Where(x => (x.instrument_code.ToString() == instrument.instrument_code && x.sample_no.ToString() == thisqcSample.qc_sample_code && x.test_name_code.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].result_sd.Value > 0 && Math.Abs(listQcResult[0].result_sd.Value) > 2.00)//当前质控结果超过2S
@@ -776,13 +776,13 @@ namespace Bll
 
 
                 //2_2s:不同水平的相邻的质控结果 需要自动重测
-                List<Model.APIModel.QCSample> listQCsample = qcSamples.Where(x => (x.instrument_code == instrument.automation_code && x.qc_sample_no != sampleno)).ToList();
+                List<Model.APIModel.QCSample> listQCsample = qcSamples.Where(x => (x.instrument_code == instrument.instrument_code && x.qc_sample_no != sampleno)).ToList();
                 if (listQCsample != null)
                 {
                     for (int i = 0; i < listQCsample.Count; i++)
                     {
-                        listQcResult = qcResults.Where(x => (x.instrument_code == instrument.id && x.sample_no.ToString() == thisqcSample.qc_sample_code && x.test_name_code.ToString() == qcLevelTestItem.test_name_id)).ToList();
-                        if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].result_sd.Value > 0 && Math.Abs(listQcResult[0].result_sd.Value) > 2.00)//当前质控结果超过2S
+                        var listLevelResult = qcResults.Where(x => (x.instrument_code.ToString() == instrument.instrument_code && x.sample_no.ToString() == listQCsample[i].qc_sample_code && x.test_name_code.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                        if (listLevelResult != null && listLevelResult.Count > 0 && apiResult.result_sd.Value * listLevelResult[0].result_sd.Value > 0 && Math.Abs(listLevelResult[0].result_sd.Value) > 2.00)//当前质控结果超过2S
                         {
                             apiResult.comment = "O:2_2s";
                             apiResult.rule_status = (int)RuleStatus.O2_2S_CROSS_LEVEL;
@@ -793,7 +793,7 @@ namespace Bll
                 }
             }
             ///R4:R_4s,相邻的质控结果分别在mean的两侧且超过2s。
-            else if (westgard.R4 == true)
+            if (westgard.R4 == true)
             {
                 //不同水平的相邻的质控结果
                 List<Model.APIModel.QCSample> listQCsample = qcSamples.Where(x => (x.instrument_code == instrument.instrument_code && x.qc_sample_no != sampleno)).ToList();
@@ -801,8 +801,8 @@ namespace Bll
                 {
                     for (int i = 0; i < listQCsample.Count; i++)
                     {
-                        listQcResult = qcResults.Where(x => (x.instrument_code.ToString() == instrument.instrument_code && x.sample_no.ToString() == thisqcSample.qc_sample_code && x.test_name_code.ToString() == qcLevelTestItem.test_name_id)).ToList();
-                        if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].result_sd.Value < 0 && Math.Abs(listQcResult[0].result_sd.Value) > 2.00)//当前质控结果超过2S
+                        var listLevelResult = qcResults.Where(x => (x.instrument_code.ToString() == instrument.instrument_code && x.sample_no.ToString() == listQCsample[i].qc_sample_code && x.test_name_code.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                        if (listLevelResult != null && listLevelResult.Count > 0 && apiResult.result_sd.Value * listLevelResult[0].result_sd.Value < 0 && Math.Abs(listLevelResult[0].result_sd.Value) > 2.00)//当前质控结果超过2S
                         {
                             apiResult.comment = "O:R_4s";
                             apiResult.rule_status = (int)RuleStatus.OR_4S;
@@ -813,14 +813,14 @@ namespace Bll
                 }
             }
             ///R5:4_1s,出现连续4个点在mean的同一侧且超过1s。
-            else if (westgard.R5 == true)
+            if (westgard.R5 == true)
             {
                 if (listQcResult == null)
                 {
                     listQcResult = qcResults.Where(x => (x.instrument_code.ToString() == instrument.instrument_code && x.sample_no.ToString() == thisqcSample.qc_sample_code && x.test_name_code.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 }
 
-                if (listQcResult != null && listQcResult.Count > 3 && (apiResult.result_sd < -1 && listQcResult[0].result_sd < -1 && listQcResult[1].result_sd < -1 && listQcResult[2].result_sd < -1 || (apiResult.result_sd > 1 && listQcResult[0].result_sd > 1 && listQcResult[1].result_sd > 1 && listQcResult[2].result_sd > 1)))
+                if (listQcResult != null && listQcResult.Count > 2 && (apiResult.result_sd < -1 && listQcResult[0].result_sd < -1 && listQcResult[1].result_sd < -1 && listQcResult[2].result_sd < -1 || (apiResult.result_sd > 1 && listQcResult[0].result_sd > 1 && listQcResult[1].result_sd > 1 && listQcResult[2].result_sd > 1)))
                 {
                     apiResult.comment = "O:R_41s";
                     apiResult.rule_status = (int)RuleStatus.OR_41S;
@@ -829,7 +829,7 @@ namespace Bll
                 }
             }
             ///R6:10x,出现连续10个点在mean的一侧。
-            else if (westgard.R6 == true)
+            if (westgard.R6 == true)
             {
                 if (listQcResult == null)
                 {
@@ -923,7 +923,7 @@ namespace Bll
             }
             ///R2:判断当前样本前一个值
             ///2_2s:同一水平的相邻两个质控品值超过2s
-            else if (westgard.R3 == true)
+            if (westgard.R3 == true)
             {
                 listQcResult = qcResults.Where(x => (x.instrument_code.ToString() == instrument.instrument_code && x.sample_no.ToString() == thisqcSample.qc_sample_code && x.test_name_code.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].result_sd.Value > 0 && Math.Abs(listQcResult[0].result_sd.Value) > 2.00)//当前质控结果超过2S
@@ -936,13 +936,13 @@ namespace Bll
 
 
                 //2_2s:不同水平的相邻的质控结果 需要自动重测
-                List<Model.APIModel.QCSample> listQCsample = qcSamples.Where(x => (x.instrument_code == instrument.automation_code && x.qc_sample_no != sampleno)).ToList();
+                List<Model.APIModel.QCSample> listQCsample = qcSamples.Where(x => (x.instrument_code == instrument.instrument_code && x.qc_sample_no != sampleno)).ToList();
                 if (listQCsample != null)
                 {
                     for (int i = 0; i < listQCsample.Count; i++)
                     {
-                        listQcResult = qcResults.Where(x => (x.instrument_code == instrument.id && x.sample_no.ToString() == thisqcSample.qc_sample_code && x.test_name_code.ToString() == qcLevelTestItem.test_name_id)).ToList();
-                        if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].result_sd.Value > 0 && Math.Abs(listQcResult[0].result_sd.Value) > 2.00)//当前质控结果超过2S
+                        var listLevelResult = qcResults.Where(x => (x.instrument_code.ToString() == instrument.instrument_code && x.sample_no.ToString() == listQCsample[i].qc_sample_code && x.test_name_code.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                        if (listLevelResult != null && listLevelResult.Count > 0 && apiResult.result_sd.Value * listLevelResult[0].result_sd.Value > 0 && Math.Abs(listLevelResult[0].result_sd.Value) > 2.00)//当前质控结果超过2S
                         {
                             apiResult.comment = "O:2_2s";
                             apiResult.rule_status = (int)RuleStatus.O2_2S_CROSS_LEVEL;
@@ -953,7 +953,7 @@ namespace Bll
                 }
             }
             ///R4:R_4s,相邻的质控结果分别在mean的两侧且超过2s。
-            else if (westgard.R4 == true)
+            if (westgard.R4 == true)
             {
                 //不同水平的相邻的质控结果
                 List<Model.APIModel.QCSample> listQCsample = qcSamples.Where(x => (x.instrument_code == instrument.instrument_code && x.qc_sample_no != sampleno)).ToList();
@@ -961,8 +961,8 @@ namespace Bll
                 {
                     for (int i = 0; i < listQCsample.Count; i++)
                     {
-                        listQcResult = qcResults.Where(x => (x.instrument_code.ToString() == instrument.instrument_code && x.sample_no.ToString() == thisqcSample.qc_sample_code && x.test_name_code.ToString() == qcLevelTestItem.test_name_id)).ToList();
-                        if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].result_sd.Value < 0 && Math.Abs(listQcResult[0].result_sd.Value) > 2.00)//当前质控结果超过2S
+                        var listLevelResult = qcResults.Where(x => (x.instrument_code.ToString() == instrument.instrument_code && x.sample_no.ToString() == listQCsample[i].qc_sample_code && x.test_name_code.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                        if (listLevelResult != null && listLevelResult.Count > 0 && apiResult.result_sd.Value * listLevelResult[0].result_sd.Value < 0 && Math.Abs(listLevelResult[0].result_sd.Value) > 2.00)//当前质控结果超过2S
                         {
                             apiResult.comment = "O:R_4s";
                             apiResult.rule_status = (int)RuleStatus.OR_4S;
@@ -973,14 +973,14 @@ namespace Bll
                 }
             }
             ///R5:4_1s,出现连续4个点在mean的同一侧且超过1s。
-            else if (westgard.R5 == true)
+            if (westgard.R5 == true)
             {
                 if (listQcResult == null)
                 {
                     listQcResult = qcResults.Where(x => (x.instrument_code.ToString() == instrument.instrument_code && x.sample_no.ToString() == thisqcSample.qc_sample_code && x.test_name_code.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 }
 
-                if (listQcResult != null && listQcResult.Count > 3 && (apiResult.result_sd < -1 && listQcResult[0].result_sd < -1 && listQcResult[1].result_sd < -1 && listQcResult[2].result_sd < -1 || (apiResult.result_sd > 1 && listQcResult[0].result_sd > 1 && listQcResult[1].result_sd > 1 && listQcResult[2].result_sd > 1)))
+                if (listQcResult != null && listQcResult.Count > 2 && (apiResult.result_sd < -1 && listQcResult[0].result_sd < -1 && listQcResult[1].result_sd < -1 && listQcResult[2].result_sd < -1 || (apiResult.result_sd > 1 && listQcResult[0].result_sd > 1 && listQcResult[1].result_sd > 1 && listQcResult[2].result_sd > 1)))
                 {
                     apiResult.comment = "O:R_41s";
                     apiResult.rule_status = (int)RuleStatus.OR_41S;
@@ -989,7 +989,7 @@ namespace Bll
                 }
             }
             ///R6:10x,出现连续10个点在mean的一侧。
-            else if (westgard.R6 == true)
+            if (westgard.R6 == true)
             {
                 if (listQcResult == null)
                 {
@@ -1079,7 +1079,7 @@ namespace Bll
             }
             ///R2:判断当前样本前一个值
             ///2_2s:同一水平的相邻两个质控品值超过2s
-            else if (westgard.R3 == true)
+            if (westgard.R3 == true)
             {
                 listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].Result_SD.Value > 0 && Math.Abs(listQcResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
@@ -1090,13 +1090,13 @@ namespace Bll
                     return apiResult;
                 }
                 //2_2s:不同水平的相邻的质控结果 需要自动重测
-                List<Model.APIModel.QCSample> listQCsample = ListQCSample.Where(x => (x.instrument_code == instrument.automation_code && x.qc_sample_no != sampleno)).ToList();
+                List<Model.APIModel.QCSample> listQCsample = ListQCSample.Where(x => (x.instrument_code == instrument.instrument_code && x.qc_sample_no != sampleno)).ToList();
                 if (listQCsample != null)
                 {
                     for (int i = 0; i < listQCsample.Count; i++)
                     {
-                        listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
-                        if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].Result_SD.Value > 0 && Math.Abs(listQcResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
+                        var listLevelResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == listQCsample[i].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                        if (listLevelResult != null && listLevelResult.Count > 0 && apiResult.result_sd.Value * listLevelResult[0].Result_SD.Value > 0 && Math.Abs(listLevelResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
                         {
                             apiResult.comment = "O:2_2s";
                             apiResult.rule_status = (int)RuleStatus.O2_2S_CROSS_LEVEL;
@@ -1107,7 +1107,7 @@ namespace Bll
                 }
             }
             ///R4:R_4s,相邻的质控结果分别在mean的两侧且超过2s。
-            else if (westgard.R4 == true)
+            if (westgard.R4 == true)
             {
                 //不同水平的相邻的质控结果
                 List<Model.APIModel.QCSample> listQCsample = ListQCSample.Where(x => (x.instrument_code == instrument.instrument_code && x.qc_sample_no != sampleno)).ToList();
@@ -1115,8 +1115,8 @@ namespace Bll
                 {
                     for (int i = 0; i < listQCsample.Count; i++)
                     {
-                        listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
-                        if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].Result_SD.Value < 0 && Math.Abs(listQcResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
+                        var listLevelResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == listQCsample[i].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                        if (listLevelResult != null && listLevelResult.Count > 0 && apiResult.result_sd.Value * listLevelResult[0].Result_SD.Value < 0 && Math.Abs(listLevelResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
                         {
                             apiResult.comment = "O:R_4s";
                             apiResult.rule_status = (int)RuleStatus.OR_4S;
@@ -1127,14 +1127,14 @@ namespace Bll
                 }
             }
             ///R5:4_1s,出现连续4个点在mean的同一侧且超过1s。
-            else if (westgard.R5 == true)
+            if (westgard.R5 == true)
             {
                 if (listQcResult == null)
                 {
                     listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 }
 
-                if (listQcResult != null && listQcResult.Count > 3 && (apiResult.result_sd < -1 && listQcResult[0].Result_SD < -1 && listQcResult[1].Result_SD < -1 && listQcResult[2].Result_SD < -1 || (apiResult.result_sd > 1 && listQcResult[0].Result_SD > 1 && listQcResult[1].Result_SD > 1 && listQcResult[2].Result_SD > 1)))
+                if (listQcResult != null && listQcResult.Count > 2 && (apiResult.result_sd < -1 && listQcResult[0].Result_SD < -1 && listQcResult[1].Result_SD < -1 && listQcResult[2].Result_SD < -1 || (apiResult.result_sd > 1 && listQcResult[0].Result_SD > 1 && listQcResult[1].Result_SD > 1 && listQcResult[2].Result_SD > 1)))
                 {
                     apiResult.comment = "O:R_41s";
                     apiResult.rule_status = (int)RuleStatus.OR_41S;
@@ -1143,7 +1143,7 @@ namespace Bll
                 }
             }
             ///R6:10x,出现连续10个点在mean的一侧。
-            else if (westgard.R6 == true)
+            if (westgard.R6 == true)
             {
                 if (listQcResult == null)
                 {
@@ -1234,7 +1234,7 @@ namespace Bll
             }
             ///R2:判断当前样本前一个值
             ///2_2s:同一水平的相邻两个质控品值超过2s
-            else if (westgard.R3 == true)
+            if (westgard.R3 == true)
             {
                 listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].Result_SD.Value > 0 && Math.Abs(listQcResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
@@ -1245,13 +1245,13 @@ namespace Bll
                     return apiResult;
                 }
                 //2_2s:不同水平的相邻的质控结果 需要自动重测
-                List<Model.APIModel.QCSample> listQCsample = ListQCSample.Where(x => (x.instrument_code == instrument.automation_code && x.qc_sample_no != sampleno)).ToList();
+                List<Model.APIModel.QCSample> listQCsample = ListQCSample.Where(x => (x.instrument_code == instrument.instrument_code && x.qc_sample_no != sampleno)).ToList();
                 if (listQCsample != null)
                 {
                     for (int i = 0; i < listQCsample.Count; i++)
                     {
-                        listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
-                        if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].Result_SD.Value > 0 && Math.Abs(listQcResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
+                        var listLevelResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == listQCsample[i].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                        if (listLevelResult != null && listLevelResult.Count > 0 && apiResult.result_sd.Value * listLevelResult[0].Result_SD.Value > 0 && Math.Abs(listLevelResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
                         {
                             apiResult.comment = "O:2_2s";
                             apiResult.rule_status = (int)RuleStatus.O2_2S_CROSS_LEVEL;
@@ -1262,16 +1262,16 @@ namespace Bll
                 }
             }
             ///R4:R_4s,相邻的质控结果分别在mean的两侧且超过2s。
-            else if (westgard.R4 == true)
+            if (westgard.R4 == true)
             {
                 //不同水平的相邻的质控结果
-                List<Model.APIModel.QCSample> listQCsample = ListQCSample.Where(x => (x.instrument_code == instrument.automation_code && x.qc_sample_no != sampleno)).ToList();
+                List<Model.APIModel.QCSample> listQCsample = ListQCSample.Where(x => (x.instrument_code == instrument.instrument_code && x.qc_sample_no != sampleno)).ToList();
                 if (listQCsample != null)
                 {
                     for (int i = 0; i < listQCsample.Count; i++)
                     {
-                        listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
-                        if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].Result_SD.Value < 0 && Math.Abs(listQcResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
+                        var listLevelResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == listQCsample[i].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                        if (listLevelResult != null && listLevelResult.Count > 0 && apiResult.result_sd.Value * listLevelResult[0].Result_SD.Value < 0 && Math.Abs(listLevelResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
                         {
                             apiResult.comment = "O:R_4s";
                             apiResult.rule_status = (int)RuleStatus.OR_4S;
@@ -1282,14 +1282,14 @@ namespace Bll
                 }
             }
             ///R5:4_1s,出现连续4个点在mean的同一侧且超过1s。
-            else if (westgard.R5 == true)
+            if (westgard.R5 == true)
             {
                 if (listQcResult == null)
                 {
                     listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID == thisqcSample.id && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 }
 
-                if (listQcResult != null && listQcResult.Count > 3 && (apiResult.result_sd < -1 && listQcResult[0].Result_SD < -1 && listQcResult[1].Result_SD < -1 && listQcResult[2].Result_SD < -1 || (apiResult.result_sd > 1 && listQcResult[0].Result_SD > 1 && listQcResult[1].Result_SD > 1 && listQcResult[2].Result_SD > 1)))
+                if (listQcResult != null && listQcResult.Count > 2 && (apiResult.result_sd < -1 && listQcResult[0].Result_SD < -1 && listQcResult[1].Result_SD < -1 && listQcResult[2].Result_SD < -1 || (apiResult.result_sd > 1 && listQcResult[0].Result_SD > 1 && listQcResult[1].Result_SD > 1 && listQcResult[2].Result_SD > 1)))
                 {
                     apiResult.comment = "O:R_41s";
                     apiResult.rule_status = (int)RuleStatus.OR_41S;
@@ -1298,7 +1298,7 @@ namespace Bll
                 }
             }
             ///R6:10x,出现连续10个点在mean的一侧。
-            else if (westgard.R6 == true)
+            if (westgard.R6 == true)
             {
                 if (listQcResult == null)
                 {

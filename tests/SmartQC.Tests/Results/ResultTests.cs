@@ -153,17 +153,18 @@ namespace SmartQC.Tests.Results
         [Fact]
         public void WestgardOutcomesThroughEachWriter()
         {
-            double[] one = { 2.15 }, four = Enumerable.Repeat(1.5, 4).ToArray(), ten = Enumerable.Repeat(1.5, 10).ToArray();
+            double[] one = { 2.15 }, three = Enumerable.Repeat(1.5, 3).ToArray(), ten = Enumerable.Repeat(1.5, 10).ToArray();
             var cases = new[]
             {
                 new { R = 2, V = "5.6", H = one, C = "QC OK", S = "I" },
                 new { R = 2, V = "6.3", H = one, C = "O:1_3s", S = "O" },
                 new { R = 2, V = "5.95", H = one, C = "W:1 2s", S = "W" },
                 new { R = 3, V = "5.95", H = one, C = "O:2_2s", S = "O" },
-                new { R = 4, V = "5.0", H = one, C = "O:R_4s", S = "O" },
-                new { R = 5, V = "5.95", H = four, C = "O:R_41s", S = "O" },
+                new { R = 5, V = "5.95", H = three, C = "O:R_41s", S = "O" }, // this result and three before it
                 new { R = 6, V = "5.95", H = ten, C = "O:R_10s", S = "O" },
                 new { R = 0, V = "5.6", H = one, C = "SD is null", S = "O" }, // no range: no z-score
+                new { R = 7, V = "5.95", H = one, C = "O:2_2s", S = "O" },    // R = 7: every rule on, 2_2s is judged past 1_3s
+                new { R = 7, V = "5.95", H = three, C = "O:R_41s", S = "O" }, // and 4_1s past 2_2s and R_4s
             };
             using (var env = Flow.Start("POWER EXPRESS"))
             {
@@ -178,7 +179,7 @@ namespace SmartQC.Tests.Results
                     {
                         lock (api.SyncRoot)
                         {
-                            for (int i = 1; i <= 6; i++) rule["r" + i] = i == c.R;
+                            for (int i = 1; i <= 6; i++) rule["r" + i] = i == c.R || c.R == 7;
                             rule["auto_rerun"] = c.C == "O:1_3s";
                             tp["result_status"] = "P";
                             api.Collection("results").Clear();
@@ -192,6 +193,19 @@ namespace SmartQC.Tests.Results
                         var rows = new LocalResult().IListResult(101);
                         Assert.Equal(type + ":" + c.C + ":" + c.S, type + ":" + string.Join(",", rows.Select(r => r.comment)) + ":" + tp["result_status"]);
                         Assert.Equal(type + (c.C == "O:1_3s" ? 1 : 0), type + (api.Collection("runTasks").Count - reruns));
+                    }
+                    // across levels, every rule on: level 2 (202) of the instrument at +2.5 SD, then level 1 at +2.25 or -2.5 SD
+                    lock (api.SyncRoot)
+                    {
+                        api.Collection("results").Clear();
+                        api.Collection("results").Add(new JObject { { "sample_no", 202 }, { "test_name_code", 31 }, { "instrument_code", 101 }, { "result_sd", 2.5 }, { "complete_date_time", "2024-06-02 00:00:00" } });
+                    }
+                    foreach (var x in new[] { Tuple.Create("5.95", Bll.RuleStatus.O2_2S_CROSS_LEVEL), Tuple.Create("5.0", Bll.RuleStatus.OR_4S) })
+                    {
+                        new LocalResult().ClearResult();
+                        ResultProcessor.Instance.AnylysisResult(Flow.Lines("900201", Flow.RLine(type, "GLU", x.Item1)));
+                        var cross = new LocalResult().IListResult(101).Single();
+                        Assert.Equal(type + ":" + x.Item2 + ":True", type + ":" + (Bll.RuleStatus)cross.rule_status + ":" + cross.is_reject);
                     }
                     var rerun = api.Collection("runTasks").Last();
                     Assert.Equal(type + ":101,201,1001,GLU", type + ":" + rerun["instrument_code"] + "," + rerun["sample_code"] + "," + rerun["test_program_code"] + "," + rerun["lis_code"]);

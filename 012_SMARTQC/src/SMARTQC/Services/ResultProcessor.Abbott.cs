@@ -81,6 +81,8 @@ namespace SMARTQC.Services
                 Westgard westgard = new WestgardBll().APIGetWestgard(tp.test_program_code.ToString(), AppData.Instance.DicGetHeaders);
                 List<APIResult> history = new QcResultBll().APIGetResultModelList(instrument.instrument_code, qcsample.qc_sample_code,
                     item.test_name_id.ToString(), rm.DateTimeTestCompleted.ToString(), AppData.Instance.DicGetHeaders);
+                foreach (var other in AppData.Instance.QcSamples.Where(x => x.instrument_code == instrument.instrument_code && x.qc_sample_code != qcsample.qc_sample_code))//不同水平的质控结果
+                    history?.AddRange(new QcResultBll().APIGetResultModelList(instrument.instrument_code, other.qc_sample_code, item.test_name_id.ToString(), rm.DateTimeTestCompleted.ToString(), AppData.Instance.DicGetHeaders));
                 APIResult atmp = addResult(rm, instrument, tp, item, westgard, history ?? new List<APIResult>());
                 if (atmp.is_reject && !qcsample.only_send_vir && !tp.Auto_Rerun && westgard != null && westgard.Auto_Rerun)
                 {

@@ -661,6 +661,8 @@ namespace SMARTQC.Services
                 List<QcResult> qcresult = new QcResultBll().APIGetResultList(thisinstrument.instrument_code,
                     qcsamples[0].qc_sample_code.ToString(), currentqcleveltestitem.test_name_id.ToString(),
                     rm5000.DateTimeTestCompleted.ToString(), AppData.Instance.DicGetHeaders);
+                foreach (var other in AppData.Instance.QcSamples.Where(x => x.instrument_code == thisinstrument.instrument_code && x.qc_sample_code != qcsamples[0].qc_sample_code))//不同水平的质控结果
+                    qcresult.AddRange(new QcResultBll().APIGetResultList(thisinstrument.instrument_code, other.qc_sample_code, currentqcleveltestitem.test_name_id.ToString(), rm5000.DateTimeTestCompleted.ToString(), AppData.Instance.DicGetHeaders));
                 APIResult atmp = new WestgardBll().APIAddResultDXA5000(rm5000, thisinstrument, AppData.Instance.QcSamples,
                     sampleno, thistestprogram, currentqcleveltestitem, currentwestgard, qcresult);
                 if (atmp.is_reject && qcsamples[0].only_send_vir == false && thistestprogram.Auto_Rerun == false)
@@ -818,6 +820,8 @@ namespace SMARTQC.Services
                 List<QcResult> qcresult = new QcResultBll().APIGetResultList(currentInstrument.instrument_code,
                     qcsamples[0].qc_sample_code.ToString(), currentqcleveltestitem.test_name_id.ToString(),
                     rm.DateTimeTestCompleted.ToString(), AppData.Instance.DicGetHeaders);
+                foreach (var other in AppData.Instance.QcSamples.Where(x => x.instrument_code == currentInstrument.instrument_code && x.qc_sample_code != qcsamples[0].qc_sample_code))//不同水平的质控结果
+                    qcresult.AddRange(new QcResultBll().APIGetResultList(currentInstrument.instrument_code, other.qc_sample_code, currentqcleveltestitem.test_name_id.ToString(), rm.DateTimeTestCompleted.ToString(), AppData.Instance.DicGetHeaders));
                 APIResult atmp = new WestgardBll().APIAddResult(rm, currentInstrument, AppData.Instance.QcSamples,
                     sampleno, currenttestprogram, currentqcleveltestitem, currentwestgard, qcresult);
                 if (atmp.is_reject && qcsamples[0].only_send_vir == false && currenttestprogram.Auto_Rerun == false)
@@ -982,6 +986,8 @@ namespace SMARTQC.Services
                 List<QcResult> qcresult = new QcResultBll().APIGetResultList(thisinstrument.instrument_code,
                     qcsamples[0].qc_sample_code, currentqcleveltestitem.test_name_id.ToString(),
                     rm.DateTest.ToString(), AppData.Instance.DicGetHeaders);
+                foreach (var other in AppData.Instance.QcSamples.Where(x => x.instrument_code == thisinstrument.instrument_code && x.qc_sample_code != qcsamples[0].qc_sample_code))//不同水平的质控结果
+                    qcresult.AddRange(new QcResultBll().APIGetResultList(thisinstrument.instrument_code, other.qc_sample_code, currentqcleveltestitem.test_name_id.ToString(), rm.DateTest.ToString(), AppData.Instance.DicGetHeaders));
                 APIResult atmp = new WestgardBll().APIAddResultSimens(rm, thisinstrument,
                     AppData.Instance.QcSamples,
                     sampleno, thistestprogram, currentqcleveltestitem, currentwestgard, qcresult);
@@ -1145,6 +1151,8 @@ namespace SMARTQC.Services
 
                 Westgard currentwestgard = new WestgardBll().APIGetWestgard(thistestprogram.test_program_code.ToString(), AppData.Instance.DicGetHeaders);
                 List<QcResult> qcresult = new QcResultBll().APIGetResultList(thisinstrument.instrument_code, qcsamples[0].qc_sample_code.ToString(), currentqcleveltestitem.test_name_id.ToString(), rm.DateTimeTestCompleted.ToString(), AppData.Instance.DicGetHeaders);
+                foreach (var other in AppData.Instance.QcSamples.Where(x => x.instrument_code == thisinstrument.instrument_code && x.qc_sample_code != qcsamples[0].qc_sample_code))//不同水平的质控结果
+                    qcresult.AddRange(new QcResultBll().APIGetResultList(thisinstrument.instrument_code, other.qc_sample_code, currentqcleveltestitem.test_name_id.ToString(), rm.DateTimeTestCompleted.ToString(), AppData.Instance.DicGetHeaders));
                 APIResult atmp = new WestgardBll().APIAddResultSolraVel(rm, thisinstrument, AppData.Instance.QcSamples,
                     sampleno, thistestprogram, currentqcleveltestitem, currentwestgard, qcresult);
                 if (atmp.is_reject && qcsamples[0].only_send_vir == false && thistestprogram.Auto_Rerun == false)

@@ -30,6 +30,7 @@ namespace SmartQC.Tests
             Config["result_file_path"] = ResultDir;
             Config["lisresult_file_path"] = LisDir;
             if (configure != null) configure(Config);
+            Directory.CreateDirectory(ResultDir); // the result loop, once started, reads each env's folder: a missing one makes it wait 60 s
             Utils.SetConfig("tokenkey", "token");
             Utils.SetConfig("customerCode", "C001");
             Utils.SetConfig("AutomationCode", "A01");

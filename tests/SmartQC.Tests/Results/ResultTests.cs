@@ -16,7 +16,7 @@ namespace SmartQC.Tests.Results
 {
     /// <summary>
     /// The result flow as the program runs it: ResultProcessor.DeliveryResultFile is started once per process and follows
-    /// AppData.Configuration, i.e. the Result folder of the latest AppEnv (created before Start: a missing folder makes the loop wait 60 s).
+    /// AppData.Configuration, i.e. the Result folder of the latest AppEnv (which creates it before Start).
     /// </summary>
     internal static class Flow
     {
@@ -27,7 +27,6 @@ namespace SmartQC.Tests.Results
         {
             var env = new AppEnv(type);
             if (setup != null) setup(env);
-            Directory.CreateDirectory(env.ResultDir);
             env.Start();
             new LocalResult().ClearResult();
             Drain(ResultQ);

@@ -47,7 +47,7 @@ namespace SmartQC.Tests.Startup
             Assert.Equal("900201:22掉瓶,900203:293故障", Codes(App.DoneMessageAndSamples, d => d.SampleID + ":" + d.Message));
             Assert.Equal("900201,900202,900203", Codes(App.QcSamples, s => s.qc_sample_no));
             Assert.True(App.MQConn.IsOpen);
-            Assert.True(Directory.Exists(env.OrderDir) && Directory.Exists(env.ResultDir) && Directory.Exists(env.LisDir) && Directory.Exists("QcResultFile"));
+            Assert.True(Directory.Exists(env.OrderDir) && Directory.Exists(env.LisDir) && Directory.Exists("QcResultFile"));
 
             App.MQConn.Dispose();
             Utils.SetConfig("OnlyPrintBarcode", "true");

@@ -84,6 +84,19 @@ namespace Common
         }
 
         /// <summary>
+        /// 移除一项缓存（内存和缓存文件）
+        /// </summary>
+        public static void Remove(string key)
+        {
+            lock (locker)
+            {
+                CacheItem item;
+                if (items.TryGetValue(key, out item) && items.Remove(key))
+                    Save(item.File);
+            }
+        }
+
+        /// <summary>
         /// 清空内存和缓存文件
         /// </summary>
         public static void Clear()

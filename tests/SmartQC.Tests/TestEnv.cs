@@ -1,6 +1,7 @@
 using System;
 using System.Configuration;
 using System.IO;
+using System.Runtime.InteropServices;
 using Xunit;
 
 // The program's state (AppData, config, local store, queues) is process-wide: tests run one at a time.
@@ -18,6 +19,27 @@ namespace SmartQC.Tests
             config.ConnectionStrings.ConnectionStrings.Add(new ConnectionStringSettings(name, value));
             config.Save(ConfigurationSaveMode.Modified);
             ConfigurationManager.RefreshSection("connectionStrings");
+        }
+
+        [DllImport("libc")] static extern int setenv(string name, string value, int overwrite);
+        [DllImport("libc")] static extern int unsetenv(string name);
+        [DllImport("libc")] static extern void tzset();
+
+        static void SetTimeZone(string tz)
+        {
+            Environment.SetEnvironmentVariable("TZ", tz);
+            if (tz == null) unsetenv("TZ"); else setenv("TZ", tz, 1);
+            tzset(); // SQLite's 'localtime' reads the C library's zone
+            TimeZoneInfo.ClearCachedData();
+        }
+
+        /// <summary>Runs the action in a time zone whose date today is not the UTC date (as a workstation east of UTC is after its midnight).</summary>
+        public static void InOtherDayThanUtc(Action action)
+        {
+            string tz = Environment.GetEnvironmentVariable("TZ");
+            SetTimeZone(DateTime.UtcNow.Hour >= 11 ? "Etc/GMT-14" : "Etc/GMT+12");
+            try { action(); }
+            finally { SetTimeZone(tz); }
         }
 
         public static string TempDir()

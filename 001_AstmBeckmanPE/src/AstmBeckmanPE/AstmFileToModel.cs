@@ -52,7 +52,7 @@ namespace AstmBeckmanPE
             result.SequenceNumber = int.Parse(results[1].Trim());
             result.UniversalTestID = results[2].Trim();
             result.ManufacturersCode = results[2].Split('^')[3];
-            result.DataValue = double.Parse(results[3].Trim());
+            result.DataValue = double.Parse(results[3].Trim(), CultureInfo.InvariantCulture);
             result.Units = results[4].Trim();
             result.ReferenceRanges = results[5].Trim();
             result.ResultAbnormalFlags = results[6].Trim();

@@ -52,7 +52,7 @@ namespace AstmBeckman5000
             result.RecordTypeID = results[0].Trim();
             result.SequenceNumber = int.Parse(results[1].Trim());
             result.UniversalTestID = results[2].Trim();
-            result.DataValue = double.Parse(results[3].Trim());
+            result.DataValue = double.Parse(results[3].Trim(), CultureInfo.InvariantCulture);
             result.Units = results[4].Trim();
             result.ReferenceRanges = results[5].Trim();
             result.ResultAbnormalFlags = results[6].Trim();

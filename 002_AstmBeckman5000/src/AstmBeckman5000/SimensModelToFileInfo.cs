@@ -26,7 +26,7 @@ namespace AstmBeckman5000
                 ReceiverID = "LIS_ID",
                 H11 = "",
                 ProcessingID = "P",
-                VersionNumber = 1
+                VersionNumber = "1"
             };
             return GetMessageString(HeaderM);
         }

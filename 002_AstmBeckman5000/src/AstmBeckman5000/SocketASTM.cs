@@ -57,8 +57,21 @@ namespace AstmBeckman5000
                 //2.1、发送
                 if (IsConsult == true)
                 {
-                    socket.Receive(msgRecByte);
+                    if (socket.Receive(msgRecByte) == 0)
+                    {
+                        break;//对方已关闭连接
+                    }
                     msgRecList.Add(!string.IsNullOrEmpty(byteToHex(NewBytes(msgRecByte))) ? byteToHex(NewBytes(msgRecByte)) : null);
+                    //NAK：询问被拒绝则重新询问，帧被拒绝则重发该帧
+                    if (msgRecByte[0] == 0x15)
+                    {
+                        if (a == 0)
+                        {
+                            IsConsult = false;
+                            continue;
+                        }
+                        a--;
+                    }
                     if (msgRecList.Count > 0)
                     {
                         if (a == sendmsg.Length)
@@ -87,7 +100,11 @@ namespace AstmBeckman5000
             ConcurrentQueue<string> concurMsgQue = new ConcurrentQueue<string>();
             while (socket.Connected)
             {
-                socket.Receive(buffByte);
+                Array.Clear(buffByte, 0, buffByte.Length);
+                if (socket.Receive(buffByte) == 0)
+                {
+                    break;//对方已关闭连接
+                }
                 //控制字符接收与回复
                 //1、确认收到回复"ACK”
                 if (byteToHex(NewBytes(buffByte)).StartsWith("05"))
@@ -97,11 +114,9 @@ namespace AstmBeckman5000
                 //2、发送检验数据方法
                 if (byteToHex(NewBytes(buffByte)).StartsWith("02"))
                 {
-                    if (!byteToHex(NewBytes(buffByte)).EndsWith("10"))
-                    {
-                        concurMsgQue.Enqueue(byteToHex(NewBytes(buffByte)));
-                    }
-                    else
+                    concurMsgQue.Enqueue(byteToHex(NewBytes(buffByte)));
+                    //帧以LF(0A)结束，回复ACK
+                    if (byteToHex(NewBytes(buffByte)).TrimEnd().EndsWith("0A"))
                     {
                         socket.Send(new byte[] { 0x06 });
                     }

@@ -94,6 +94,8 @@ namespace Bll
             {
                 myStr = Common.Utils.PostSubmit(url, json);
             }
+            // 运行次数已更新，该仪器缓存的质控品列表失效
+            FileCacheHelper.Remove(GenerateCacheKey(qcSamples.instrument_code, dicHeaders));
             return myStr;
         }
     }

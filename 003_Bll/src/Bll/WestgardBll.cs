@@ -149,7 +149,7 @@ namespace Bll
             ///2_2s:同一水平的相邻两个质控品值超过2s
             if (westgard.R3 == true)
             {
-                listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == ListQCSample[0].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == ListQCSample[0].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 if (listQcResult != null && listQcResult.Count > 0 && qc.Result_SD.Value * listQcResult[0].Result_SD.Value > 0 && Math.Abs(listQcResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
                 {
                     qc.Comment = "O:2_2s";
@@ -163,7 +163,7 @@ namespace Bll
                 {
                     for (int i = 0; i < listQCsample.Count; i++)
                     {
-                        var listLevelResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == listQCsample[i].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                        var listLevelResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == listQCsample[i].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                         if (listLevelResult != null && listLevelResult.Count > 0 && qc.Result_SD.Value * listLevelResult[0].Result_SD.Value > 0 && Math.Abs(listLevelResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
                         {
                             qc.Comment = "O:2_2s";
@@ -183,7 +183,7 @@ namespace Bll
                 {
                     for (int i = 0; i < listQCsample.Count; i++)
                     {
-                        var listLevelResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == listQCsample[i].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                        var listLevelResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == listQCsample[i].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                         if (listLevelResult != null && listLevelResult.Count > 0 && qc.Result_SD.Value * listLevelResult[0].Result_SD.Value < 0 && Math.Abs(listLevelResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
                         {
                             qc.Comment = "O:R_4s";
@@ -199,7 +199,7 @@ namespace Bll
             {
                 if (listQcResult == null)
                 {
-                    listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID == ListQCSample[0].id && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                    listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == ListQCSample[0].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 }
                 if (listQcResult != null && listQcResult.Count > 2 && (qc.Result_SD < -1 && listQcResult[0].Result_SD < -1 && listQcResult[1].Result_SD < -1 && listQcResult[2].Result_SD < -1 || (qc.Result_SD > 1 && listQcResult[0].Result_SD > 1 && listQcResult[1].Result_SD > 1 && listQcResult[2].Result_SD > 1)))
                 {
@@ -214,7 +214,7 @@ namespace Bll
             {
                 if (listQcResult == null)
                 {
-                    listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID == ListQCSample[0].id && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                    listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == ListQCSample[0].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 }
                 if (listQcResult != null && listQcResult.Count > 9 && (qc.Result_SD < -1 && listQcResult[0].Result_SD < -1 && listQcResult[1].Result_SD < -1 && listQcResult[2].Result_SD < -1 && listQcResult[3].Result_SD < -1 && listQcResult[4].Result_SD < -1 && listQcResult[5].Result_SD < -1 && listQcResult[6].Result_SD < -1 && listQcResult[7].Result_SD < -1 && listQcResult[8].Result_SD < -1 && listQcResult[9].Result_SD < -1 || (qc.Result_SD > 1 && listQcResult[0].Result_SD > 1 && listQcResult[1].Result_SD > 1 && listQcResult[2].Result_SD > 1 && listQcResult[3].Result_SD > 1 && listQcResult[4].Result_SD > 1 && listQcResult[5].Result_SD > 1 && listQcResult[6].Result_SD > 1 && listQcResult[7].Result_SD > 1 && listQcResult[8].Result_SD > 1 && listQcResult[9].Result_SD > 1)))
                 {
@@ -299,7 +299,7 @@ namespace Bll
             ///2_2s:同一水平的相邻两个质控品值超过2s
             if (westgard.R3 == true)
             {
-                listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == ListQCSample[0].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == ListQCSample[0].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 if (listQcResult != null && listQcResult.Count > 0 && qc.Result_SD.Value * listQcResult[0].Result_SD.Value > 0 && Math.Abs(listQcResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
                 {
                     qc.Comment = "O:2_2s";
@@ -313,7 +313,7 @@ namespace Bll
                 {
                     for (int i = 0; i < listQCsample.Count; i++)
                     {
-                        var listLevelResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == listQCsample[i].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                        var listLevelResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == listQCsample[i].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                         if (listLevelResult != null && listLevelResult.Count > 0 && qc.Result_SD.Value * listLevelResult[0].Result_SD.Value > 0 && Math.Abs(listLevelResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
                         {
                             qc.Comment = "O:2_2s";
@@ -333,7 +333,7 @@ namespace Bll
                 {
                     for (int i = 0; i < listQCsample.Count; i++)
                     {
-                        var listLevelResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == listQCsample[i].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                        var listLevelResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == listQCsample[i].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                         if (listLevelResult != null && listLevelResult.Count > 0 && qc.Result_SD.Value * listLevelResult[0].Result_SD.Value < 0 && Math.Abs(listLevelResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
                         {
                             qc.Comment = "O:R_4s";
@@ -349,7 +349,7 @@ namespace Bll
             {
                 if (listQcResult == null)
                 {
-                    listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == ListQCSample[0].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                    listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == ListQCSample[0].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 }
 
                 if (listQcResult != null && listQcResult.Count > 2 && (qc.Result_SD < -1 && listQcResult[0].Result_SD < -1 && listQcResult[1].Result_SD < -1 && listQcResult[2].Result_SD < -1 || (qc.Result_SD > 1 && listQcResult[0].Result_SD > 1 && listQcResult[1].Result_SD > 1 && listQcResult[2].Result_SD > 1)))
@@ -365,7 +365,7 @@ namespace Bll
             {
                 if (listQcResult == null)
                 {
-                    listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == ListQCSample[0].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                    listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == ListQCSample[0].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 }
                 if (listQcResult != null && listQcResult.Count > 9 && (qc.Result_SD < -1 && listQcResult[0].Result_SD < -1 && listQcResult[1].Result_SD < -1 && listQcResult[2].Result_SD < -1 && listQcResult[3].Result_SD < -1 && listQcResult[4].Result_SD < -1 && listQcResult[5].Result_SD < -1 && listQcResult[6].Result_SD < -1 && listQcResult[7].Result_SD < -1 && listQcResult[8].Result_SD < -1 && listQcResult[9].Result_SD < -1 || (qc.Result_SD > 1 && listQcResult[0].Result_SD > 1 && listQcResult[1].Result_SD > 1 && listQcResult[2].Result_SD > 1 && listQcResult[3].Result_SD > 1 && listQcResult[4].Result_SD > 1 && listQcResult[5].Result_SD > 1 && listQcResult[6].Result_SD > 1 && listQcResult[7].Result_SD > 1 && listQcResult[8].Result_SD > 1 && listQcResult[9].Result_SD > 1)))
                 {
@@ -453,7 +453,7 @@ namespace Bll
             ///2_2s:同一水平的相邻两个质控品值超过2s
             if (westgard.R3 == true)
             {
-                listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample?.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].Result_SD.Value > 0 && Math.Abs(listQcResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
                 {
                     apiResult.comment = "O:2_2s";
@@ -503,7 +503,7 @@ namespace Bll
             {
                 if (listQcResult == null)
                 {
-                    listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                    listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample?.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 }
                 if (listQcResult != null && listQcResult.Count > 2 && (apiResult.result_sd < -1 && listQcResult[0].Result_SD < -1 && listQcResult[1].Result_SD < -1 && listQcResult[2].Result_SD < -1 || (apiResult.result_sd > 1 && listQcResult[0].Result_SD > 1 && listQcResult[1].Result_SD > 1 && listQcResult[2].Result_SD > 1)))
                 {
@@ -518,7 +518,7 @@ namespace Bll
             {
                 if (listQcResult == null)
                 {
-                    listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                    listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample?.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 }
                 if (listQcResult != null && listQcResult.Count > 9 && (apiResult.result_sd < -1 && listQcResult[0].Result_SD < -1 && listQcResult[1].Result_SD < -1 && listQcResult[2].Result_SD < -1 && listQcResult[3].Result_SD < -1 && listQcResult[4].Result_SD < -1 && listQcResult[5].Result_SD < -1 && listQcResult[6].Result_SD < -1 && listQcResult[7].Result_SD < -1 && listQcResult[8].Result_SD < -1 && listQcResult[9].Result_SD < -1 || (apiResult.result_sd > 1 && listQcResult[0].Result_SD > 1 && listQcResult[1].Result_SD > 1 && listQcResult[2].Result_SD > 1 && listQcResult[3].Result_SD > 1 && listQcResult[4].Result_SD > 1 && listQcResult[5].Result_SD > 1 && listQcResult[6].Result_SD > 1 && listQcResult[7].Result_SD > 1 && listQcResult[8].Result_SD > 1 && listQcResult[9].Result_SD > 1)))
                 {
@@ -606,7 +606,7 @@ namespace Bll
             ///2_2s:同一水平的相邻两个质控品值超过2s
             if (westgard.R3 == true)
             {
-                listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample?.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].Result_SD.Value > 0 && Math.Abs(listQcResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
                 {
                     apiResult.comment = "O:2_2s";
@@ -657,7 +657,7 @@ namespace Bll
             {
                 if (listQcResult == null)
                 {
-                    listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                    listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample?.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 }
 
                 if (listQcResult != null && listQcResult.Count > 2 && (apiResult.result_sd < -1 && listQcResult[0].Result_SD < -1 && listQcResult[1].Result_SD < -1 && listQcResult[2].Result_SD < -1 || (apiResult.result_sd > 1 && listQcResult[0].Result_SD > 1 && listQcResult[1].Result_SD > 1 && listQcResult[2].Result_SD > 1)))
@@ -673,7 +673,7 @@ namespace Bll
             {
                 if (listQcResult == null)
                 {
-                    listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                    listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample?.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 }
                 if (listQcResult != null && listQcResult.Count > 9 && (apiResult.result_sd < -1 && listQcResult[0].Result_SD < -1 && listQcResult[1].Result_SD < -1 && listQcResult[2].Result_SD < -1 && listQcResult[3].Result_SD < -1 && listQcResult[4].Result_SD < -1 && listQcResult[5].Result_SD < -1 && listQcResult[6].Result_SD < -1 && listQcResult[7].Result_SD < -1 && listQcResult[8].Result_SD < -1 && listQcResult[9].Result_SD < -1 || (apiResult.result_sd > 1 && listQcResult[0].Result_SD > 1 && listQcResult[1].Result_SD > 1 && listQcResult[2].Result_SD > 1 && listQcResult[3].Result_SD > 1 && listQcResult[4].Result_SD > 1 && listQcResult[5].Result_SD > 1 && listQcResult[6].Result_SD > 1 && listQcResult[7].Result_SD > 1 && listQcResult[8].Result_SD > 1 && listQcResult[9].Result_SD > 1)))
                 {
@@ -716,7 +716,7 @@ namespace Bll
             apiResult.reagent_serial = rm.ReagentSerial;// 试剂瓶号
             apiResult.result = rm.ResultValue;  //质控品结果
             apiResult.result_sd = rm.Result_SD; //结果SD
-            apiResult.sample_no = int.Parse(thisqcSample.qc_sample_code);
+            apiResult.sample_no = string.IsNullOrEmpty(thisqcSample.qc_sample_code) ? 0 : int.Parse(thisqcSample.qc_sample_code);
             apiResult.test_name_code = int.Parse(qcLevelTestItem.test_name_id);//检测项目字典（检测项目对应仪器的通道）ID
             apiResult.units = rm.Units; //单位
             apiResult.status = rm.ResultStatus;//质控状态 基本都为Final
@@ -876,7 +876,7 @@ namespace Bll
             apiResult.reagent_serial = rm.ReagentSerial;// 试剂瓶号
             apiResult.result = rm.ResultValue;  //质控品结果
             apiResult.result_sd = rm.Result_SD; //结果SD
-            apiResult.sample_no = int.Parse(thisqcSample.qc_sample_code);
+            apiResult.sample_no = string.IsNullOrEmpty(thisqcSample.qc_sample_code) ? 0 : int.Parse(thisqcSample.qc_sample_code);
             apiResult.test_name_code = int.Parse(qcLevelTestItem.test_name_id);//检测项目字典（检测项目对应仪器的通道）ID
             apiResult.units = rm.Units; //单位
             apiResult.status = rm.ResultStatus;//质控状态 基本都为Final
@@ -1081,7 +1081,7 @@ namespace Bll
             ///2_2s:同一水平的相邻两个质控品值超过2s
             if (westgard.R3 == true)
             {
-                listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample?.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].Result_SD.Value > 0 && Math.Abs(listQcResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
                 {
                     apiResult.comment = "O:2_2s";
@@ -1131,7 +1131,7 @@ namespace Bll
             {
                 if (listQcResult == null)
                 {
-                    listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                    listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample?.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 }
 
                 if (listQcResult != null && listQcResult.Count > 2 && (apiResult.result_sd < -1 && listQcResult[0].Result_SD < -1 && listQcResult[1].Result_SD < -1 && listQcResult[2].Result_SD < -1 || (apiResult.result_sd > 1 && listQcResult[0].Result_SD > 1 && listQcResult[1].Result_SD > 1 && listQcResult[2].Result_SD > 1)))
@@ -1147,7 +1147,7 @@ namespace Bll
             {
                 if (listQcResult == null)
                 {
-                    listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                    listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample?.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 }
                 if (listQcResult != null && listQcResult.Count > 9 && (apiResult.result_sd < -1 && listQcResult[0].Result_SD < -1 && listQcResult[1].Result_SD < -1 && listQcResult[2].Result_SD < -1 && listQcResult[3].Result_SD < -1 && listQcResult[4].Result_SD < -1 && listQcResult[5].Result_SD < -1 && listQcResult[6].Result_SD < -1 && listQcResult[7].Result_SD < -1 && listQcResult[8].Result_SD < -1 && listQcResult[9].Result_SD < -1 || (apiResult.result_sd > 1 && listQcResult[0].Result_SD > 1 && listQcResult[1].Result_SD > 1 && listQcResult[2].Result_SD > 1 && listQcResult[3].Result_SD > 1 && listQcResult[4].Result_SD > 1 && listQcResult[5].Result_SD > 1 && listQcResult[6].Result_SD > 1 && listQcResult[7].Result_SD > 1 && listQcResult[8].Result_SD > 1 && listQcResult[9].Result_SD > 1)))
                 {
@@ -1236,7 +1236,7 @@ namespace Bll
             ///2_2s:同一水平的相邻两个质控品值超过2s
             if (westgard.R3 == true)
             {
-                listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample?.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 if (listQcResult != null && listQcResult.Count > 0 && apiResult.result_sd.Value * listQcResult[0].Result_SD.Value > 0 && Math.Abs(listQcResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
                 {
                     apiResult.comment = "O:2_2s";
@@ -1250,7 +1250,7 @@ namespace Bll
                 {
                     for (int i = 0; i < listQCsample.Count; i++)
                     {
-                        var listLevelResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == listQCsample[i].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                        var listLevelResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == listQCsample[i].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                         if (listLevelResult != null && listLevelResult.Count > 0 && apiResult.result_sd.Value * listLevelResult[0].Result_SD.Value > 0 && Math.Abs(listLevelResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
                         {
                             apiResult.comment = "O:2_2s";
@@ -1270,7 +1270,7 @@ namespace Bll
                 {
                     for (int i = 0; i < listQCsample.Count; i++)
                     {
-                        var listLevelResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == listQCsample[i].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                        var listLevelResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == listQCsample[i].qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                         if (listLevelResult != null && listLevelResult.Count > 0 && apiResult.result_sd.Value * listLevelResult[0].Result_SD.Value < 0 && Math.Abs(listLevelResult[0].Result_SD.Value) > 2.00)//当前质控结果超过2S
                         {
                             apiResult.comment = "O:R_4s";
@@ -1286,7 +1286,7 @@ namespace Bll
             {
                 if (listQcResult == null)
                 {
-                    listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID == thisqcSample.id && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                    listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample?.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 }
 
                 if (listQcResult != null && listQcResult.Count > 2 && (apiResult.result_sd < -1 && listQcResult[0].Result_SD < -1 && listQcResult[1].Result_SD < -1 && listQcResult[2].Result_SD < -1 || (apiResult.result_sd > 1 && listQcResult[0].Result_SD > 1 && listQcResult[1].Result_SD > 1 && listQcResult[2].Result_SD > 1)))
@@ -1302,7 +1302,7 @@ namespace Bll
             {
                 if (listQcResult == null)
                 {
-                    listQcResult = listQCResult.Where(x => (x.Instrument_ID == instrument.id && x.Sample_ID.ToString() == thisqcSample.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
+                    listQcResult = listQCResult.Where(x => (x.Instrument_ID.ToString() == instrument.instrument_code && x.Sample_ID.ToString() == thisqcSample?.qc_sample_code && x.Test_Name_ID.ToString() == qcLevelTestItem.test_name_id)).ToList();
                 }
                 if (listQcResult != null && listQcResult.Count > 9 && (apiResult.result_sd < -1 && listQcResult[0].Result_SD < -1 && listQcResult[1].Result_SD < -1 && listQcResult[2].Result_SD < -1 && listQcResult[3].Result_SD < -1 && listQcResult[4].Result_SD < -1 && listQcResult[5].Result_SD < -1 && listQcResult[6].Result_SD < -1 && listQcResult[7].Result_SD < -1 && listQcResult[8].Result_SD < -1 && listQcResult[9].Result_SD < -1 || (apiResult.result_sd > 1 && listQcResult[0].Result_SD > 1 && listQcResult[1].Result_SD > 1 && listQcResult[2].Result_SD > 1 && listQcResult[3].Result_SD > 1 && listQcResult[4].Result_SD > 1 && listQcResult[5].Result_SD > 1 && listQcResult[6].Result_SD > 1 && listQcResult[7].Result_SD > 1 && listQcResult[8].Result_SD > 1 && listQcResult[9].Result_SD > 1)))
                 {

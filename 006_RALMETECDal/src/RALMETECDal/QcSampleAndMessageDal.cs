@@ -25,8 +25,8 @@ namespace RALMETECDal
                 //qcSampleAndMessage实体
                 var qcSample = new qcSampleAndMessage()
                 {
-                    Message = message_Sample[0],
-                    SampleID = message_Sample[1],
+                    SampleID = message_Sample[0],
+                    Message = message_Sample[1],
                     TrackTimes = 0,
                 };
 

@@ -680,6 +680,11 @@ namespace SMARTQC
 
         private void ShowAndActivateWindow()
         {
+            // 关闭到托盘时停止的质控状态定时器，窗口再次显示时重新启动
+            if (qcStatusTimer != null && !qcStatusTimer.IsEnabled)
+            {
+                qcStatusTimer.Start();
+            }
             Show();
             WindowState = WindowState.Normal;
             Activate();

@@ -66,7 +66,6 @@ namespace SmartQC.Tests.Api
             sample.run_count = 2;
             sample.retrive_status = true;
             new QcSampleBll().UpdateQCSampleRunCount(sample, ApiEnv.Headers);
-            Common.FileCacheHelper.Clear();
             sample = new QcSampleBll().APIGetQCSamples("101", ApiEnv.Headers).Single(s => s.qc_sample_code == "201");
             Assert.Equal(2, sample.run_count);
             Assert.True(sample.retrive_status);

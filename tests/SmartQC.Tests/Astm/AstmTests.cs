@@ -1,5 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace SmartQC.Tests.Astm
@@ -38,6 +44,12 @@ namespace SmartQC.Tests.Astm
 
             string vir = new AstmBeckman5000.AstmModelToFile().APITestRequest(Sample(), Tasks("GLU", "ALT"), "A", true);
             Assert.Equal(@"^^^GLU\^^^ALT\^^^CNM3000", vir.Split(new[] { "\r\n" }, StringSplitOptions.None)[2].Split('|')[4]);
+
+            // the SolraVel writer with its default (empty) action code keeps the O record's fields in place
+            string[] solra = new AstmBeckmanPE.SolraVel.AstmModelToStr().APITestRequest(Sample(), Tasks("GLU")).Split(new[] { "\r\n" }, StringSplitOptions.None)[2].Split('|');
+            Assert.Equal(33, solra.Length);
+            Assert.Equal("A", solra[11]);
+            Assert.Equal("Serum", solra[15]);
         }
 
         [Fact]
@@ -69,6 +81,25 @@ namespace SmartQC.Tests.Astm
             Assert.Equal("SN1", result.SystemSerialNumber);
             Assert.Equal("SN2", result.ModuleSerialNumber);
             Assert.Equal(12.5, new AstmBeckman5000.AstmFileToModel().ResultFileToModelSimens(r, false).DataValue);
+
+            // on a machine whose culture writes decimals with a comma the instrument's "12.5" is still 12.5
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = Comma();
+            try
+            {
+                Assert.Equal(12.5, new AstmBeckmanPE.AstmFileToModel().ResultFileToModelSimens(r, false).DataValue);
+                Assert.Equal(12.5, new AstmBeckman5000.AstmFileToModel().ResultFileToModelSimens(r, false).DataValue);
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
+        }
+
+        /// <summary>A culture with ',' as decimal and '.' as group separator.</summary>
+        internal static CultureInfo Comma()
+        {
+            var c = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            c.NumberFormat.NumberDecimalSeparator = ",";
+            c.NumberFormat.NumberGroupSeparator = ".";
+            return c;
         }
 
         [Fact]
@@ -78,6 +109,87 @@ namespace SmartQC.Tests.Astm
             Assert.Null(new AstmBeckmanPE.AstmFileToModel().ResultFileToModel(shortLine, false));
             Assert.Null(new AstmBeckman5000.AstmFileToModel().ResultFileToModel(shortLine, false));
             Assert.Null(new AstmBeckmanPE.AstmFileToModel().ResultFileToModelSimens(shortLine, false));
+        }
+
+        // the link's two ends on loopback: the program's socket and the instrument's stream
+        static void Link(Action<Socket, NetworkStream> run)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            using (var instrument = new TcpClient("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port))
+            using (var socket = listener.AcceptSocket())
+            {
+                listener.Stop();
+                instrument.GetStream().ReadTimeout = 5000;
+                run(socket, instrument.GetStream());
+            }
+        }
+
+        static string Read(NetworkStream s, int n)
+        {
+            var b = new byte[n];
+            for (int got = 0; got < n;) got += s.Read(b, got, n - got);
+            return Encoding.ASCII.GetString(b);
+        }
+
+        static int Send(NetworkStream s, string text)
+        {
+            var b = Encoding.ASCII.GetBytes(text);
+            s.Write(b, 0, b.Length);
+            return s.ReadByte();
+        }
+
+        [Fact]
+        public void SocketReceiveAcksEachFrameAndEndsAtEotOrHangUp()
+        {
+            Link((socket, s) =>
+            {
+                var frames = Task.Run(() => AstmBeckman5000.SocketASTM.ReceiveSocket(socket));
+                Assert.Equal(6, Send(s, "\u0005"));
+                Assert.Equal(6, Send(s, "\u00021H|\\^&|||LIS\r\u0003A1\r\n"));
+                Assert.Equal(6, Send(s, "\u00022L|1\r\u0003B2\r\n")); // shorter than the frame before it
+                s.WriteByte(4);
+                Assert.True(frames.Wait(5000));
+                Assert.Equal(new[] { "02 31 48 7C 5C 5E 26 7C 7C 7C 4C 49 53 0D 03 41 31 0D 0A ", "02 32 4C 7C 31 0D 03 42 32 0D 0A " }, frames.Result.ToArray());
+            });
+            Link((socket, s) =>
+            {
+                var frames = Task.Run(() => AstmBeckman5000.SocketASTM.ReceiveSocket(socket));
+                Assert.Equal(6, Send(s, "\u0005"));
+                s.Socket.Shutdown(SocketShutdown.Send); // the instrument hangs up without EOT
+                Assert.True(frames.Wait(5000));
+            });
+        }
+
+        [Fact]
+        public void SocketSendResendsWhatIsRejectedAndStopsWhenThePeerHangsUp()
+        {
+            string[] msg = { "\u00021H|\\^&\r\u0003A1\r\n", "\u00022L|1\r\u0003B2\r\n" };
+            Link((socket, s) =>
+            {
+                var sending = Task.Run(() => AstmBeckman5000.SocketASTM.SocketSendMsg(socket, msg));
+                Assert.Equal("\u0005", Read(s, 1));
+                s.WriteByte(0x15); // busy: asked again
+                Assert.Equal("\u0005", Read(s, 1));
+                s.WriteByte(6);
+                Assert.Equal(msg[0], Read(s, msg[0].Length));
+                s.WriteByte(0x15); // rejected: the same frame again
+                Assert.Equal(msg[0], Read(s, msg[0].Length));
+                s.WriteByte(6);
+                Assert.Equal(msg[1], Read(s, msg[1].Length));
+                s.WriteByte(6);
+                Assert.Equal("\u0004", Read(s, 1));
+                Assert.True(sending.Wait(5000));
+            });
+            Link((socket, s) =>
+            {
+                var sending = Task.Run(() => AstmBeckman5000.SocketASTM.SocketSendMsg(socket, msg));
+                Assert.Equal("\u0005", Read(s, 1));
+                s.Socket.Shutdown(SocketShutdown.Send); // the instrument hangs up
+                Assert.True(sending.Wait(5000));
+                socket.Close();
+                Assert.Equal(-1, s.ReadByte()); // nothing was sent after the ENQ
+            });
         }
 
         [Fact]

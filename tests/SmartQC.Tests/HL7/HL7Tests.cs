@@ -135,6 +135,46 @@ namespace SmartQC.Tests.HL7
             Assert.Equal("一个段中丢失必须的字段", ((M.MSA)new R.MSA().IReadInfo("MSA|AE|8||||101", '|')).ErrorCondition);
         }
 
+        /// <summary>The segment with the given fields left empty.</summary>
+        static string Empty(string segment, params int[] at)
+        {
+            var f = segment.Split('|');
+            foreach (int i in at) f[i] = "";
+            return string.Join("|", f);
+        }
+
+        [Fact]
+        public void OptionalFieldsEmptyOrOmittedAreReadAsUnset()
+        {
+            var m = (M.MSH)new R.MSH().IReadInfo("MSH|^~\\&|Mindray|BS-200|LIS|Lab|20220506141600||ORU^R01|7|P|2.3.1", '|');
+            Assert.Equal("2.3.1", m.VersionID);
+            Assert.Null(m.CharacterSet);
+
+            var a = (M.MSA)new R.MSA().IReadInfo("MSA|AA|7", '|');
+            Assert.Equal("AA|7|", a.AcknowledgmentCode + "|" + a.MessageControlID + "|" + a.ErrorCondition);
+            Assert.Null(((M.MSA)new R.MSA().IReadInfo("MSA|AE|8|Rejected|||", '|')).ErrorCondition);
+
+            var o2 = (M.OBR_02)new R.OBR02().IReadInfo(Empty(Obr("2"), 6, 8, 22, 27), '|');
+            Assert.Equal(When, o2.ObservationDateTime);
+            Assert.Equal(default(DateTime), o2.QuantityTiming);
+            Assert.Equal("F43", o2.PlannedPatientTransportComment);
+            Assert.Equal(default(DateTime), ((M.OBR_4)new R.OBR4().IReadInfo(Empty(Obr("4"), 6, 8), '|')).RequestedDateTime);
+            Assert.Equal(default(DateTime), ((M.OBX)new R.OBX().IReadInfo(Empty(Obx, 14), '|')).DateTimeOfTheObservation);
+
+            var p = (M.PID)new R.PID().IReadInfo(Empty(Pid(), 7, 29), '|');
+            Assert.Equal(default(DateTime), p.PatientDeathDateAndTime);
+            Assert.Equal("F30", p.PatientDeathIndicator);
+            var v = (M.PV1)new R.PV1().IReadInfo(Empty(Pv1(), 30, 35, 44, 45), '|');
+            Assert.Equal(default(DateTime), v.TransferToBadDebtDate);
+            Assert.Equal("F52", v.OtherHealthcareProvider);
+
+            var q = (M.QRD)new R.QRD().IReadInfo(Empty(Qrd(), 6), '|');
+            Assert.Equal(When, q.QueryDateTime);
+            Assert.Equal(default(DateTime), q.DeferredResponseDateTime);
+            Assert.Equal("F12", q.QueryResultsLevel);
+            Assert.Equal("F9", ((M.QRF)new R.QRF().IReadInfo(Empty(Qrf(), 2, 3), '|')).WhenQuantityTimingQualifier);
+        }
+
         [Fact]
         public void ReadResultDispatchesAWholeMessage()
         {

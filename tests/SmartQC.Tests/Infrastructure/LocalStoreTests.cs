@@ -53,16 +53,39 @@ namespace SmartQC.Tests.Infrastructure
         [Fact]
         public void OutBoxAddsOnceAndThenUpdates()
         {
-            var box = new LocalSamplesOutBox();
-            string sample = "QC" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            Assert.False(box.IsExist(101, sample));
+            TestEnv.InOtherDayThanUtc(() =>
+            {
+                var box = new LocalSamplesOutBox();
+                string sample = "QC" + Guid.NewGuid().ToString("N").Substring(0, 8);
+                Assert.False(box.IsExist(101, sample));
 
-            Assert.True(box.AddIfNotExists(101, sample));
-            Assert.True(box.HasSampleNotOutBox(101, sample));
-            Assert.True(box.AddIfNotExists(101, sample, true));
+                Assert.True(box.AddIfNotExists(101, sample));
+                Assert.True(box.HasSampleNotOutBox(101, sample));
+                Assert.True(box.AddIfNotExists(101, sample, true));
 
-            Assert.Single(box.GetModelList(), m => m.sampleNo == sample);
-            Assert.False(box.HasSampleNotOutBox(101, sample));
+                Assert.Single(box.GetModelList(), m => m.sampleNo == sample);
+                Assert.False(box.HasSampleNotOutBox(101, sample));
+
+                // the same sample number on another instrument is that instrument's own row
+                Assert.True(box.AddIfNotExists(102, sample));
+                Assert.True(box.AddIfNotExists(102, sample, true));
+                Assert.False(box.HasSampleNotOutBox(102, sample));
+            });
+        }
+
+        [Fact]
+        public void TrackMessageIsListedAndUpdatedOnTheDayItIsAdded()
+        {
+            TestEnv.InOtherDayThanUtc(() =>
+            {
+                var store = new LocalTrackMessage();
+                int msgId = new Random().Next(1000000);
+                store.Add(new Model.APIModel.LocalTrackMessage { msgId = msgId, automationCode = 3, trackmessage = "M|1|103", addTime = DateTime.Now, updateTime = DateTime.Now });
+                var row = store.GetModelList().Single(m => m.msgId == msgId);
+                row.isUpload = true;
+                Assert.True(store.Update(row));
+                Assert.True(store.GetModel(row.ID).isUpload);
+            });
         }
     }
 }

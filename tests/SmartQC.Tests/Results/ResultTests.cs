@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using Bll;
 using Bll.LocalSQLite;
 using Common;
 using Newtonsoft.Json.Linq;
@@ -40,7 +41,14 @@ namespace SmartQC.Tests.Results
         public static string RLine(string type, string lis, string value)
         {
             string mid = type == "Simens" ? "^CORE" : type[0] == 'A' ? "^Glucose^UNDILUTED^^LOT01^SER01^^F" : "^1^LOT01^SER01";
-            return "R|1|^^^" + lis + mid + "|" + value + "|mmol/L|3.9-6.1|N||F||OP||20240603120000|AU01" + (type == "Simens" ? "-1" : "");
+            return "R|1|^^^" + lis + mid + "|" + value + "|mmol/L|3.9-6.1|N||F||OP||20240603120000|" + (type == "SolraVel" ? "DXC700AU-1" : "AU01") + (type == "Simens" ? "-1" : "");
+        }
+
+        /// <summary>The result line through the writer of the automation type (SolraVel's writer is called on the R record itself).</summary>
+        public static void Analyse(string type, string value)
+        {
+            if (type == "SolraVel") ResultProcessor.Instance.APIWriteResultToSolraVel(RLine(type, "GLU", value).Split('|'), "900201");
+            else ResultProcessor.Instance.AnylysisResult(Lines("900201", RLine(type, "GLU", value)));
         }
 
         public static string[] Lines(string sample, params string[] records)
@@ -156,7 +164,7 @@ namespace SmartQC.Tests.Results
             var cases = new[]
             {
                 new { R = 2, V = "5.6", H = one, C = "QC OK", S = "I" },
-                new { R = 2, V = "6.3", H = one, C = "O:1_3s", S = "O" },
+                new { R = 2, V = "6.3", H = one, C = "O:1_3s", S = "R" }, // rerun posted: the program keeps its rerun status
                 new { R = 2, V = "5.95", H = one, C = "W:1 2s", S = "W" },
                 new { R = 3, V = "5.95", H = one, C = "O:2_2s", S = "O" },
                 new { R = 5, V = "5.95", H = three, C = "O:R_41s", S = "O" }, // this result and three before it
@@ -171,7 +179,7 @@ namespace SmartQC.Tests.Results
                 var rule = api.Collection("rules")[0];
                 var tp = api.Collection("testPrograms")[0];
                 var prog = AppData.Instance.ListTestProgram.First(x => x.test_program_code == "1001");
-                foreach (var type in new[] { "POWER EXPRESS", "DxA 5000", "Simens", "Accelerator A3600", "Abbott AlinIQ AMS" })
+                foreach (var type in new[] { "POWER EXPRESS", "DxA 5000", "Simens", "Accelerator A3600", "Abbott AlinIQ AMS", "SolraVel" })
                 {
                     AppData.Instance.AutomationType.automation_type_name = type;
                     foreach (var c in cases)
@@ -188,7 +196,7 @@ namespace SmartQC.Tests.Results
                         prog.Range_ID = c.R == 0 ? 0 : 1;
                         int reruns = api.Collection("runTasks").Count;
                         new LocalResult().ClearResult();
-                        ResultProcessor.Instance.AnylysisResult(Flow.Lines("900201", Flow.RLine(type, "GLU", c.V)));
+                        Flow.Analyse(type, c.V);
                         var rows = new LocalResult().IListResult(101);
                         Assert.Equal(type + ":" + c.C + ":" + c.S, type + ":" + string.Join(",", rows.Select(r => r.comment)) + ":" + tp["result_status"]);
                         Assert.Equal(type + (c.C == "O:1_3s" ? 1 : 0), type + (api.Collection("runTasks").Count - reruns));
@@ -202,12 +210,20 @@ namespace SmartQC.Tests.Results
                     foreach (var x in new[] { Tuple.Create("5.95", Bll.RuleStatus.O2_2S_CROSS_LEVEL), Tuple.Create("5.0", Bll.RuleStatus.OR_4S) })
                     {
                         new LocalResult().ClearResult();
-                        ResultProcessor.Instance.AnylysisResult(Flow.Lines("900201", Flow.RLine(type, "GLU", x.Item1)));
+                        Flow.Analyse(type, x.Item1);
                         var cross = new LocalResult().IListResult(101).Single();
                         Assert.Equal(type + ":" + x.Item2 + ":True", type + ":" + (Bll.RuleStatus)cross.rule_status + ":" + cross.is_reject);
                     }
                     var rerun = api.Collection("runTasks").Last();
                     Assert.Equal(type + ":101,201,1001,GLU", type + ":" + rerun["instrument_code"] + "," + rerun["sample_code"] + "," + rerun["test_program_code"] + "," + rerun["lis_code"]);
+                    // on a machine whose culture writes decimals with a comma the instrument's "5.6" is still 5.6
+                    lock (api.SyncRoot) api.Collection("results").Clear();
+                    new LocalResult().ClearResult();
+                    var culture = System.Globalization.CultureInfo.CurrentCulture;
+                    System.Globalization.CultureInfo.CurrentCulture = SmartQC.Tests.Astm.AstmTests.Comma();
+                    try { Flow.Analyse(type, "5.6"); }
+                    finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+                    Assert.Equal(type + ":QC OK", type + ":" + new LocalResult().IListResult(101).Single().comment);
                 }
             }
         }
@@ -279,6 +295,42 @@ namespace SmartQC.Tests.Results
                 Assert.Equal("1", sql.Col("SELECT CHIID FROM beckman.ANALYSE WHERE TUBID=501"));
                 Assert.False(Directory.Exists(AppContext.BaseDirectory + bak));
             }
+        }
+    }
+
+    /// <summary>WestgardBll's judgement on the models the writers hand it.</summary>
+    public class WestgardBllTests
+    {
+        static readonly Model.APIModel.Instrument Au01 = new Model.APIModel.Instrument { id = 1, instrument_code = "101" };
+        static readonly Model.APIModel.QCLevelTestItem Glu = new Model.APIModel.QCLevelTestItem { test_name_id = "31" };
+        static readonly Model.TestProgram Program = new Model.TestProgram { Range_ID = 1 };
+        static List<Model.APIModel.QCSample> Samples() { return new List<Model.APIModel.QCSample> { new Model.APIModel.QCSample { id = 1, qc_sample_code = "201", qc_sample_no = "900201", instrument_code = "101", enable = true } }; }
+
+        [Fact]
+        public void CopiesWithoutCallerJudgeTheSampleOwnHistory()
+        {
+            // sample 201 (database id 1) of instrument 101 (database id 1): +2.5 SD, then nine at +1.5 SD
+            var history = Enumerable.Range(0, 10).Select(i => new Model.QcResult { Instrument_ID = 101, Sample_ID = 201, Test_Name_ID = 31, Result_SD = i == 0 ? 2.5 : 1.5 }).ToList();
+            foreach (var rule in new[] { "3:O:2_2s", "5:O:R_41s", "6:O:R_10s" })
+            {
+                int r = int.Parse(rule.Substring(0, 1));
+                var westgard = new Model.Westgard { R3 = r == 3, R5 = r == 5, R6 = r == 6 };
+                var pe = new WestgardBll().GetAPIResult(new AstmBeckmanPE.ResultModel { Result_SD = 2.5 }, Au01, Samples(), Program, Glu, westgard, history);
+                var abbott = new WestgardBll().GetAPIResult(new AstmAbbott.AbbottResultModel { Result_SD = 2.5 }, Au01, Samples(), Program, Glu, westgard, history);
+                Assert.Equal(rule + "|" + rule, r + ":" + pe.Comment + "|" + r + ":" + abbott.Comment);
+            }
+        }
+
+        [Fact]
+        public void SampleNumberWithoutEnabledSampleIsStillJudged()
+        {
+            var westgard = new Model.Westgard { R3 = true };
+            var pe = new WestgardBll().APIAddResult(new AstmBeckmanPE.ResultModel { Result_SD = 2.5 }, Au01, Samples(), "999999", Program, Glu, westgard, new List<Model.QcResult>());
+            Assert.Equal("0:W:1 2s", pe.sample_no + ":" + pe.comment);
+            var abbott = new WestgardBll().APIAddResultAbbott(new AstmAbbott.AbbottResultModel { Result_SD = 2.5 }, Au01, Samples(), "999999", Program, Glu, westgard, new List<Model.APIResult>());
+            Assert.Equal("0:W:1 2s", abbott.sample_no + ":" + abbott.comment);
+            var ams = new WestgardBll().APIAddResultAbbottAlinIQAMS(new AstmAbbottAlinIQAMS.AbbottResultModel { Result_SD = 2.5 }, Au01, Samples(), "999999", Program, Glu, westgard, new List<Model.APIResult>());
+            Assert.Equal("0:W:1 2s", ams.sample_no + ":" + ams.comment);
         }
     }
 }

@@ -89,6 +89,7 @@ namespace SmartQC.Tests.RunTasks
                 {
                     Utils.SetConfig("runtasktime", "23:59:59");
                     MQDownLoadService.Instance.StartGettingRunTasks();
+                    new MyRabbitMQ().SendJson(AppData.Instance.MQConn, queue, "{\"id\":"); // a malformed one first: the task after it is still saved
                     new MyRabbitMQ().SendJson(AppData.Instance.MQConn, queue,
                         "{\"id\":501,\"instrument_code\":101,\"sample_code\":201,\"test_program_code\":1001,\"lis_code\":\"GLU\",\"run_time\":\"2024-06-01 08:00:00\",\"is_run\":false,\"create_time\":\"2024-06-01 07:00:00\"}");
                     Thread.Sleep(2500);

@@ -134,11 +134,18 @@ namespace SmartQC.Tests.Services
                 "INSERT INTO Alert (SampleID,Description,AlertDate) VALUES ('900201','样本900201已有样本不一致',datetime('now','localtime')),"
                 + "('900202','条码读取错误',datetime('now','localtime')),('1234','样本1234已有样本不一致',datetime('now','localtime'))");
             string dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AlertSamples");
-            var before = Directory.Exists(dir) ? Directory.GetFiles(dir) : new string[0];
+            if (Directory.Exists(dir)) Directory.Delete(dir, true);
+            var before = new string[0];
             var msgs = new ConcurrentQueue<string>();
             using (new AppEnv().Start())
             {
                 Utils.SetConfig("EnableDeleteAlertSampleMonitor", "true");
+                // a round whose file cannot be written reports nothing saved and leaves the samples for the next round
+                File.WriteAllText(dir, "");
+                SelectAlertSampleMonitorService.Instance.Start(msgs.Enqueue);
+                Thread.Sleep(3000);
+                File.Delete(dir);
+                Assert.DoesNotContain(msgs, m => m.StartsWith("查询CNX不一致样本完成"));
                 SelectAlertSampleMonitorService.Instance.Start(msgs.Enqueue);
                 Until(() => msgs.Any(m => m.StartsWith("查询CNX不一致样本完成")));
                 Utils.SetConfig("EnableDeleteAlertSampleMonitor", "false"); // the loop ends at its next round
@@ -163,7 +170,7 @@ namespace SmartQC.Tests.Services
             Func<int, string> ago = h => DateTime.Now.AddHours(-h).ToString("yyyy-MM-dd HH:mm:ss");
             File.WriteAllLines(csv, new[] { "SEQ,DATETIME,UNIT,MESSAGE,CODE", "12," + ago(2) + ",IOM 1,Tube jam,E101", "11," + ago(72) + ",IOM 1,Door open,E102" });
             var e = ErrLogs(csv).Single();
-            Assert.Equal("3|12|IOM 1|Tube jam|E101", string.Join("|", e.automation_id, e.SEQ, e.Unit_Name, e.Message, e.Error_Code));
+            Assert.Equal("3|12|IOM 1|Tube jam|E101|" + ago(2), string.Join("|", e.automation_id, e.SEQ, e.Unit_Name, e.Message, e.Error_Code, e.Event_DateTime));
             File.WriteAllText(csv, "");
             Assert.Empty(ErrLogs(csv));
         }
@@ -179,7 +186,10 @@ namespace SmartQC.Tests.Services
                     Utils.SetConfig(kv.Split('=')[0], kv.Split('=')[1]);
                 DeleRMSScheduler.Instance.Start();
                 Until(() => env.Col("SELECT count(*) FROM beckman.TUBE") == "1");
-                await (await StdSchedulerFactory.GetDefaultScheduler()).DeleteJob(new JobKey("DELETERMS"));
+                var scheduler = await StdSchedulerFactory.GetDefaultScheduler();
+                DeleRMSScheduler.Instance.StopTaskScheduler();
+                Until(() => scheduler.IsShutdown, 5);
+                Assert.True(scheduler.IsShutdown);
                 Utils.SetConfig("ShareQcTube", "false");
                 Utils.SetConfig("DeleteRmsShareTubeDate", "false");
             }

@@ -16,7 +16,7 @@ namespace SmartQC.Tests.Startup
         private readonly AppEnv env = new AppEnv(configure: c =>
         {
             c["qc_instrument_list"] = "1,GLU,1,5,CREA,1,5;2,TSH,2,5";
-            c["donemessage_and_sample"] = "22掉瓶,900201;293故障,900203";
+            c["donemessage_and_sample"] = "900201,22掉瓶;900203,293故障";
             c["result_autocopy_tolis"] = true;
         });
         public void Dispose() { Utils.SetConfig("OnlyPrintBarcode", "false"); env.Dispose(); }

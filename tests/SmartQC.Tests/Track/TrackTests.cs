@@ -38,7 +38,7 @@ namespace SmartQC.Tests.Track
             {
                 c["connect_cnx"] = true; c["cnx_port"] = Port; c["cnx_vir_instrument_port"] = VirPort;
                 c["send_cancel_order"] = true; c["auto_retrive_code"] = "C201";
-                c["send_donemessage_bytrackmessage"] = true; c["donemessage_and_sample"] = "Sort Outlet,900201";
+                c["send_donemessage_bytrackmessage"] = true; c["donemessage_and_sample"] = "900201,Sort Outlet";
                 c["qc_instrument_list"] = "1,VAU1,1,1;2,VDXI,2,1";
                 c["circle_sample"] = true; c["circle_trackmessage"] = "Recheck"; c["max_circle"] = 1;
                 c["off_line_test"] = true; c["off_line_test_str"] = "HBA1C";
@@ -209,7 +209,8 @@ namespace SmartQC.Tests.Track
         public void M103OfCircleSampleAndOfflineTest()
         {
             env.Seed(Res, Sample(5, "C0001"), Ev(5, 1, 511, "09:00:00", "DXC700AU-1^1|1|101,102^2|0|GLU,A,VAU1^3"), Ev(5, 2, 132, "10:00:00", Arrival), Ev(5, 3, 132, "11:00:00", Arrival),
-                Sample(6, "OFF001"), Ev(6, 4, 511, "09:00:00", "AU5800^1|1|101,201^2|0|GLU,HBA1C^2"), "INSERT INTO ChemCode VALUES ('101','GLU'),('201','HBA1C')");
+                Sample(6, "OFF001"), Ev(6, 4, 511, "09:00:00", "AU5800^1|1|101,201^2|0|GLU,HBA1C^2"), "INSERT INTO ChemCode VALUES ('101','GLU'),('201','HBA1C')",
+                Sample(7, "OFF002"), Ev(7, 5, 511, "09:00:00", "DXC700AU-1^1|1|101,102^2|0|GLU,VAU1^2"));
             using (var p = Vir())
             using (var c = Track())
             {
@@ -221,6 +222,9 @@ namespace SmartQC.Tests.Track
                 // an off-line test (HBA1C) at position 2 (appSettings "2" = AU5800): TestDone of the programmed codes' ChemCode acronyms
                 Ack(c, Frame(M103("OFF001", 7, 2, "AU5800")));
                 Assert.Equal(Bin(108, 7713, 1122, 2, 2, A("", 4), 0, 2, A("OFF001", 32), 0, A("GLU", 16), 0, A("HBA1C", 16), 0), Read(p, "OFF001"));
+                // one with only the virtual test of the instrument at position 1: TestDone of that test at that position
+                Ack(c, Frame(M103("OFF002", 7, 1, "DXC700AU-1")));
+                Assert.Equal(Bin(88, 7713, 1122, 1, 1, A("", 4), 0, 1, A("OFF002", 32), 0, A("VAU1", 16), 0), Read(p, "OFF002"));
                 Assert.Equal(Bin(108, 7713, 1122, 6, 1, A("0099", 4), 10, 2, A("C0001", 32), 0, A("GLU", 16), 0, A("VAU1", 16), 0), Read(p, "C0001", 40));
             }
         }

@@ -369,7 +369,7 @@ namespace AstmBeckmanPE
             public string ReceiverID { get; set; }
             public string H11 { get; set; }
             public string ProcessingID { get; set; } // Here send Always should be set to ‘P’ (‘Q’ if it doesn’t work)
-            public int VersionNumber { get; set; }
+            public string VersionNumber { get; set; }
         }
         public class Patient
         {

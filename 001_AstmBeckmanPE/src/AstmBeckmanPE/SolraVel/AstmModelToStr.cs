@@ -171,7 +171,7 @@ namespace AstmBeckmanPE.SolraVel
                 CollectionEndTime = "",
                 CollectionVolume = "",
                 ColectorID = "",
-                ActionCode = (string.IsNullOrEmpty(actionCode) ? "A|C|N|" : actionCode),
+                ActionCode = (string.IsNullOrEmpty(actionCode) ? "A" : actionCode),
                 DangerCode = "",
                 RelevantClinicalInformation = "",
                 DateTimeSpecimenReceived = "",

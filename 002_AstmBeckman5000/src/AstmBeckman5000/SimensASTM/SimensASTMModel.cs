@@ -92,7 +92,7 @@ namespace AstmBeckman5000
             ///Result Update: 1394-97 (previous structure was E1394-97)
             ///         Result Inquiry:1
             /// </summary>
-            public int VersionNumber { get; set; }
+            public string VersionNumber { get; set; }
 
         }
 

@@ -32,13 +32,13 @@ namespace Bll.HL7
                 mSH.MessageControlID = int.Parse(ms[9]);
                 mSH.ProcessingID = ms[10];
                 mSH.VersionID = ms[11];
-                mSH.SequenceNumber = ms[12];
-                mSH.ContinuationPointer = ms[13];
-                mSH.AcceptAcknowledgmentType = ms[14];
-                mSH.ApplicationAcknowledgmentType = ms[15];
-                mSH.CountryCode = ms[16];
-                mSH.CharacterSet = ms[17];
-                mSH.PrincipalLanguageOfMessage = ms[18];
+                mSH.SequenceNumber = ms.Length > 12 ? ms[12] : null;
+                mSH.ContinuationPointer = ms.Length > 13 ? ms[13] : null;
+                mSH.AcceptAcknowledgmentType = ms.Length > 14 ? ms[14] : null;
+                mSH.ApplicationAcknowledgmentType = ms.Length > 15 ? ms[15] : null;
+                mSH.CountryCode = ms.Length > 16 ? ms[16] : null;
+                mSH.CharacterSet = ms.Length > 17 ? ms[17] : null;
+                mSH.PrincipalLanguageOfMessage = ms.Length > 18 ? ms[18] : null;
             }
             return mSH;
         }
@@ -63,9 +63,9 @@ namespace Bll.HL7
                     oBR_02.FillerOrderNumber = ms[3];
                     oBR_02.UniversalServiceID = ms[4];
                     oBR_02.Priority = ms[5];
-                    oBR_02.RequestedDateTime = DateTime.ParseExact(ms[6], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    if (!string.IsNullOrEmpty(ms[6])) oBR_02.RequestedDateTime = DateTime.ParseExact(ms[6], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                     oBR_02.ObservationDateTime = DateTime.ParseExact(ms[7], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                    oBR_02.ObservationEndDateTime = DateTime.ParseExact(ms[8], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    if (!string.IsNullOrEmpty(ms[8])) oBR_02.ObservationEndDateTime = DateTime.ParseExact(ms[8], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                     oBR_02.CollectionVolume = ms[9];
                     oBR_02.CollectorIdentifier = ms[10];
                     oBR_02.SpecimenActionCode = ms[11];
@@ -79,12 +79,12 @@ namespace Bll.HL7
                     oBR_02.PlacerField2 = ms[19];
                     oBR_02.FillerField1 = ms[20];
                     oBR_02.FillerField2 = ms[21];
-                    oBR_02.ResultRptStatusChangeDateTime = DateTime.ParseExact(ms[22], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    if (!string.IsNullOrEmpty(ms[22])) oBR_02.ResultRptStatusChangeDateTime = DateTime.ParseExact(ms[22], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                     oBR_02.ChargeToPractice = ms[23];
                     oBR_02.DiagnosticServSectID = ms[24];
                     oBR_02.ResultStatus = ms[25];
                     oBR_02.ParentResult = ms[26];
-                    oBR_02.QuantityTiming = DateTime.ParseExact(ms[27], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    if (!string.IsNullOrEmpty(ms[27])) oBR_02.QuantityTiming = DateTime.ParseExact(ms[27], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                     oBR_02.ResultCopiesTo = ms[28];
                     oBR_02.Parent = ms[29];
                     oBR_02.TransportationMode = ms[30];
@@ -126,9 +126,9 @@ namespace Bll.HL7
                     oBR_02.FillerOrderNumber = ms[3];
                     oBR_02.UniversalServiceID = ms[4];
                     oBR_02.Priority = ms[5];
-                    oBR_02.RequestedDateTime = DateTime.ParseExact(ms[6], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    if (!string.IsNullOrEmpty(ms[6])) oBR_02.RequestedDateTime = DateTime.ParseExact(ms[6], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                     oBR_02.ObservationDateTime = DateTime.ParseExact(ms[7], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                    oBR_02.ObservationEndDateTime = DateTime.ParseExact(ms[8], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    if (!string.IsNullOrEmpty(ms[8])) oBR_02.ObservationEndDateTime = DateTime.ParseExact(ms[8], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                     oBR_02.CollectionVolume = ms[9];
                     oBR_02.CollectorIdentifier = ms[10];
                     oBR_02.SpecimenActionCode = ms[11];
@@ -167,7 +167,7 @@ namespace Bll.HL7
                     oBX.ObserveResultStatus = ms[11];
                     oBX.DateLastObserveNormalValues = ms[12];
                     oBX.UserDefinedAccessChecks = ms[13];
-                    oBX.DateTimeOfTheObservation = DateTime.ParseExact(ms[14], "yyyyMMddHHmm", System.Globalization.CultureInfo.CurrentCulture);
+                    if (!string.IsNullOrEmpty(ms[14])) oBX.DateTimeOfTheObservation = DateTime.ParseExact(ms[14], "yyyyMMddHHmm", System.Globalization.CultureInfo.CurrentCulture);
                     oBX.ProducersID = ms[15];
                     oBX.ResponsibleObserver = ms[16];
                     oBX.ObservationMethod = ms[17];
@@ -196,7 +196,7 @@ namespace Bll.HL7
                     qRD.QueryPriority = ms[3];
                     qRD.QueryID = ms[4];
                     qRD.DeferredResponseType = ms[5];
-                    qRD.DeferredResponseDateTime = DateTime.ParseExact(ms[6], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    if (!string.IsNullOrEmpty(ms[6])) qRD.DeferredResponseDateTime = DateTime.ParseExact(ms[6], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                     qRD.QuantityLimitedRequest = ms[7];
                     qRD.WhoSubjectFilter = ms[8];
                     qRD.WhatSubjectFilter = ms[9];
@@ -228,7 +228,7 @@ namespace Bll.HL7
                     oBX.AlternatePatientID = ms[4];
                     oBX.PatientName = ms[5];
                     oBX.MothersMaidenName = ms[6];
-                    oBX.DateTimeofBirth = DateTime.ParseExact(ms[7], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    if (!string.IsNullOrEmpty(ms[7])) oBX.DateTimeofBirth = DateTime.ParseExact(ms[7], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                     oBX.Sex = ms[8];
                     oBX.PatientAlias = ms[9];
                     oBX.Race = ms[10];
@@ -250,7 +250,7 @@ namespace Bll.HL7
                     oBX.Citizenship = ms[26];
                     oBX.VeteransMilitaryStatus = ms[27];
                     oBX.Nationality = ms[28];
-                    oBX.PatientDeathDateAndTime = DateTime.ParseExact(ms[29], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    if (!string.IsNullOrEmpty(ms[29])) oBX.PatientDeathDateAndTime = DateTime.ParseExact(ms[29], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                     oBX.PatientDeathIndicator = ms[30];
                 }
             }
@@ -301,12 +301,12 @@ namespace Bll.HL7
                     pV1.ContractPeriod = ms[27];
                     pV1.InterestCode = ms[28];
                     pV1.TransferToBadDebtCode = ms[29];
-                    pV1.TransferToBadDebtDate = DateTime.ParseExact(ms[30], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    if (!string.IsNullOrEmpty(ms[30])) pV1.TransferToBadDebtDate = DateTime.ParseExact(ms[30], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                     pV1.BadDebtAgencyCode = ms[31];
                     pV1.BadDebtTransferAmount = ms[32];
                     pV1.BadDebtRecoveryAmount = ms[33];
                     pV1.DeleteAccountIndicator = ms[34];
-                    pV1.DeleteAccountDate = DateTime.ParseExact(ms[35], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    if (!string.IsNullOrEmpty(ms[35])) pV1.DeleteAccountDate = DateTime.ParseExact(ms[35], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                     pV1.DischargeDisposition = ms[36];
                     pV1.DischargedToLocation = ms[37];
                     pV1.DietType = ms[38];
@@ -315,8 +315,8 @@ namespace Bll.HL7
                     pV1.AccountStatus = ms[41];
                     pV1.PendingLocation = ms[42];
                     pV1.PriorTemporaryLocation = ms[43];
-                    pV1.AdmitDateTime = DateTime.ParseExact(ms[44], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                    pV1.DischargeDateTime = DateTime.ParseExact(ms[45], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    if (!string.IsNullOrEmpty(ms[44])) pV1.AdmitDateTime = DateTime.ParseExact(ms[44], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    if (!string.IsNullOrEmpty(ms[45])) pV1.DischargeDateTime = DateTime.ParseExact(ms[45], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                     pV1.CurrentPatientBalance = ms[46];
                     pV1.TotalCharges = ms[47];
                     pV1.TotalAdjustments = ms[48];
@@ -344,8 +344,8 @@ namespace Bll.HL7
                 if (ms[0].Equals("QRF"))
                 {
                     oBX.WhereSubjectFilter = ms[1];
-                    oBX.WhenDataStartDateTime = DateTime.ParseExact(ms[2], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                    oBX.WhenDataEndDateTime = DateTime.ParseExact(ms[3], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    if (!string.IsNullOrEmpty(ms[2])) oBX.WhenDataStartDateTime = DateTime.ParseExact(ms[2], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    if (!string.IsNullOrEmpty(ms[3])) oBX.WhenDataEndDateTime = DateTime.ParseExact(ms[3], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                     oBX.WhatUserQualifier = ms[4];
                     oBX.OtherQRYSubjectFilter = ms[5];
                     oBX.WhichDateTimeQualifier = ms[6];
@@ -399,10 +399,10 @@ namespace Bll.HL7
                 {
                     mSA.AcknowledgmentCode = ms[1];
                     mSA.MessageControlID = int.Parse(ms[2]);
-                    mSA.TextMessage = ms[3];
-                    mSA.ExpectedSequenceNumber = ms[4];
-                    mSA.DelayedAcknowledgmentType = ms[5];
-                    switch (int.Parse(ms[6]))
+                    mSA.TextMessage = ms.Length > 3 ? ms[3] : null;
+                    mSA.ExpectedSequenceNumber = ms.Length > 4 ? ms[4] : null;
+                    mSA.DelayedAcknowledgmentType = ms.Length > 5 ? ms[5] : null;
+                    switch (ms.Length > 6 && ms[6] != "" ? int.Parse(ms[6]) : -1)
                     {
                         case 0:
                             mSA.ErrorCondition = GetEnumDescription(MSACode.MessageAccepted);

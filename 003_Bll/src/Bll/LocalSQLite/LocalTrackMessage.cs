@@ -51,7 +51,7 @@ namespace Bll.LocalSQLite
             strSql.Append("addTime=@addTime,");
             strSql.Append("updateTime=@updateTime,");
             strSql.Append("isUpload=@isUpload");
-            strSql.Append(" where ID=@ID and strftime('%Y-%m-%d', addTime) = strftime('%Y-%m-%d')");
+            strSql.Append(" where ID=@ID and strftime('%Y-%m-%d', addTime) = strftime('%Y-%m-%d', 'now', 'localtime')");
             SQLiteParameter[] parameters = {
 					new SQLiteParameter("@msgId", model.msgId),       
                     new SQLiteParameter("@automationCode", model.automationCode),
@@ -94,7 +94,7 @@ namespace Bll.LocalSQLite
             StringBuilder strSql = new StringBuilder();
             strSql.Append("select ID,msgId,automationCode,trackmessage,addTime,updateTime,isUpload ");
             strSql.Append(" from trackmessage ");
-            strSql.Append(" where strftime('%Y-%m-%d', addTime) = strftime('%Y-%m-%d')");
+            strSql.Append(" where strftime('%Y-%m-%d', addTime) = strftime('%Y-%m-%d', 'now', 'localtime')");
             List<Model.APIModel.LocalTrackMessage> list = new List<Model.APIModel.LocalTrackMessage>();
             System.Data.DataTable dt = Common.SQLiteHelper.ExecuteDataSet(connstr, strSql.ToString(), CommandType.Text).Tables[0];
             if (dt.Rows.Count > 0)

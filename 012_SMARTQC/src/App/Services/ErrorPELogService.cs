@@ -143,9 +143,9 @@ namespace SMARTQC.Services
                         {
                             automation_id = automationid,
                             SEQ = int.Parse(s[0].Trim()),
-                            Event_DateTime = !DateTime.TryParseExact(System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), "yyyyMMddHHmmss", CultureInfo.CurrentCulture, DateTimeStyles.None, out result)
-                            ? System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")
-                            : System.DateTime.ParseExact(System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), "yyyyMMddHHmmss", CultureInfo.CurrentCulture).ToString("yyyy-MM-dd HH:mm:ss"),
+                            Event_DateTime = !DateTime.TryParseExact(s[1].Trim(), "yyyyMMddHHmmss", CultureInfo.CurrentCulture, DateTimeStyles.None, out result)
+                            ? DateTime.Parse(s[1].Trim()).ToString("yyyy-MM-dd HH:mm:ss")
+                            : System.DateTime.ParseExact(s[1].Trim(), "yyyyMMddHHmmss", CultureInfo.CurrentCulture).ToString("yyyy-MM-dd HH:mm:ss"),
                             Unit_Name = s[2].Trim(),
                             Message = s[3].Trim(),
                             Error_Code = s[4].Trim()

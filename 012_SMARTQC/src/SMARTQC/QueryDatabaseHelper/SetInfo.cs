@@ -104,8 +104,8 @@ namespace SMARTQC
             txtErrorlogFileName.Text = Common.Utils.GetConfig("errorlogFileName") ?? "";
             checkisSendOneOutb.IsChecked = Common.Utils.GetConfig<bool>("isSendOneOutb", false);
             checkAutoSendBarcodeReadErrorToOutLet.IsChecked = Common.Utils.GetConfig<bool>("AutoSendBarcodeReadErrorToOutLet", false);
-            txtSqlSampleLocator.Text = Common.Utils.GetConfig("sqlSampleLocator") ?? "SELECT ID, SampleID, CurrentInstrument, CurrentUnit, DestinationInstrument, DestinationUnit,[When],DATEDIFF(MINUTE,[When],getdate())  as Pending  FROM SampleLocator where CurrentInstrument = 7 and CurrentUnit in (4,5,6) and DestinationInstrument = 15 and Pending = 1 and DATEDIFF(MINUTE,[When],getdate()) &gt; 40 and [When] &gt; CONVERT(varchar(10),getdate(),120)";
-            txtSqlProgrammation.Text = Common.Utils.GetConfig("sqlProgrammation") ?? "SELECT ProgID,Tubid,AnalyseurID,ProgDateTime,HQAnswer,lastdatetime,progtype,progstatus,sampleid,aliquotid,SourceModuleId FROM beckman.Programmation where DATEDIFF(Minute,progdatetime,getdate()) &lt; 400000 and AnalyseurID in (34,35,28)";
+            txtSqlSampleLocator.Text = Common.Utils.GetConfig("sqlSampleLocator") ?? "SELECT ID, SampleID, CurrentInstrument, CurrentUnit, DestinationInstrument, DestinationUnit,[When],DATEDIFF(MINUTE,[When],getdate())  as Pending  FROM SampleLocator where CurrentInstrument = 7 and CurrentUnit in (4,5,6) and DestinationInstrument = 15 and Pending = 1 and DATEDIFF(MINUTE,[When],getdate()) > 40 and [When] > CONVERT(varchar(10),getdate(),120)";
+            txtSqlProgrammation.Text = Common.Utils.GetConfig("sqlProgrammation") ?? "SELECT ProgID,Tubid,AnalyseurID,ProgDateTime,HQAnswer,lastdatetime,progtype,progstatus,sampleid,aliquotid,SourceModuleId FROM beckman.Programmation where DATEDIFF(Minute,progdatetime,getdate()) < 400000 and AnalyseurID in (34,35,28)";
         }
 
         /// <summary>
@@ -312,6 +312,16 @@ namespace SMARTQC
         private void CaptureInitialFormState()
             => _initialFormState = GetCurrentFormState();
 
+        private static readonly string[] ConnectionStringKeys = { "txtLocalSqliteConnStr", "txtRMConnStr", "txtConnStr" };
+
+        /// <summary>保存一部分后，只把这部分控件的当前值计入基准状态</summary>
+        private void CaptureSavedFormState(bool connectionStrings)
+        {
+            foreach (var kv in GetCurrentFormState())
+                if (ConnectionStringKeys.Contains(kv.Key) == connectionStrings)
+                    _initialFormState[kv.Key] = kv.Value;
+        }
+
         /// <summary>判断当前表单是否有未保存的更改</summary>
         private bool HasUnsavedChanges()
         {
@@ -359,10 +369,10 @@ namespace SMARTQC
             ["txtConnStr"]                              = txtConnStr.Text.Trim(),
         };
 
-        /// <summary>保存后直接关闭窗口，跳过关闭拦截</summary>
+        /// <summary>保存后直接关闭窗口，另一部分仍有未保存的变更时照常拦截提示</summary>
         private void CloseAfterSave()
         {
-            _isClosingAfterSave = true;
+            _isClosingAfterSave = !HasUnsavedChanges();
             this.Close();
         }
 
@@ -614,7 +624,7 @@ namespace SMARTQC
 
             if (savedItems.Count > 0)
             {
-                CaptureInitialFormState();  // 保存成功后更新基准状态
+                CaptureSavedFormState(false);  // 保存成功后更新基准状态（仅本部分）
                 if (showResultMessage)
                     MessageBox.Show("已成功保存以下配置项：\n" + string.Join("\n", savedItems), "提示信息", MessageBoxButton.OK, MessageBoxImage.Information);
                 if (closeWindow) CloseAfterSave();
@@ -725,7 +735,7 @@ namespace SMARTQC
                 {
                     configFile.Save(ConfigurationSaveMode.Modified);
                     ConfigurationManager.RefreshSection("connectionStrings");
-                    CaptureInitialFormState();  // 保存成功后更新基准状态（重建基准）
+                    CaptureSavedFormState(true);  // 保存成功后更新基准状态（仅连接字符串部分）
                     if (showResultMessage)
                         MessageBox.Show("已成功保存以下数据库连接配置：\n" + string.Join("\n", savedItems) + "\n\n注意：修改数据库连接后需要重启应用程序才能生效！", "提示信息", MessageBoxButton.OK, MessageBoxImage.Information);
                     if (closeWindow) CloseAfterSave();

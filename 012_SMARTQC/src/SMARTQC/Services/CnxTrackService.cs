@@ -683,7 +683,7 @@ namespace SMARTQC.Services
                     };
                     listinfo1.Add(info1);
                 }
-                RALMETECProtocolMessageService.Instance.SendTestDoneMessage(info.SampleID, 2, listinfo1, realInstrumentName_VirTestName.InstrumentType, UpdateMessage);//回复虚拟的样本完成信息
+                RALMETECProtocolMessageService.Instance.SendTestDoneMessage(info.SampleID, info.Position, listinfo1, realInstrumentName_VirTestName.InstrumentType, UpdateMessage);//回复虚拟的样本完成信息
                 UpdateMessage("【线外项目】离线模式下，样本号" + info.SampleID + "此样本只含有虚拟项目,只发虚拟项目完成消息");
                 return;
             }

@@ -4,6 +4,7 @@ using Model;
 using Model.APIModel;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Instrument = Model.APIModel.Instrument;
 
@@ -68,7 +69,7 @@ namespace SMARTQC.Services
                     return;
                 }
                 //z_sd的结果计算
-                if (tp.Range_ID > 0 && double.TryParse(rm.ResultValue, out double resultdata))
+                if (tp.Range_ID > 0 && double.TryParse(rm.ResultValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double resultdata))
                 {
                     double.TryParse(((resultdata - tp.Target) / tp.SD).ToString("0.00"), out double resultsd);
                     rm.Result_SD = resultsd;
@@ -92,9 +93,12 @@ namespace SMARTQC.Services
                     //更改这个testprogram的状态为重做
                     new TestProgramBll().UpdateTestProgramStatus("R", true, tp.test_program_code.ToString(), tp.Sample_ID.ToString(), AppData.Instance.DicGetHeaders);
                 }
-                string status = atmp.is_reject ? "O" : atmp.result_sd > 2 ? "W" : "I";
-                new TestProgramBll().UpdateTestProgramStatus(status, tp.Auto_Rerun, tp.test_program_code.ToString(), tp.Sample_ID.ToString(), AppData.Instance.DicGetHeaders);
-                logger.Info("更新TestProgram中" + tp.test_program_code + "," + tp.Sample_ID + "的result_status结果状态为\"" + status + "\"");
+                else//已发重做任务时保留重做状态
+                {
+                    string status = atmp.is_reject ? "O" : atmp.result_sd > 2 ? "W" : "I";
+                    new TestProgramBll().UpdateTestProgramStatus(status, tp.Auto_Rerun, tp.test_program_code.ToString(), tp.Sample_ID.ToString(), AppData.Instance.DicGetHeaders);
+                    logger.Info("更新TestProgram中" + tp.test_program_code + "," + tp.Sample_ID + "的result_status结果状态为\"" + status + "\"");
+                }
                 if (new Bll.LocalSQLite.LocalResult().Add(atmp) > 0)
                 {
                     logger.Info("仪器: " + instrument.instrument_name + "对应质控品ID: " + sampleno + "项目名称：" + rm.TestName + "质控数据，写入数据，结果是：" + rm.ResultValue);

@@ -9,6 +9,7 @@ using NLog;
 using RMSBll;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -640,7 +641,7 @@ namespace SMARTQC.Services
 
 
                 //z_sd的结果计算
-                if (thistestprogram.Range_ID > 0 && double.TryParse(rm5000.ResultValue, out double resultdata))
+                if (thistestprogram.Range_ID > 0 && double.TryParse(rm5000.ResultValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double resultdata))
                 {
                     double resulttemp = (resultdata - thistestprogram.Target) / thistestprogram.SD;
                     double.TryParse(resulttemp.ToString("0.00"), out double resultsd);
@@ -665,6 +666,7 @@ namespace SMARTQC.Services
                     qcresult.AddRange(new QcResultBll().APIGetResultList(thisinstrument.instrument_code, other.qc_sample_code, currentqcleveltestitem.test_name_id.ToString(), rm5000.DateTimeTestCompleted.ToString(), AppData.Instance.DicGetHeaders));
                 APIResult atmp = new WestgardBll().APIAddResultDXA5000(rm5000, thisinstrument, AppData.Instance.QcSamples,
                     sampleno, thistestprogram, currentqcleveltestitem, currentwestgard, qcresult);
+                bool isRerun = false;
                 if (atmp.is_reject && qcsamples[0].only_send_vir == false && thistestprogram.Auto_Rerun == false)
                 {
                     if (currentwestgard.Auto_Rerun)
@@ -687,6 +689,7 @@ namespace SMARTQC.Services
                         new TestProgramBll().UpdateTestProgramStatus("R", true,
                             thistestprogram.test_program_code.ToString(),
                             thistestprogram.Sample_ID.ToString(), AppData.Instance.DicGetHeaders);
+                        isRerun = true;
                     }
                 }
                 else
@@ -695,7 +698,7 @@ namespace SMARTQC.Services
                                 thistestprogram.Auto_Rerun);
                 }
 
-                if (atmp.is_reject)
+                if (atmp.is_reject && !isRerun)//已发重做任务时保留重做状态
                 {
                     new TestProgramBll().UpdateTestProgramStatus("O", thistestprogram.Auto_Rerun,
                         thistestprogram.test_program_code.ToString(),
@@ -703,7 +706,7 @@ namespace SMARTQC.Services
                     logger.Info("更新TestProgram中" + thistestprogram.test_program_code.ToString() + "," +
                                 thistestprogram.Sample_ID.ToString() + "的result_status结果状态为\"O\"");
                 }
-                else
+                else if (!atmp.is_reject)
                 {
                     if (atmp.result_sd > 2)
                     {
@@ -799,7 +802,7 @@ namespace SMARTQC.Services
 
 
                 //z_sd的结果计算
-                if (currenttestprogram.Range_ID > 0 && double.TryParse(rm.ResultValue, out double resultdata))
+                if (currenttestprogram.Range_ID > 0 && double.TryParse(rm.ResultValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double resultdata))
                 {
                     double resulttemp = (resultdata - currenttestprogram.Target) / currenttestprogram.SD;
                     double.TryParse(resulttemp.ToString("0.00"), out double resultsd);
@@ -824,6 +827,7 @@ namespace SMARTQC.Services
                     qcresult.AddRange(new QcResultBll().APIGetResultList(currentInstrument.instrument_code, other.qc_sample_code, currentqcleveltestitem.test_name_id.ToString(), rm.DateTimeTestCompleted.ToString(), AppData.Instance.DicGetHeaders));
                 APIResult atmp = new WestgardBll().APIAddResult(rm, currentInstrument, AppData.Instance.QcSamples,
                     sampleno, currenttestprogram, currentqcleveltestitem, currentwestgard, qcresult);
+                bool isRerun = false;
                 if (atmp.is_reject && qcsamples[0].only_send_vir == false && currenttestprogram.Auto_Rerun == false)
                 {
                     if (currentwestgard.Auto_Rerun)
@@ -846,6 +850,7 @@ namespace SMARTQC.Services
                         new TestProgramBll().UpdateTestProgramStatus("R", true,
                             currenttestprogram.test_program_code.ToString(),
                             currenttestprogram.Sample_ID.ToString(), AppData.Instance.DicGetHeaders);
+                        isRerun = true;
                     }
                 }
                 else
@@ -854,7 +859,7 @@ namespace SMARTQC.Services
                                 currenttestprogram.Auto_Rerun);
                 }
 
-                if (atmp.is_reject)
+                if (atmp.is_reject && !isRerun)//已发重做任务时保留重做状态
                 {
                     new TestProgramBll().UpdateTestProgramStatus("O", currenttestprogram.Auto_Rerun,
                         currenttestprogram.test_program_code.ToString(),
@@ -862,7 +867,7 @@ namespace SMARTQC.Services
                     logger.Info("更新TestProgram中" + currenttestprogram.test_program_code.ToString() + "," +
                                 currenttestprogram.Sample_ID.ToString() + "的result_status结果状态为\"O\"");
                 }
-                else
+                else if (!atmp.is_reject)
                 {
                     if (atmp.result_sd > 2)
                     {
@@ -991,6 +996,7 @@ namespace SMARTQC.Services
                 APIResult atmp = new WestgardBll().APIAddResultSimens(rm, thisinstrument,
                     AppData.Instance.QcSamples,
                     sampleno, thistestprogram, currentqcleveltestitem, currentwestgard, qcresult);
+                bool isRerun = false;
                 if (atmp.is_reject && qcsamples[0].only_send_vir == false && thistestprogram.Auto_Rerun == false)
                 {
                     if (currentwestgard.Auto_Rerun)
@@ -1012,6 +1018,7 @@ namespace SMARTQC.Services
                         //更改这个testprogram的状态为重做
                         new TestProgramBll().UpdateTestProgramStatus("R", true, thistestprogram.test_program_code,
                             thistestprogram.Sample_ID.ToString(), AppData.Instance.DicGetHeaders);
+                        isRerun = true;
                     }
                 }
                 else
@@ -1020,7 +1027,7 @@ namespace SMARTQC.Services
                                 thistestprogram.Auto_Rerun);
                 }
 
-                if (atmp.is_reject)
+                if (atmp.is_reject && !isRerun)//已发重做任务时保留重做状态
                 {
                     new TestProgramBll().UpdateTestProgramStatus("O", thistestprogram.Auto_Rerun,
                         thistestprogram.test_program_code,
@@ -1028,7 +1035,7 @@ namespace SMARTQC.Services
                     logger.Info("更新TestProgram中" + thistestprogram.ID.ToString() + "," +
                                 thistestprogram.Sample_ID.ToString() + "的result_status结果状态为\"O\"");
                 }
-                else
+                else if (!atmp.is_reject)
                 {
                     if (atmp.result_sd > 2)
                     {
@@ -1135,7 +1142,7 @@ namespace SMARTQC.Services
                 //开始计算z分数
 
                 //z_sd的结果计算
-                if (thistestprogram.Range_ID > 0 && double.TryParse(rm.DataorMeasurementValue, out double resultdata))
+                if (thistestprogram.Range_ID > 0 && double.TryParse(rm.DataorMeasurementValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double resultdata))
                 {
                     double resulttemp = (resultdata - thistestprogram.Target) / thistestprogram.SD;
                     double.TryParse(resulttemp.ToString("0.00"), out double resultsd);
@@ -1155,6 +1162,7 @@ namespace SMARTQC.Services
                     qcresult.AddRange(new QcResultBll().APIGetResultList(thisinstrument.instrument_code, other.qc_sample_code, currentqcleveltestitem.test_name_id.ToString(), rm.DateTimeTestCompleted.ToString(), AppData.Instance.DicGetHeaders));
                 APIResult atmp = new WestgardBll().APIAddResultSolraVel(rm, thisinstrument, AppData.Instance.QcSamples,
                     sampleno, thistestprogram, currentqcleveltestitem, currentwestgard, qcresult);
+                bool isRerun = false;
                 if (atmp.is_reject && qcsamples[0].only_send_vir == false && thistestprogram.Auto_Rerun == false)
                 {
                     if (currentwestgard.Auto_Rerun)
@@ -1167,25 +1175,26 @@ namespace SMARTQC.Services
                         else
                         {
 
-                            ReturnJson rj = new RunTaskBll().APIPostRunTask(thisinstrument.id.ToString(), qcsamples[0].qc_sample_code.ToString(),
+                            ReturnJson rj = new RunTaskBll().APIPostRunTask(thisinstrument.instrument_code, qcsamples[0].qc_sample_code.ToString(),
                                 thistestprogram.test_program_code.ToString(), thistestprogram.Lis_Code, thistestprogram.First_Run_Time.ToString(), AppData.Instance.DicGetHeaders);
                             logger.Info(rj.msg);
 
                         }
                         //更改这个testprogram的状态为重做
                         new TestProgramBll().UpdateTestProgramStatus("R", true, thistestprogram.test_program_code.ToString(), thistestprogram.Sample_ID.ToString(), AppData.Instance.DicGetHeaders);
+                        isRerun = true;
                     }
                 }
                 else
                 {
                     logger.Info("质控不会重做，因为" + atmp.is_reject + "," + qcsamples[0].only_send_vir + "," + thistestprogram.Auto_Rerun);
                 }
-                if (atmp.is_reject)
+                if (atmp.is_reject && !isRerun)//已发重做任务时保留重做状态
                 {
                     new TestProgramBll().UpdateTestProgramStatus("O", thistestprogram.Auto_Rerun, thistestprogram.test_program_code.ToString(), thistestprogram.Sample_ID.ToString(), AppData.Instance.DicGetHeaders);
                     logger.Info("更新TestProgram中" + thistestprogram.test_program_code.ToString() + "," + thistestprogram.Sample_ID.ToString() + "的result_status结果状态为\"O\"");
                 }
-                else
+                else if (!atmp.is_reject)
                 {
                     if (atmp.result_sd > 2)
                     {

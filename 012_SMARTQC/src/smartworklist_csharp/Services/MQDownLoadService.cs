@@ -118,11 +118,18 @@ namespace SMARTQC.Services
 
                             foreach (var item in messageList)
                             {
-                                logger.Info("================================打印mq质控任务：" + item +
-                                            "==========================");
-                                var newRunTask = (RunTask)new JsonToModel<RunTask>().GetJsonBaseFromJson(item);
-                                logger.Info($"打印mq质控任务：{newRunTask},接下来保存到本地数据库中。");
-                                new LocalRunTask().Add(newRunTask);
+                                try
+                                {
+                                    logger.Info("================================打印mq质控任务：" + item +
+                                                "==========================");
+                                    var newRunTask = (RunTask)new JsonToModel<RunTask>().GetJsonBaseFromJson(item);
+                                    logger.Info($"打印mq质控任务：{newRunTask},接下来保存到本地数据库中。");
+                                    new LocalRunTask().Add(newRunTask);
+                                }
+                                catch (Exception ex)
+                                {
+                                    logger.Error(ex, "保存mq质控任务时发生错误：" + item);
+                                }
                             }
                         }
 

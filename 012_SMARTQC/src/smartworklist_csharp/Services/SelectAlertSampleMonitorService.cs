@@ -259,6 +259,7 @@ namespace SMARTQC.Services
             catch (Exception ex)
             {
                 logger.Error(ex, "保存告警样本数据到文件时发生错误");
+                throw; // 未保存的样本不记为已处理，下次再导出
             }
         }
 

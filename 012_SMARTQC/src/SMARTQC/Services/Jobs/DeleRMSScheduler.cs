@@ -45,7 +45,7 @@ namespace SMARTQC.Services
             logger.Info("共享质控管{},自动删除Remisol数据{rms}", Utils.GetConfig<bool>("ShareQcTube", false), Utils.GetConfig<bool>("DeleteRmsShareTubeDate", false));
             // 定时删除Remisol中已完成试管的任务（关联原有任务保持不变）
             logger.Info("自动定时删除RMS样本信息计划启动。");
-            IScheduler deleteScheduler = StdSchedulerFactory.GetDefaultScheduler().Result;
+            IScheduler deleteScheduler = _scheduler = StdSchedulerFactory.GetDefaultScheduler().Result;
             IJobDetail deleteJob = JobBuilder.Create<SMARTQC.Services.Jobs.AutoDeleteQcSampleRMSJob>()
                 .WithIdentity("DELETERMS")
                 .Build();

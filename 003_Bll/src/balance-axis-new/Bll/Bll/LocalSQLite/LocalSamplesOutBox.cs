@@ -22,7 +22,7 @@ namespace Bll.LocalSQLite
 
         public bool IsExist(int instrumentCode, string sampleNo)
         {
-            string strSql = @"select * from sampleOutBox where instrumentCode=@instrumentCode and sampleNo=@sampleNo  and strftime('%Y-%m-%d', addTime) = strftime('%Y-%m-%d')";//sqllite
+            string strSql = @"select * from sampleOutBox where instrumentCode=@instrumentCode and sampleNo=@sampleNo  and strftime('%Y-%m-%d', addTime) = strftime('%Y-%m-%d', 'now', 'localtime')";//sqllite
 
             SQLiteParameter[] sqlparas = new SQLiteParameter[2];
             sqlparas[0] = new SQLiteParameter("@instrumentCode", instrumentCode);
@@ -33,7 +33,7 @@ namespace Bll.LocalSQLite
 
         public bool HasSampleNotOutBox(int instrumentCode, string sampleNo)
         {
-            string strSql = @"select * from sampleOutBox where instrumentCode=@instrumentCode and sampleNo=@sampleNo and isOutBox=0 and strftime('%Y-%m-%d', addTime) = strftime('%Y-%m-%d')";//sqllite
+            string strSql = @"select * from sampleOutBox where instrumentCode=@instrumentCode and sampleNo=@sampleNo and isOutBox=0 and strftime('%Y-%m-%d', addTime) = strftime('%Y-%m-%d', 'now', 'localtime')";//sqllite
 
             SQLiteParameter[] sqlparas = new SQLiteParameter[2];
             sqlparas[0] = new SQLiteParameter("@instrumentCode", instrumentCode);
@@ -60,7 +60,7 @@ namespace Bll.LocalSQLite
 
         public bool Update(Model.APIModel.LocalOutBoxSamples model)
         {
-            string strSql = @"update sampleOutBox set instrumentCode=@instrumentCode,sampleNo=@sampleNo,addTime=@addTime,updateTime=@updateTime,isOutBox=@isOutBox where ID=@ID and strftime('%Y-%m-%d', addTime) = strftime('%Y-%m-%d')";
+            string strSql = @"update sampleOutBox set instrumentCode=@instrumentCode,sampleNo=@sampleNo,addTime=@addTime,updateTime=@updateTime,isOutBox=@isOutBox where ID=@ID and strftime('%Y-%m-%d', addTime) = strftime('%Y-%m-%d', 'now', 'localtime')";
 
             SQLiteParameter[] parameters =
             {
@@ -92,10 +92,11 @@ namespace Bll.LocalSQLite
             return model;
         }
 
-        public Model.APIModel.LocalOutBoxSamples GetModel(string sampleNo)
+        public Model.APIModel.LocalOutBoxSamples GetModel(int instrumentCode, string sampleNo)
         {
-            string strSql = @"select ID,instrumentCode,sampleNo,addTime,updateTime,isOutBox from sampleOutBox where sampleNo=@sampleNo and strftime('%Y-%m-%d', addTime) = strftime('%Y-%m-%d')";
+            string strSql = @"select ID,instrumentCode,sampleNo,addTime,updateTime,isOutBox from sampleOutBox where instrumentCode=@instrumentCode and sampleNo=@sampleNo and strftime('%Y-%m-%d', addTime) = strftime('%Y-%m-%d', 'now', 'localtime')";
             SQLiteParameter[] parameters = {
+                    new SQLiteParameter("@instrumentCode", instrumentCode),
                     new SQLiteParameter("@sampleNo", sampleNo)
                 };
 
@@ -111,7 +112,7 @@ namespace Bll.LocalSQLite
 
         public List<Model.APIModel.LocalOutBoxSamples> GetModelList()
         {
-            string strSql = @"select ID,instrumentCode,sampleNo,addTime,updateTime,isOutBox from sampleOutBox where strftime('%Y-%m-%d', addTime) = strftime('%Y-%m-%d')";
+            string strSql = @"select ID,instrumentCode,sampleNo,addTime,updateTime,isOutBox from sampleOutBox where strftime('%Y-%m-%d', addTime) = strftime('%Y-%m-%d', 'now', 'localtime')";
             List<Model.APIModel.LocalOutBoxSamples> models = new List<Model.APIModel.LocalOutBoxSamples>();
             DataTable dt = SQLiteHelper.ExecuteDataSet(connstr, strSql, CommandType.Text).Tables[0];
             if (dt.Rows.Count > 0)
@@ -134,7 +135,7 @@ namespace Bll.LocalSQLite
         {
             if(IsExist(instrumentCode, sampleNo))
             {
-                var model= GetModel(sampleNo);
+                var model= GetModel(instrumentCode, sampleNo);
                 model.isOutBox = isOutBox;
                 model.updateTime = DateTime.Now;
                 var b = Update(model);

@@ -91,8 +91,11 @@ namespace Common
             lock (locker)
             {
                 CacheItem item;
-                if (items.TryGetValue(key, out item) && items.Remove(key))
+                if (items.TryGetValue(key, out item))
+                {
+                    items.Remove(key);
                     Save(item.File);
+                }
             }
         }
 

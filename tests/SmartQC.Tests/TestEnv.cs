@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Globalization;
 using System.IO;
 using System.Runtime.InteropServices;
 using Xunit;
@@ -25,7 +26,8 @@ namespace SmartQC.Tests
         [DllImport("libc")] static extern int unsetenv(string name);
         [DllImport("libc")] static extern void tzset();
 
-        static void SetTimeZone(string tz)
+        /// <summary>Sets this process's local time zone, for .NET and for the C library; null restores the machine's.</summary>
+        public static void SetTimeZone(string tz)
         {
             Environment.SetEnvironmentVariable("TZ", tz);
             if (tz == null) unsetenv("TZ"); else setenv("TZ", tz, 1);
@@ -40,6 +42,18 @@ namespace SmartQC.Tests
             SetTimeZone(DateTime.UtcNow.Hour >= 11 ? "Etc/GMT-14" : "Etc/GMT+12");
             try { action(); }
             finally { SetTimeZone(tz); }
+        }
+
+        /// <summary>Runs the action in a culture that writes decimals with ',' and groups with '.'.</summary>
+        public static void InCommaCulture(Action action)
+        {
+            var culture = CultureInfo.CurrentCulture;
+            var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            comma.NumberFormat.NumberGroupSeparator = ".";
+            CultureInfo.CurrentCulture = comma;
+            try { action(); }
+            finally { CultureInfo.CurrentCulture = culture; }
         }
 
         public static string TempDir()

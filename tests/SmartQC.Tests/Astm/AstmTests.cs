@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -83,23 +82,11 @@ namespace SmartQC.Tests.Astm
             Assert.Equal(12.5, new AstmBeckman5000.AstmFileToModel().ResultFileToModelSimens(r, false).DataValue);
 
             // on a machine whose culture writes decimals with a comma the instrument's "12.5" is still 12.5
-            var culture = CultureInfo.CurrentCulture;
-            CultureInfo.CurrentCulture = Comma();
-            try
+            TestEnv.InCommaCulture(() =>
             {
                 Assert.Equal(12.5, new AstmBeckmanPE.AstmFileToModel().ResultFileToModelSimens(r, false).DataValue);
                 Assert.Equal(12.5, new AstmBeckman5000.AstmFileToModel().ResultFileToModelSimens(r, false).DataValue);
-            }
-            finally { CultureInfo.CurrentCulture = culture; }
-        }
-
-        /// <summary>A culture with ',' as decimal and '.' as group separator.</summary>
-        internal static CultureInfo Comma()
-        {
-            var c = (CultureInfo)CultureInfo.InvariantCulture.Clone();
-            c.NumberFormat.NumberDecimalSeparator = ",";
-            c.NumberFormat.NumberGroupSeparator = ".";
-            return c;
+            });
         }
 
         [Fact]

@@ -219,10 +219,7 @@ namespace SmartQC.Tests.Results
                     // on a machine whose culture writes decimals with a comma the instrument's "5.6" is still 5.6
                     lock (api.SyncRoot) api.Collection("results").Clear();
                     new LocalResult().ClearResult();
-                    var culture = System.Globalization.CultureInfo.CurrentCulture;
-                    System.Globalization.CultureInfo.CurrentCulture = SmartQC.Tests.Astm.AstmTests.Comma();
-                    try { Flow.Analyse(type, "5.6"); }
-                    finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+                    TestEnv.InCommaCulture(() => Flow.Analyse(type, "5.6"));
                     Assert.Equal(type + ":QC OK", type + ":" + new LocalResult().IListResult(101).Single().comment);
                 }
             }
@@ -247,8 +244,7 @@ namespace SmartQC.Tests.Results
             // the cleanup runs only after 23:00 local time: move this process's clock into that hour by its time zone
             int off = (23 - DateTime.UtcNow.AddSeconds(15).Hour + 24) % 24;
             if (off > 14) off -= 24;
-            Environment.SetEnvironmentVariable("TZ", "Etc/GMT" + (off > 0 ? "-" : "+") + Math.Abs(off));
-            TimeZoneInfo.ClearCachedData();
+            TestEnv.SetTimeZone("Etc/GMT" + (off > 0 ? "-" : "+") + Math.Abs(off));
             try
             {
                 ResultProcessor.Instance.RemoveStaleResults();
@@ -259,8 +255,7 @@ namespace SmartQC.Tests.Results
             }
             finally
             {
-                Environment.SetEnvironmentVariable("TZ", tz);
-                TimeZoneInfo.ClearCachedData();
+                TestEnv.SetTimeZone(tz);
                 Utils.SetConfig("clearDbAndResultFileMonth", "0");
                 Utils.SetConfig("bakResultPath", "QcResultFile");
                 Directory.Delete(dir, true); // the loop keeps running: leave it nothing to clean

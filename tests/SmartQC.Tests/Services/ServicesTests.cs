@@ -135,7 +135,6 @@ namespace SmartQC.Tests.Services
                 + "('900202','条码读取错误',datetime('now','localtime')),('1234','样本1234已有样本不一致',datetime('now','localtime'))");
             string dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AlertSamples");
             if (Directory.Exists(dir)) Directory.Delete(dir, true);
-            var before = new string[0];
             var msgs = new ConcurrentQueue<string>();
             using (new AppEnv().Start())
             {
@@ -150,7 +149,7 @@ namespace SmartQC.Tests.Services
                 Until(() => msgs.Any(m => m.StartsWith("查询CNX不一致样本完成")));
                 Utils.SetConfig("EnableDeleteAlertSampleMonitor", "false"); // the loop ends at its next round
             }
-            string text = File.ReadAllText(Directory.GetFiles(dir).Except(before).Single());
+            string text = File.ReadAllText(Directory.GetFiles(dir).Single());
             Assert.Contains("共 1 条记录", text);
             Assert.Contains("样本ID: 900201", text);
             Assert.Contains("BlobData (Base64): QUJD", text);

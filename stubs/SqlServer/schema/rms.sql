@@ -1,5 +1,5 @@
 -- Stand-in for the RMS/Remisol SQL Server database "RMConnStr", schema beckman: the tables and columns that
--- 011_RMSModel, TestProgBll, DelUpdateRemisolMethod and DeleteQcSampleBll (V8/V12) use, as plain SQLite DDL
+-- RMSModel, TestProgBll, DelUpdateRemisolMethod and DeleteQcSampleBll (V8/V12) use, as plain SQLite DDL
 -- (run with "beckman" attached). Declared types pick the TDS column types as in idc.sql.
 CREATE TABLE beckman.Programmation (ProgID INTEGER PRIMARY KEY, Tubid INT, AnalyseurID INT, ProgDateTime DATETIME2,
   HQAnswer INT, lastdatetime DATETIME2, progtype INT, progstatus INT, sampleid NVARCHAR(50), aliquotid NVARCHAR(50),

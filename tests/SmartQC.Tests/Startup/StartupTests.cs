@@ -119,7 +119,7 @@ namespace SmartQC.Tests.Startup
         {
             var dir = new DirectoryInfo(AppContext.BaseDirectory);
             while (!File.Exists(Path.Combine(dir.FullName, "SmartQC.sln"))) dir = dir.Parent;
-            var appXaml = System.Xml.Linq.XElement.Load(Path.Combine(dir.FullName, "012_SMARTQC/src/SMARTQC/App.xaml"));
+            var appXaml = System.Xml.Linq.XElement.Load(Path.Combine(dir.FullName, "SMARTQC/App.xaml"));
             string baml = Path.ChangeExtension((string)appXaml.Attribute("StartupUri"), ".baml").ToLowerInvariant();
             using (var stream = typeof(AppData).Assembly.GetManifestResourceStream("SMARTQC.g.resources"))
             using (var reader = new System.Resources.ResourceReader(stream))

@@ -40,9 +40,9 @@ namespace AstmBeckman5000
             bool IsConsult = false;
             byte[] msgRecByte = new byte[1024];
             List<string> msgRecList = new List<string>();
-            int a = 0;
-            bool source = true;
-            while(source)
+            int frameIndex = 0;
+            bool sending = true;
+            while(sending)
             {
                 //1、消息头
                 //1.1、发送询问
@@ -65,29 +65,29 @@ namespace AstmBeckman5000
                     //NAK：询问被拒绝则重新询问，帧被拒绝则重发该帧
                     if (msgRecByte[0] == 0x15)
                     {
-                        if (a == 0)
+                        if (frameIndex == 0)
                         {
                             IsConsult = false;
                             continue;
                         }
-                        a--;
+                        frameIndex--;
                     }
                     if (msgRecList.Count > 0)
                     {
-                        if (a == sendmsg.Length)
+                        if (frameIndex == sendmsg.Length)
                         {
                             socket.Send(new byte[] { 0x04 });
                             IsConsult = false;
-                            a = 0;
+                            frameIndex = 0;
                             msgRecList.Clear();
-                            source = false;
+                            sending = false;
                             Console.WriteLine("发送完毕[EOT]");
                         }
                         else
                         {
-                            socket.Send(Encoding.UTF8.GetBytes(sendmsg[a]));
-                            Console.WriteLine(sendmsg[a]);
-                            a++;
+                            socket.Send(Encoding.UTF8.GetBytes(sendmsg[frameIndex]));
+                            Console.WriteLine(sendmsg[frameIndex]);
+                            frameIndex++;
                         }
                     }
                   

@@ -58,22 +58,22 @@ namespace AstmBeckman5000
         }
         public string GetMessageString(MessageHeaderModel msh)
         {
-            List<string> model = new List<string>();
-            model.Add(msh.RecordIdentifier);
-            model.Add(msh.Delimiters);
-            model.Add(msh.MessageControlID);
-            model.Add(msh.AccessPassword);
-            model.Add(msh.SenderName);
-            model.Add(msh.SenderStreetAddress);
-            model.Add(msh.ReservedField);
-            model.Add(msh.SenderTelephoneNumber);
-            model.Add(msh.CharacteristicsofSender);
-            model.Add(msh.ReceiverID);
-            model.Add(msh.CommentSpecialInstructions);
-            model.Add(msh.ProcessingID);
-            model.Add(msh.VersionNumber);
-            model.Add(msh.DateTimeofMessage);
-            return   string.Join("|", model);
+            List<string> list = new List<string>();
+            list.Add(msh.RecordIdentifier);
+            list.Add(msh.Delimiters);
+            list.Add(msh.MessageControlID);
+            list.Add(msh.AccessPassword);
+            list.Add(msh.SenderName);
+            list.Add(msh.SenderStreetAddress);
+            list.Add(msh.ReservedField);
+            list.Add(msh.SenderTelephoneNumber);
+            list.Add(msh.CharacteristicsofSender);
+            list.Add(msh.ReceiverID);
+            list.Add(msh.CommentSpecialInstructions);
+            list.Add(msh.ProcessingID);
+            list.Add(msh.VersionNumber);
+            list.Add(msh.DateTimeofMessage);
+            return   string.Join("|", list);
         }
 
     }

@@ -47,7 +47,7 @@ namespace AstmBeckman5000
                msh.ReceiverID,
                msh.H11,
                msh.ProcessingID,
-               msh.VersionNumber.ToString()
+               msh.VersionNumber
             };
             return String.Join("|", list);
         }

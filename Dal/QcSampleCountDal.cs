@@ -11,8 +11,7 @@ namespace Dal
     {
         private QcSamplesCount DataRowToModel(DataRow row)
         {
-            QcSamplesCount samplesCount = new QcSamplesCount() { Qc_sample_code = (String)(MySql_Helper.FromDbValue(row["qc_sample_code"])), Samples_Count = int.Parse((MySql_Helper.FromDbValue(row["SamplesCount"]).ToString())) };
-            return samplesCount;
+            return new QcSamplesCount() { Qc_sample_code = (String)(MySql_Helper.FromDbValue(row["qc_sample_code"])), Samples_Count = int.Parse((MySql_Helper.FromDbValue(row["SamplesCount"]).ToString())) };
         }
 
         public List<QcSamplesCount> GetQcSamples(String sql, params MySqlParameter[] parameters)

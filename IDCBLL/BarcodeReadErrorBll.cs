@@ -15,8 +15,6 @@ namespace RALMETECBll
         }
         public IEnumerable<BarcodeReadError> GetBarcodeReadErrorList(string sql, params SqlParameter[] parameters)
         {
-            var barcoderolist = new List<BarcodeReadError>();
-
             return new BarcodeReadErrorDal().GetBarcodeErrorList(sql, parameters) as List<BarcodeReadError>;
 
 

@@ -12,7 +12,6 @@ namespace RALMETECBll
     {
         public List<TestDoneBody> GetTestDoneBodyList(string sql, params SqlParameter[] para)
         {
-            var listDone = new List<TestDoneBody>();
             return new GetTestNameListDal().GetTestDoneBodyList(sql, para) as List<TestDoneBody>;
         }
     }

@@ -39,26 +39,26 @@ namespace RALMETECBll
         public bool IsCircleSample(string sampleid, int maxcircle)
         {
             var list = new List<SampleCircle>();
-            var lists = new List<SampleCircle>();
+            var exceptList = new List<SampleCircle>();
             var dal = new SampleCircleDal();
             list = dal.GetSampleCircleModels(sampleid, sql);
-            lists = dal.GetSampleCircleModels(sampleid, sqlExcept);
+            exceptList = dal.GetSampleCircleModels(sampleid, sqlExcept);
             if (list == null)
             {
                 return false;
             }
             else
             {
-                if (lists != null)
+                if (exceptList != null)
                 {
-                    if (list.Count - lists.Count > maxcircle)
+                    if (list.Count - exceptList.Count > maxcircle)
                     {
                         return true;
                     }
                 }
                 else
                 {
-                    if (lists == null && list.Count > maxcircle)
+                    if (exceptList == null && list.Count > maxcircle)
                     {
                         return true;
                     }

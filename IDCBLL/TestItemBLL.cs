@@ -122,12 +122,12 @@ namespace RALMETECBll
                             new SqlParameter("@SampleID",strSampleID),
                            new SqlParameter("@InsName",strInsName)
                                };
-            var instrumentAndTestNames = dal.GetTestItemList(sql, pm) as List<TestItem>;//当前仪器的所有项目号的TestNumberLists
+            var testItems = dal.GetTestItemList(sql, pm) as List<TestItem>;//当前仪器的所有项目号的TestNumberLists
             var reportTestItems = new List<string>();
-            if (instrumentAndTestNames != null)
+            if (testItems != null)
             {
                 char[] splits = { ',', '^' };
-                string[] values = instrumentAndTestNames[0].Parameters.Split('|')[2].Split(splits, StringSplitOptions.RemoveEmptyEntries);//项目切割成数组，去记录中的数量
+                string[] values = testItems[0].Parameters.Split('|')[2].Split(splits, StringSplitOptions.RemoveEmptyEntries);//项目切割成数组，去记录中的数量
 
                 for (int k = 0; k < values.Length - 1; k++)
                 {

@@ -20,20 +20,20 @@ namespace RMSDal
 
         public IEnumerable<ProgrammationModel> GetProgrammations(string sql, params System.Data.SqlClient.SqlParameter[] parameters)
         {
-            var dtNotProg = new List<ProgrammationModel>();
+            var programmations = new List<ProgrammationModel>();
             var dt = Common.RmsSqlHelper.ExcuteDataTable(sql, parameters);
             if (dt.Rows.Count > 0)
             {
                 foreach (System.Data.DataRow item in dt.Rows)
                 {
-                    dtNotProg.Add(RowToModel(item));
+                    programmations.Add(RowToModel(item));
                 }
             }
             else
             {
-                dtNotProg = null;
+                programmations = null;
             }
-            return dtNotProg;
+            return programmations;
         }
     }
 }

@@ -44,12 +44,12 @@ namespace Bll
             if (dicHeaders.Length>0)
             {
                 var apiToClient = new GetModelFromJson<List<Model.APIModel.Automation>>();
-                getAutomationResult = ((Model.APIModel.JsonBaseData<List<Model.APIModel.Automation>>)apiToClient.GetJsonData(apiAddress, reqParamsDic, dicHeaders[0])).Data;
+                getAutomationResult = apiToClient.GetJsonData(apiAddress, reqParamsDic, dicHeaders[0]).Data;
             }
             else
             {
                 var apiToClient = new GetModelFromJson<List<Model.APIModel.Automation>>();
-                getAutomationResult = ((Model.APIModel.JsonBaseData<List<Model.APIModel.Automation>>)apiToClient.GetJsonData(apiAddress, reqParamsDic)).Data;
+                getAutomationResult = apiToClient.GetJsonData(apiAddress, reqParamsDic).Data;
             }
 
             if (getAutomationResult.Count > 0)

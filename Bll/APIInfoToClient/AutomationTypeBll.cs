@@ -41,12 +41,12 @@ namespace Bll
             if (dicHeaders.Length > 0)
             {
                 var apiToClient = new GetModelFromJson<Model.APIModel.AutoMationType>();
-                model = ((Model.APIModel.JsonBaseData<Model.APIModel.AutoMationType>)apiToClient.GetJsonData(apiAddress, reqParamsDic, dicHeaders[0])).Data;
+                model = apiToClient.GetJsonData(apiAddress, reqParamsDic, dicHeaders[0]).Data;
             }
             else
             {
                 var apiToClient = new GetModelFromJson<Model.APIModel.AutoMationType>();
-                model = ((Model.APIModel.JsonBaseData<Model.APIModel.AutoMationType>)apiToClient.GetJsonData(apiAddress, reqParamsDic)).Data;
+                model = apiToClient.GetJsonData(apiAddress, reqParamsDic).Data;
             }
 
             // 缓存结果（只有非空结果才缓存）

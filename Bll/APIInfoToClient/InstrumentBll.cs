@@ -103,12 +103,12 @@ namespace Bll
             if (dicHeaders.Length > 0)
             {
                 var apiToClient = new GetModelFromJson<List<Model.APIModel.Instrument>>();
-                model = ((Model.APIModel.JsonBaseData<List<Model.APIModel.Instrument>>)apiToClient.GetJsonData(apiAddress, reqParamsDic, dicHeaders[0])).Data;
+                model = apiToClient.GetJsonData(apiAddress, reqParamsDic, dicHeaders[0]).Data;
             }
             else
             {
                 var apiToClient = new GetModelFromJson<List<Model.APIModel.Instrument>>();
-                model = ((Model.APIModel.JsonBaseData<List<Model.APIModel.Instrument>>)apiToClient.GetJsonData(apiAddress, reqParamsDic)).Data;
+                model = apiToClient.GetJsonData(apiAddress, reqParamsDic).Data;
             }
 
             // 缓存结果（只有非空结果才缓存）
@@ -177,12 +177,12 @@ namespace Bll
             if (dicHeaders.Length > 0)
             {
                 var apiToClient = new GetModelFromJson<Model.InstrumentModel>();
-                instrumentModel = ((Model.APIModel.JsonBaseData<Model.InstrumentModel>)apiToClient.GetJsonData(apiAddress, reqParamsDic, dicHeaders[0])).Data;
+                instrumentModel = apiToClient.GetJsonData(apiAddress, reqParamsDic, dicHeaders[0]).Data;
             }
             else
             {
                 var apiToClient = new GetModelFromJson<Model.InstrumentModel>();
-                instrumentModel = ((Model.APIModel.JsonBaseData<Model.InstrumentModel>)apiToClient.GetJsonData(apiAddress, reqParamsDic)).Data;
+                instrumentModel = apiToClient.GetJsonData(apiAddress, reqParamsDic).Data;
             }
 
             // 缓存结果（只有非空结果才缓存）

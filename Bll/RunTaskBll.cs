@@ -18,18 +18,18 @@ namespace Bll
             rt.test_program_code = int.Parse(testprogramID);
             rt.lis_code = liscode;
             rt.run_time = runTime;
-            string aa = new ModelToJson<CreatRunTask>().ModelDataToJson(rt);
-            string cc;
+            string json = new ModelToJson<CreatRunTask>().ModelDataToJson(rt);
+            string response;
             if (dicHeaders.Length != 0)
             {
-                cc = Common.Utils.PostSubmit(url, aa, dicHeaders);
+                response = Common.Utils.PostSubmit(url, json, dicHeaders);
             }
             else
             {
-                cc = Common.Utils.PostSubmit(url, aa);
+                response = Common.Utils.PostSubmit(url, json);
             }
 
-            return (ReturnJson)new JsonToModel<ReturnJson>().GetJsonBaseFromJson(cc);
+            return (ReturnJson)new JsonToModel<ReturnJson>().GetJsonBaseFromJson(response);
         }
     }
 }

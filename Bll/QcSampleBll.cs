@@ -76,27 +76,27 @@ namespace Bll
 
             return keyBuilder.ToString();
         }
-        public string UpdateQCSampleRunCount(QCSample qcSamples, params Dictionary<string,string>[] dicHeaders)
+        public string UpdateQCSampleRunCount(QCSample qcSample, params Dictionary<string,string>[] dicHeaders)
         {
             string url = Common.Utils.GetConfig("ApiBaseUrl", "https://smartx.valvoto.com/smartqcApi/") + "/bus/qc/sample/updateRunCount";
             QCSampleUpdateModel qc = new QCSampleUpdateModel();
-            qc.qc_sample_code = int.Parse(qcSamples.qc_sample_code);
-            qc.instrument_id = int.Parse(qcSamples.instrument_code);
-            qc.run_count = qcSamples.run_count;
-            qc.retrive_status = qcSamples.retrive_status;
+            qc.qc_sample_code = int.Parse(qcSample.qc_sample_code);
+            qc.instrument_id = int.Parse(qcSample.instrument_code);
+            qc.run_count = qcSample.run_count;
+            qc.retrive_status = qcSample.retrive_status;
             string json = new ModelToJson<QCSampleUpdateModel>().ModelDataToJson(qc);
-            string myStr;
+            string response;
             if(dicHeaders.Length != 0)
             {
-                myStr = Common.Utils.PostSubmit(url, json, dicHeaders);
+                response = Common.Utils.PostSubmit(url, json, dicHeaders);
             }
             else
             {
-                myStr = Common.Utils.PostSubmit(url, json);
+                response = Common.Utils.PostSubmit(url, json);
             }
             // 运行次数已更新，该仪器缓存的质控品列表失效
-            FileCacheHelper.Remove(GenerateCacheKey(qcSamples.instrument_code, dicHeaders));
-            return myStr;
+            FileCacheHelper.Remove(GenerateCacheKey(qcSample.instrument_code, dicHeaders));
+            return response;
         }
     }
 }

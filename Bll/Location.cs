@@ -81,7 +81,7 @@ namespace Bll
                         new MySqlParameter("@RackStatus",1),
                         new MySqlParameter("@RackID",m.CommentText.RackID),
                         new MySqlParameter("@Position",m.CommentText.Position),
-                        new MySqlParameter("@ModelID",Convert.ToInt32(1))
+                        new MySqlParameter("@ModelID",1)
             };
             return dal.ExcuteNonQuery(sql, para);
         }
@@ -108,7 +108,7 @@ namespace Bll
             loc.rack_status = 1;
             loc.rack_id = m.CommentText.RackID;
             loc.position = m.CommentText.Position;
-            loc.model_id = Convert.ToInt32(1);
+            loc.model_id = 1;
             string data = new APIInfoToClient.ModelToJson<APILocation>().ModelDataToJson(loc);
             new APIInfoToClient.MyRabbitMQ().SendJson(connection, rk, data);
         }
@@ -128,7 +128,7 @@ namespace Bll
                          new MySqlParameter("@RackStatus",1),
                         new MySqlParameter("@RackID",m.ResultValue),
                         new MySqlParameter("@Position",m.AbnormalFlags),
-                        new MySqlParameter("@ModelID",Convert.ToInt32(1))
+                        new MySqlParameter("@ModelID",1)
             };
             return dal.ExcuteNonQuery(sql, para);
         }
@@ -145,7 +145,7 @@ namespace Bll
             loc.rack_status = 1;
             loc.rack_id = int.Parse(m.ResultValue);
             loc.position = int.Parse(m.AbnormalFlags);
-            loc.model_id = Convert.ToInt32(1);
+            loc.model_id = 1;
             string data = new APIInfoToClient.ModelToJson<APILocation>().ModelDataToJson(loc);
             new APIInfoToClient.MyRabbitMQ().SendJson(connection, rk, data);
         }
@@ -162,7 +162,7 @@ namespace Bll
             loc.rack_status = 1;
             loc.rack_id = int.Parse(m.ResultValue);
             loc.position = int.Parse(m.AbnormalFlags);
-            loc.model_id = Convert.ToInt32(1);
+            loc.model_id = 1;
 
             string data = new APIInfoToClient.ModelToJson<APILocation>().ModelDataToJson(loc);
             new APIInfoToClient.MyRabbitMQ().SendJson(connection, rk, data);

@@ -40,10 +40,10 @@ namespace BLL.Beckman
                 new SqlParameter("@samplecode",SqlDbType.VarChar)
             };
             sqlParams[0].Value = sampleCode;
-            object ojb = DBHelper.SqlServerHelper.ExecuteScalar(connstr, sqlChiId, sqlParams);
-            if (ojb !=null)
+            object chiId = DBHelper.SqlServerHelper.ExecuteScalar(connstr, sqlChiId, sqlParams);
+            if (chiId !=null)
             {
-                return int.Parse(ojb.ToString());
+                return int.Parse(chiId.ToString());
             }
             return 0;
         }

@@ -46,7 +46,7 @@ namespace Bll
 
         // 性能优化：用 HashSet 替代 List.Contains 进行去重检查
         var uniqueInstrumentIds = new HashSet<int>();
-        var instrumentDic = new List<Model.APIModel.Instrument>();
+        var matchedInstruments = new List<Model.APIModel.Instrument>();
 
         // 2. 遍历样本记录，提取仪器名称的 Key 进行匹配
         foreach (var dr in model)
@@ -68,11 +68,11 @@ namespace Bll
             if (instrumentDict.TryGetValue(instrumentKey, out var instrument) && !uniqueInstrumentIds.Contains(instrument.id))
             {
                 uniqueInstrumentIds.Add(instrument.id);
-                instrumentDic.Add(instrument);
+                matchedInstruments.Add(instrument);
             }
         }
 
-        return instrumentDic;
+        return matchedInstruments;
         }
 
         /// <summary>

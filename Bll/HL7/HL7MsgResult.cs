@@ -114,28 +114,28 @@ namespace Bll.HL7
     {
         public object IReadInfo(string result, char spliteChar)
         {
-            OBR_4 oBR_02 = new OBR_4();
+            OBR_4 oBR_4 = new OBR_4();
             string[] ms = result.Split(spliteChar);
 
             if (ms.Length > 0)
             {
                 if (ms[0].Equals("OBR"))
                 {
-                    oBR_02.SetIDOBR = ms[1];
-                    oBR_02.PlacerOrderNumber = ms[2];
-                    oBR_02.FillerOrderNumber = ms[3];
-                    oBR_02.UniversalServiceID = ms[4];
-                    oBR_02.Priority = ms[5];
-                    if (!string.IsNullOrEmpty(ms[6])) oBR_02.RequestedDateTime = DateTime.ParseExact(ms[6], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                    oBR_02.ObservationDateTime = DateTime.ParseExact(ms[7], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                    if (!string.IsNullOrEmpty(ms[8])) oBR_02.ObservationEndDateTime = DateTime.ParseExact(ms[8], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                    oBR_02.CollectionVolume = ms[9];
-                    oBR_02.CollectorIdentifier = ms[10];
-                    oBR_02.SpecimenActionCode = ms[11];
-                    oBR_02.DangerCode = ms[12];
+                    oBR_4.SetIDOBR = ms[1];
+                    oBR_4.PlacerOrderNumber = ms[2];
+                    oBR_4.FillerOrderNumber = ms[3];
+                    oBR_4.UniversalServiceID = ms[4];
+                    oBR_4.Priority = ms[5];
+                    if (!string.IsNullOrEmpty(ms[6])) oBR_4.RequestedDateTime = DateTime.ParseExact(ms[6], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    oBR_4.ObservationDateTime = DateTime.ParseExact(ms[7], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    if (!string.IsNullOrEmpty(ms[8])) oBR_4.ObservationEndDateTime = DateTime.ParseExact(ms[8], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    oBR_4.CollectionVolume = ms[9];
+                    oBR_4.CollectorIdentifier = ms[10];
+                    oBR_4.SpecimenActionCode = ms[11];
+                    oBR_4.DangerCode = ms[12];
                 }
             }
-            return oBR_02;
+            return oBR_4;
         }
     }
     /// <summary>
@@ -215,46 +215,46 @@ namespace Bll.HL7
     {
         public object IReadInfo(string result, char spliteChar)
         {
-            Model.DIRUI.PID oBX = new Model.DIRUI.PID();
+            Model.DIRUI.PID pID = new Model.DIRUI.PID();
             string[] ms = result.Split(spliteChar);
 
             if (ms.Length > 0)
             {
                 if (ms[0].Equals("PID"))
                 {
-                    oBX.SetID = ms[1];
-                    oBX.PatientID = ms[2];
-                    oBX.PatientIdentifierList = ms[3];
-                    oBX.AlternatePatientID = ms[4];
-                    oBX.PatientName = ms[5];
-                    oBX.MothersMaidenName = ms[6];
-                    if (!string.IsNullOrEmpty(ms[7])) oBX.DateTimeofBirth = DateTime.ParseExact(ms[7], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                    oBX.Sex = ms[8];
-                    oBX.PatientAlias = ms[9];
-                    oBX.Race = ms[10];
-                    oBX.PatientAddress = ms[11];
-                    oBX.CountyCode = ms[12];
-                    oBX.PhoneNumberHome = ms[13];
-                    oBX.PhoneNumberBusiness = ms[14];
-                    oBX.PrimaryLanguage = ms[15];
-                    oBX.MaritalStatus = ms[16];
-                    oBX.Religion = ms[17];
-                    oBX.PatientAccountNumber = ms[18];
-                    oBX.SSNNumberPatient = ms[19];
-                    oBX.DriversLicenseNumberPatient = ms[20];
-                    oBX.MothersIdentifier = ms[21];
-                    oBX.EthnicGroup = ms[22];
-                    oBX.BirthPlace = ms[23];
-                    oBX.MultipleBirthIndicator = ms[24];
-                    oBX.BirthOrder = int.Parse(string.IsNullOrEmpty(ms[25]) ? "18" : ms[25]);
-                    oBX.Citizenship = ms[26];
-                    oBX.VeteransMilitaryStatus = ms[27];
-                    oBX.Nationality = ms[28];
-                    if (!string.IsNullOrEmpty(ms[29])) oBX.PatientDeathDateAndTime = DateTime.ParseExact(ms[29], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                    oBX.PatientDeathIndicator = ms[30];
+                    pID.SetID = ms[1];
+                    pID.PatientID = ms[2];
+                    pID.PatientIdentifierList = ms[3];
+                    pID.AlternatePatientID = ms[4];
+                    pID.PatientName = ms[5];
+                    pID.MothersMaidenName = ms[6];
+                    if (!string.IsNullOrEmpty(ms[7])) pID.DateTimeofBirth = DateTime.ParseExact(ms[7], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    pID.Sex = ms[8];
+                    pID.PatientAlias = ms[9];
+                    pID.Race = ms[10];
+                    pID.PatientAddress = ms[11];
+                    pID.CountyCode = ms[12];
+                    pID.PhoneNumberHome = ms[13];
+                    pID.PhoneNumberBusiness = ms[14];
+                    pID.PrimaryLanguage = ms[15];
+                    pID.MaritalStatus = ms[16];
+                    pID.Religion = ms[17];
+                    pID.PatientAccountNumber = ms[18];
+                    pID.SSNNumberPatient = ms[19];
+                    pID.DriversLicenseNumberPatient = ms[20];
+                    pID.MothersIdentifier = ms[21];
+                    pID.EthnicGroup = ms[22];
+                    pID.BirthPlace = ms[23];
+                    pID.MultipleBirthIndicator = ms[24];
+                    pID.BirthOrder = int.Parse(string.IsNullOrEmpty(ms[25]) ? "18" : ms[25]);
+                    pID.Citizenship = ms[26];
+                    pID.VeteransMilitaryStatus = ms[27];
+                    pID.Nationality = ms[28];
+                    if (!string.IsNullOrEmpty(ms[29])) pID.PatientDeathDateAndTime = DateTime.ParseExact(ms[29], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    pID.PatientDeathIndicator = ms[30];
                 }
             }
-            return oBX;
+            return pID;
         }
     }
     /// <summary>
@@ -336,25 +336,25 @@ namespace Bll.HL7
     {
         public object IReadInfo(string result, char spliteChar)
         {
-            Model.DIRUI.QRF oBX = new Model.DIRUI.QRF();
+            Model.DIRUI.QRF qRF = new Model.DIRUI.QRF();
             string[] ms = result.Split(spliteChar);
 
             if (ms.Length > 0)
             {
                 if (ms[0].Equals("QRF"))
                 {
-                    oBX.WhereSubjectFilter = ms[1];
-                    if (!string.IsNullOrEmpty(ms[2])) oBX.WhenDataStartDateTime = DateTime.ParseExact(ms[2], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                    if (!string.IsNullOrEmpty(ms[3])) oBX.WhenDataEndDateTime = DateTime.ParseExact(ms[3], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                    oBX.WhatUserQualifier = ms[4];
-                    oBX.OtherQRYSubjectFilter = ms[5];
-                    oBX.WhichDateTimeQualifier = ms[6];
-                    oBX.WhichDateTimeQualifier = ms[7];
-                    oBX.DateTimeSelectionQualifier = ms[8];
-                    oBX.WhenQuantityTimingQualifier = ms[9];
+                    qRF.WhereSubjectFilter = ms[1];
+                    if (!string.IsNullOrEmpty(ms[2])) qRF.WhenDataStartDateTime = DateTime.ParseExact(ms[2], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    if (!string.IsNullOrEmpty(ms[3])) qRF.WhenDataEndDateTime = DateTime.ParseExact(ms[3], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    qRF.WhatUserQualifier = ms[4];
+                    qRF.OtherQRYSubjectFilter = ms[5];
+                    qRF.WhichDateTimeQualifier = ms[6];
+                    qRF.WhichDateTimeQualifier = ms[7];
+                    qRF.DateTimeSelectionQualifier = ms[8];
+                    qRF.WhenQuantityTimingQualifier = ms[9];
                 }
             }
-            return oBX;
+            return qRF;
         }
     }
     /// <summary>
@@ -364,18 +364,18 @@ namespace Bll.HL7
     {
         public object IReadInfo(string result, char spliteChar)
         {
-            Model.DIRUI.QAK oBX = new Model.DIRUI.QAK();
+            Model.DIRUI.QAK qAK = new Model.DIRUI.QAK();
             string[] ms = result.Split(spliteChar);
 
             if (ms.Length > 0)
             {
                 if (ms[0].Equals("QAK"))
                 {
-                    oBX.QueryTag = ms[1];
-                    oBX.QueryResponseStatus = ms[2];
+                    qAK.QueryTag = ms[1];
+                    qAK.QueryResponseStatus = ms[2];
                 }
             }
-            return oBX;
+            return qAK;
         }
     }
 

@@ -20,9 +20,9 @@ namespace SMARTQC
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            List<QcOffline> qO = bll.GetQCOffLines()?.ToList();
-            this.dgQCOffline.ItemsSource = qO;
-            if (qO == null)
+            List<QcOffline> qcOfflines = bll.GetQCOffLines()?.ToList();
+            this.dgQCOffline.ItemsSource = qcOfflines;
+            if (qcOfflines == null)
             {
                 MessageBox.Show("线外没有质控品！");
             }

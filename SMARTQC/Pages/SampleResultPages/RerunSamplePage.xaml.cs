@@ -150,13 +150,13 @@ namespace SMARTQC
         {
             if (lstIns.SelectedItems.Count > 1)
             {
-                string x = "";
+                string insNames = "";
                 for (int j = 0; j < lstIns.SelectedItems.Count; j++)
                 {
-                    x += ((Model.APIModel.Instrument)lstIns.SelectedItems[j]).instrument_name + "，";
+                    insNames += ((Model.APIModel.Instrument)lstIns.SelectedItems[j]).instrument_name + "，";
                 }
                 //重做确认
-                var res = MessageBox.Show(String.Format("您选择了{0} 台仪器,分别是{1}，如果选是，会重做这些仪器下所有质控，您确认吗？", lstIns.SelectedItems.Count, x), "重做确认！", MessageBoxButton.YesNo);
+                var res = MessageBox.Show(String.Format("您选择了{0} 台仪器,分别是{1}，如果选是，会重做这些仪器下所有质控，您确认吗？", lstIns.SelectedItems.Count, insNames), "重做确认！", MessageBoxButton.YesNo);
                 if (res == MessageBoxResult.Yes)
                 {
                     InsList = new List<Model.APIModel.Instrument>();

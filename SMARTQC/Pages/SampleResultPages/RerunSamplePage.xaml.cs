@@ -33,15 +33,15 @@ namespace SMARTQC
 
         public void SetFontSize(bool isFullScreen)
         {
-            var temp = isFullScreen ? 16 : 14;
-            gbInstruments.FontSize = temp;
-            lstIns.FontSize = temp;
-            gbQCSamples.FontSize = temp;
-            lstQCSample.FontSize = temp;
-            dgTsetName.FontSize = temp;
-            dgmenu.FontSize = temp;
-            menuSelectAll.FontSize = temp;
-            menuUnselectAll.FontSize = temp;
+            var fontSize = isFullScreen ? 16 : 14;
+            gbInstruments.FontSize = fontSize;
+            lstIns.FontSize = fontSize;
+            gbQCSamples.FontSize = fontSize;
+            lstQCSample.FontSize = fontSize;
+            dgTsetName.FontSize = fontSize;
+            dgmenu.FontSize = fontSize;
+            menuSelectAll.FontSize = fontSize;
+            menuUnselectAll.FontSize = fontSize;
         }
 
         private void lstIns_SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -79,24 +79,24 @@ namespace SMARTQC
         public void Print()
         {
             Instrument imodel = (Instrument)this.lstIns.SelectedItem;
-            List<QCSample> qmodel = new List<QCSample>();
-            QCSample m = new QCSample();
+            List<QCSample> selectedSamples = new List<QCSample>();
+            QCSample sample = new QCSample();
             for (int i = 0; i < this.dgSamples.Items.Count; i++)
             {
                 DependencyObject dependencyObject = this.dgSamples.ItemContainerGenerator.ContainerFromIndex(i);
-                m = (QCSample)this.dgSamples.Items[i];
+                sample = (QCSample)this.dgSamples.Items[i];
                 DataGridRow r = (DataGridRow)dependencyObject;
                 if (r != null)
                 {
                     FrameworkElement element = this.dgSamples.Columns[0].GetCellContent(r);
                     if (element != null)
                     {
-                        bool? k = ((CheckBox)(element)).IsChecked;
-                        if (k == true)
+                        bool? isChecked = ((CheckBox)(element)).IsChecked;
+                        if (isChecked == true)
                         {
-                            qmodel.Add(m);
-                            this.strInfor = string.Format("{0}\n\r名称:{1}  仪器:{2} \n\r 次数:{3} {4}:{5} \n\r分注时间:{6}", automation.automation_name, m.qc_sample_name, imodel.instrument_name, m.run_max, m.comments, m.comments, DateTime.Now.ToString());
-                            this.barcode.DataToEncode = m.qc_sample_no;//条码数据要打印
+                            selectedSamples.Add(sample);
+                            this.strInfor = string.Format("{0}\n\r名称:{1}  仪器:{2} \n\r 次数:{3} {4}:{5} \n\r分注时间:{6}", automation.automation_name, sample.qc_sample_name, imodel.instrument_name, sample.run_max, sample.comments, sample.comments, DateTime.Now.ToString());
+                            this.barcode.DataToEncode = sample.qc_sample_no;//条码数据要打印
                             PrintDocument pd = new PrintDocument();
                             pd.DocumentName = "Printing a Barcode";
                             pd.PrintPage += new PrintPageEventHandler(this.PrintDocumentOnPrintPage);
@@ -105,7 +105,7 @@ namespace SMARTQC
                     }
                 }
             }
-            if (qmodel.Count <= 0)
+            if (selectedSamples.Count <= 0)
             {
                 System.Windows.MessageBox.Show("没有选任何样本");
             }

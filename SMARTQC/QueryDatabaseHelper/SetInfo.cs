@@ -60,9 +60,9 @@ namespace SMARTQC
             if (result == MessageBoxResult.No) return;
 
             // Yes：分别尝试保存两部分配置，只有两部分都成功时才允许关闭
-            bool b1 = SaveConfigInfo(false, false);
-            bool b2 = SaveConnectionStrings(false, false);
-            if (!b1 || !b2) { e.Cancel = true; return; }
+            bool configSaved = SaveConfigInfo(false, false);
+            bool connStringsSaved = SaveConnectionStrings(false, false);
+            if (!configSaved || !connStringsSaved) { e.Cancel = true; return; }
             CaptureInitialFormState();                               // 更新基准状态
         }
         /// <summary>

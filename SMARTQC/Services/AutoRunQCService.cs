@@ -106,8 +106,8 @@ namespace SMARTQC.Services
                             foreach (var tempInstrumentInfo in AppData.Instance.InstrumentAndTests.Where(x => x.InsID == targetAutomationPosition))
                             {
                                 RALMETECProtocolMessageService.Instance.SendTestAvailabilityUpdate(tempInstrumentInfo.TestName, tempInstrumentInfo.InsID, tempInstrumentInfo.MaterialType, tempInstrumentInfo.InstrumentType, UpdateMessage);
-                                var Message111 = $"发送仪器项目及仪器号,仪器ID{tempInstrumentInfo.InsID},仪器项目:{tempInstrumentInfo.TestName},类型：{tempInstrumentInfo.MaterialType}";
-                                UpdateMessage(Message111);
+                                var message = $"发送仪器项目及仪器号,仪器ID{tempInstrumentInfo.InsID},仪器项目:{tempInstrumentInfo.TestName},类型：{tempInstrumentInfo.MaterialType}";
+                                UpdateMessage(message);
                             }
                             // 发送测试预约信息
                             new TestProgBll().DeleteVirTestExceptCNM3000(qcSample.qc_sample_no);

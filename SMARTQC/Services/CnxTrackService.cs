@@ -717,8 +717,8 @@ namespace SMARTQC.Services
                 if (listQC != null && listQC.Count > 0 && listQC[0].retrive_status)
                 {
                     List<RunTask> listruntask = new List<RunTask>();
-                    RunTask ruuntask = new RunTask() { Lis_Code = auto_Retrive_Code };
-                    listruntask.Add(ruuntask);
+                    RunTask runTask = new RunTask() { Lis_Code = auto_Retrive_Code };
+                    listruntask.Add(runTask);
                     var result = new AstmBeckman5000.AstmModelToFile().APITestRequest(listQC[0], listruntask, "C", false);
                     //根据系统类型做不同处理
                     var filepath = AppData.Instance.Configuration.Order_File_Path + listQC[0].qc_sample_code + auto_Retrive_Code + AppData.Instance.Configuration.Order_File_ExtendName;

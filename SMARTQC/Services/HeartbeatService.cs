@@ -110,8 +110,7 @@ namespace SMARTQC.Services
                 };
 
                 string json = new ModelToJson<SubmitHeartbeat>().ModelDataToJson(heartbeat);
-                var href = heartbeatUrl;
-                string strResponse = Utils.PostSubmit(href, json, 30000);
+                string strResponse = Utils.PostSubmit(heartbeatUrl, json, 30000);
                 var jsondata = (ReturnJson)new JsonToModel<ReturnJson>().GetJsonBaseFromJson(strResponse);
             }
             catch (Exception)

@@ -97,7 +97,7 @@ namespace SMARTQC.Services
                 return result;
             });
 
-            var ConfigModel = Task.Run(() =>
+            var ConfigTask = Task.Run(() =>
             {
                 var result = new ConfigurationBll().APIGetConfiguration(automationModel.automation_code, AppData.Instance.DicGetHeaders);
                 if (result != null)
@@ -107,7 +107,7 @@ namespace SMARTQC.Services
                 return result;
             });
 
-            Task.WaitAll(ATypeTask, ConfigModel);
+            Task.WaitAll(ATypeTask, ConfigTask);
             
             if (AppData.Instance.AutomationType == null)
             {
@@ -116,13 +116,13 @@ namespace SMARTQC.Services
 
             if (AppData.Instance.Configuration == null)
             {
-                AppData.Instance.Configuration = ConfigModel.Result;
+                AppData.Instance.Configuration = ConfigTask.Result;
             }
             //添加任务
             
             List<Task> TasksList = new List<Task>();
             //获取仪器线类型
-            var Instruments = Task.Run(() =>
+            var InstrumentsTask = Task.Run(() =>
             {
                 return new InstrumentBll().APIGetInstruments(int.Parse(automationModel.automation_code), AppData.Instance.DicGetHeaders);
             });
@@ -144,7 +144,7 @@ namespace SMARTQC.Services
                 }
             }
 
-            AppData.Instance.Instruments = Instruments.Result;
+            AppData.Instance.Instruments = InstrumentsTask.Result;
 
             if (AppData.Instance.Instruments != null && AppData.Instance.Instruments.Count > 0)
             {

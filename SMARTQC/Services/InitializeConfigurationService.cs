@@ -143,8 +143,7 @@ namespace SMARTQC.Services
                         tasks.Add(task);
                     }
 
-                    var taskArray = tasks.ToArray();
-                    Task.WaitAll(taskArray);
+                    Task.WaitAll(tasks.ToArray());
 
                     foreach (var task in tasks)
                     {

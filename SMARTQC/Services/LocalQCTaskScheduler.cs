@@ -66,8 +66,7 @@ namespace SMARTQC.Services
                 logger.Info("正在启动本地任务调度器...");
 
                 // 创建调度器
-                var schedulerTask = StdSchedulerFactory.GetDefaultScheduler();
-                _scheduler = schedulerTask.Result;
+                _scheduler = StdSchedulerFactory.GetDefaultScheduler().Result;
 
                 // 创建任务
                 var job = JobBuilder.Create<LocalQCJob>()

@@ -86,12 +86,12 @@ namespace SMARTQC.Services
                 }
 
                 //【查询类型】请求队列名，动态生成的唯一不重复的队列名
-                var message =
+                var queueName =
                     $"dynamic_queue_automationCode:{AppData.Instance.AutomationModel.automation_code}_automationNo:{AppData.Instance.AutomationModel.automation_no}";
 
                 var rabbitMQ = new MyRabbitMQ();
                 //持续监听消息队列
-                rabbitMQ.GetJsonMsgNew(AppData.Instance.MQConn, message);
+                rabbitMQ.GetJsonMsgNew(AppData.Instance.MQConn, queueName);
                 logger.Info(string.Format("这里是直接获取mq的消息{0}", string.Join(",", mqmsg.msgstrs.ToArray())));
 
                 // 初始化取消令牌源
@@ -156,8 +156,7 @@ namespace SMARTQC.Services
                 }
 
                 logger.Info("检测到MQ连接为空或已断开，尝试重新连接");
-                var rabbitMQ = new MyRabbitMQ();
-                AppData.Instance.MQConn = rabbitMQ.connection();
+                AppData.Instance.MQConn = new MyRabbitMQ().connection();
 
                 if (AppData.Instance.MQConn != null && AppData.Instance.MQConn.IsOpen)
                 {

@@ -152,13 +152,13 @@ namespace SMARTQC.Services
         /// 发送检测完成消息
         /// </summary>
         /// <param name="strSampleID">样本ID</param>
-        /// <param name="strInsID">仪器ID</param>
+        /// <param name="intInsID">仪器ID</param>
         /// <param name="listTD">检测完成项目列表</param>
         /// <param name="instrumentType">仪器类型</param>
         /// <param name="updateMsgCallback">消息更新回调，用于向调用方发送实时消息</param>
         /// <param name="rackID">试管架ID</param>
         /// <param name="samplePosition">样本位置</param>
-        public void SendTestDoneMessage(string strSampleID, int strInsID, List<TestDoneBody> listTD, int instrumentType,
+        public void SendTestDoneMessage(string strSampleID, int intInsID, List<TestDoneBody> listTD, int instrumentType,
             Action<string> updateMsgCallback = null, string rackID = "", int samplePosition = 0)
         {
             try
@@ -179,7 +179,7 @@ namespace SMARTQC.Services
                 testDone.RackID = rackID;
                 testDone.SampleID = strSampleID;
                 testDone.SamplePostion = samplePosition;
-                testDone.AnalyzerNumber = strInsID;
+                testDone.AnalyzerNumber = intInsID;
 
                 buffer = TestDoneToBytes(testDone);
 
@@ -187,7 +187,7 @@ namespace SMARTQC.Services
                 {
                     var num = AppData.Instance.VirRALMETECSocket.Send(buffer, 0, testDone.MsgHeader.MessageLength,
                         SocketFlags.None);
-                    logger.Info($"发送test done消息,样本号:{strSampleID},仪器id:{strInsID},仪器类型:{instrumentType},长度:{num}");
+                    logger.Info($"发送test done消息,样本号:{strSampleID},仪器id:{intInsID},仪器类型:{instrumentType},长度:{num}");
                 }
                 else
                 {

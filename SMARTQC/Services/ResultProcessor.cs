@@ -448,8 +448,8 @@ namespace SMARTQC.Services
                                                 {
                                                     if (item.only_send_vir && AU_List_Code.Split(',').Contains(item.instrument_code))
                                                     {
-                                                        int gvir = new TestProgBll().DeleteVirTest(sampleCode, "CNM3000");
-                                                        logger.Info($"【ResultProcessor】删除项目CNM3000,样本号{sampleCode} 仪器代码{item.instrument_code} 删除结果:{gvir}");
+                                                        int deletedCount = new TestProgBll().DeleteVirTest(sampleCode, "CNM3000");
+                                                        logger.Info($"【ResultProcessor】删除项目CNM3000,样本号{sampleCode} 仪器代码{item.instrument_code} 删除结果:{deletedCount}");
                                                     }
                                                 }
                                             }
@@ -515,8 +515,8 @@ namespace SMARTQC.Services
             try
             {
                 AstmAbbott.AbbottAstmFileToModel af = new AstmAbbott.AbbottAstmFileToModel();
-                AstmAbbott.AbbottCommentModel raotmm = af.CommentToModel(temp);
-                if (raotmm.CommentText.CommentCode == "SS")
+                AstmAbbott.AbbottCommentModel commentModel = af.CommentToModel(temp);
+                if (commentModel.CommentText.CommentCode == "SS")
                 {
                     try
                     {
@@ -524,21 +524,21 @@ namespace SMARTQC.Services
 
                         LocationBll lb = new LocationBll();
                         lb.APIInsertIntoAbbottTrackMessage(AppData.Instance.MQConn,
-                            int.Parse(AppData.Instance.AutomationModel.automation_code), samplecode, raotmm);
+                            int.Parse(AppData.Instance.AutomationModel.automation_code), samplecode, commentModel);
 
                         var currentQCModel = AppData.Instance.QcSamples.Where(x => x.qc_sample_no == samplecode).ToList();
                         if (currentQCModel != null && currentQCModel.Count > 0)
                         {
                             if (currentQCModel != null && currentQCModel[0].retrive_status == true)
                             {
-                                List<RunTask> runTask1 = new List<RunTask>();
-                                RunTask runTask2 = new RunTask()
+                                List<RunTask> runTasks = new List<RunTask>();
+                                RunTask runTask = new RunTask()
                                 {
                                     Lis_Code = AppData.Instance.Configuration.Auto_Retrive_Code
                                 };
-                                runTask1.Add(runTask2);
+                                runTasks.Add(runTask);
                                 AstmAbbott.AbbottAstmModelToFile abbottAstmModelToFile = new AstmAbbott.AbbottAstmModelToFile();
-                                string tempComment = abbottAstmModelToFile.APITestRequest(currentQCModel[0], runTask1, "C");
+                                string tempComment = abbottAstmModelToFile.APITestRequest(currentQCModel[0], runTasks, "C");
                                 string file =
                                     AppData.Instance.Configuration.Order_File_Path + currentQCModel[0].qc_sample_code +
                                     AppData.Instance.Configuration.Auto_Retrive_Code +

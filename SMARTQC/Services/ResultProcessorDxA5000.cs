@@ -151,8 +151,8 @@ namespace SMARTQC.Services
                     // 删除虚拟项目
                     new RMSBll.TestProgBll().DeleteVirTest(sampleId, lisCode);
                     var instrumentNo = GetInstrumentNoFromMapping(m103.SampleTrackingTrigger, mappingText);
-                    var quantity = AppData.Instance.QcSamples.Where(x => x.qc_sample_no == sampleId).ToList().Count > 1; //计算样本列表总数是否大于1
-                    if (Common.Utils.GetConfig<bool>("ShareQcTube", false) && instrumentNo != "" && quantity)
+                    var hasMultipleSamples = AppData.Instance.QcSamples.Where(x => x.qc_sample_no == sampleId).ToList().Count > 1; //计算样本列表总数是否大于1
+                    if (Common.Utils.GetConfig<bool>("ShareQcTube", false) && instrumentNo != "" && hasMultipleSamples)
                     //是共享管功能且instrumentNo不为空且，样本总数量大于1
                     {
                         logger.Debug($"【{instrumentNo}】更改状态开始，标本号：{sampleId} =======================");

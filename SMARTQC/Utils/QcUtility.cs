@@ -77,13 +77,13 @@ namespace SMARTQC
 
             for (int i = 0; i < results.Length; i++)
             {
-                string strArray = results[i];
+                string strLine = results[i];
 
-                string[] values = strArray.Split('|');
+                string[] values = strLine.Split('|');
 
                 if (values.Length > 1)
                 {
-                    switch (strArray[0])
+                    switch (strLine[0])
                     {
                         case 'H':
                             break;

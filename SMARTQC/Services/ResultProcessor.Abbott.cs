@@ -84,8 +84,8 @@ namespace SMARTQC.Services
                     item.test_name_id.ToString(), rm.DateTimeTestCompleted.ToString(), AppData.Instance.DicGetHeaders);
                 foreach (var other in AppData.Instance.QcSamples.Where(x => x.instrument_code == instrument.instrument_code && x.qc_sample_code != qcsample.qc_sample_code))//不同水平的质控结果
                     history?.AddRange(new QcResultBll().APIGetResultModelList(instrument.instrument_code, other.qc_sample_code, item.test_name_id.ToString(), rm.DateTimeTestCompleted.ToString(), AppData.Instance.DicGetHeaders));
-                APIResult atmp = addResult(rm, instrument, tp, item, westgard, history ?? new List<APIResult>());
-                if (atmp.is_reject && !qcsample.only_send_vir && !tp.Auto_Rerun && westgard != null && westgard.Auto_Rerun)
+                APIResult apiResult = addResult(rm, instrument, tp, item, westgard, history ?? new List<APIResult>());
+                if (apiResult.is_reject && !qcsample.only_send_vir && !tp.Auto_Rerun && westgard != null && westgard.Auto_Rerun)
                 {
                     ReturnJson rj = new RunTaskBll().APIPostRunTask(instrument.instrument_code, qcsample.qc_sample_code,
                         tp.test_program_code.ToString(), tp.Lis_Code, tp.First_Run_Time.ToString(), AppData.Instance.DicGetHeaders);
@@ -95,15 +95,15 @@ namespace SMARTQC.Services
                 }
                 else//已发重做任务时保留重做状态
                 {
-                    string status = atmp.is_reject ? "O" : atmp.result_sd > 2 ? "W" : "I";
+                    string status = apiResult.is_reject ? "O" : apiResult.result_sd > 2 ? "W" : "I";
                     new TestProgramBll().UpdateTestProgramStatus(status, tp.Auto_Rerun, tp.test_program_code.ToString(), tp.Sample_ID.ToString(), AppData.Instance.DicGetHeaders);
                     logger.Info("更新TestProgram中" + tp.test_program_code + "," + tp.Sample_ID + "的result_status结果状态为\"" + status + "\"");
                 }
-                if (new Bll.LocalSQLite.LocalResult().Add(atmp) > 0)
+                if (new Bll.LocalSQLite.LocalResult().Add(apiResult) > 0)
                 {
                     logger.Info("仪器: " + instrument.instrument_name + "对应质控品ID: " + sampleno + "项目名称：" + rm.TestName + "质控数据，写入数据，结果是：" + rm.ResultValue);
                     new MyRabbitMQ().SendJson(AppData.Instance.MQConn, "lorvivo.smartqc.receive.insert.result.queue",
-                        new ModelToJson<APIResult>().ModelDataToJson(atmp));
+                        new ModelToJson<APIResult>().ModelDataToJson(apiResult));
                 }
             }
             catch (Exception ex)

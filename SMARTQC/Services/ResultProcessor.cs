@@ -664,10 +664,10 @@ namespace SMARTQC.Services
                     rm5000.DateTimeTestCompleted.ToString(), AppData.Instance.DicGetHeaders);
                 foreach (var other in AppData.Instance.QcSamples.Where(x => x.instrument_code == thisinstrument.instrument_code && x.qc_sample_code != qcsamples[0].qc_sample_code))//不同水平的质控结果
                     qcresult.AddRange(new QcResultBll().APIGetResultList(thisinstrument.instrument_code, other.qc_sample_code, currentqcleveltestitem.test_name_id.ToString(), rm5000.DateTimeTestCompleted.ToString(), AppData.Instance.DicGetHeaders));
-                APIResult atmp = new WestgardBll().APIAddResultDXA5000(rm5000, thisinstrument, AppData.Instance.QcSamples,
+                APIResult apiResult = new WestgardBll().APIAddResultDXA5000(rm5000, thisinstrument, AppData.Instance.QcSamples,
                     sampleno, thistestprogram, currentqcleveltestitem, currentwestgard, qcresult);
                 bool isRerun = false;
-                if (atmp.is_reject && qcsamples[0].only_send_vir == false && thistestprogram.Auto_Rerun == false)
+                if (apiResult.is_reject && qcsamples[0].only_send_vir == false && thistestprogram.Auto_Rerun == false)
                 {
                     if (currentwestgard.Auto_Rerun)
                     {
@@ -694,11 +694,11 @@ namespace SMARTQC.Services
                 }
                 else
                 {
-                    logger.Info("质控不会重做，因为" + atmp.is_reject + "," + qcsamples[0].only_send_vir + "," +
+                    logger.Info("质控不会重做，因为" + apiResult.is_reject + "," + qcsamples[0].only_send_vir + "," +
                                 thistestprogram.Auto_Rerun);
                 }
 
-                if (atmp.is_reject && !isRerun)//已发重做任务时保留重做状态
+                if (apiResult.is_reject && !isRerun)//已发重做任务时保留重做状态
                 {
                     new TestProgramBll().UpdateTestProgramStatus("O", thistestprogram.Auto_Rerun,
                         thistestprogram.test_program_code.ToString(),
@@ -706,9 +706,9 @@ namespace SMARTQC.Services
                     logger.Info("更新TestProgram中" + thistestprogram.test_program_code.ToString() + "," +
                                 thistestprogram.Sample_ID.ToString() + "的result_status结果状态为\"O\"");
                 }
-                else if (!atmp.is_reject)
+                else if (!apiResult.is_reject)
                 {
-                    if (atmp.result_sd > 2)
+                    if (apiResult.result_sd > 2)
                     {
                         new TestProgramBll().UpdateTestProgramStatus("W", thistestprogram.Auto_Rerun,
                             thistestprogram.test_program_code.ToString(),
@@ -726,11 +726,11 @@ namespace SMARTQC.Services
                     }
                 }
 
-                if (new Bll.LocalSQLite.LocalResult().Add(atmp) > 0)
+                if (new Bll.LocalSQLite.LocalResult().Add(apiResult) > 0)
                 {
                     logger.Info("仪器: " + thisinstrument.instrument_name + "对应质控品ID: " + sampleno + "项目名称：" +
                                 rm5000.TestName + "质控数据，写入数据，结果是：" + rm5000.ResultValue);
-                    var sendJson = new ModelToJson<APIResult>().ModelDataToJson(atmp);
+                    var sendJson = new ModelToJson<APIResult>().ModelDataToJson(apiResult);
                     logger.Debug(sendJson);
                     new MyRabbitMQ().SendJson(AppData.Instance.MQConn, "lorvivo.smartqc.receive.insert.result.queue",
                         sendJson);
@@ -825,10 +825,10 @@ namespace SMARTQC.Services
                     rm.DateTimeTestCompleted.ToString(), AppData.Instance.DicGetHeaders);
                 foreach (var other in AppData.Instance.QcSamples.Where(x => x.instrument_code == currentInstrument.instrument_code && x.qc_sample_code != qcsamples[0].qc_sample_code))//不同水平的质控结果
                     qcresult.AddRange(new QcResultBll().APIGetResultList(currentInstrument.instrument_code, other.qc_sample_code, currentqcleveltestitem.test_name_id.ToString(), rm.DateTimeTestCompleted.ToString(), AppData.Instance.DicGetHeaders));
-                APIResult atmp = new WestgardBll().APIAddResult(rm, currentInstrument, AppData.Instance.QcSamples,
+                APIResult apiResult = new WestgardBll().APIAddResult(rm, currentInstrument, AppData.Instance.QcSamples,
                     sampleno, currenttestprogram, currentqcleveltestitem, currentwestgard, qcresult);
                 bool isRerun = false;
-                if (atmp.is_reject && qcsamples[0].only_send_vir == false && currenttestprogram.Auto_Rerun == false)
+                if (apiResult.is_reject && qcsamples[0].only_send_vir == false && currenttestprogram.Auto_Rerun == false)
                 {
                     if (currentwestgard.Auto_Rerun)
                     {
@@ -855,11 +855,11 @@ namespace SMARTQC.Services
                 }
                 else
                 {
-                    logger.Info("质控不会重做，因为" + atmp.is_reject + "," + qcsamples[0].only_send_vir + "," +
+                    logger.Info("质控不会重做，因为" + apiResult.is_reject + "," + qcsamples[0].only_send_vir + "," +
                                 currenttestprogram.Auto_Rerun);
                 }
 
-                if (atmp.is_reject && !isRerun)//已发重做任务时保留重做状态
+                if (apiResult.is_reject && !isRerun)//已发重做任务时保留重做状态
                 {
                     new TestProgramBll().UpdateTestProgramStatus("O", currenttestprogram.Auto_Rerun,
                         currenttestprogram.test_program_code.ToString(),
@@ -867,9 +867,9 @@ namespace SMARTQC.Services
                     logger.Info("更新TestProgram中" + currenttestprogram.test_program_code.ToString() + "," +
                                 currenttestprogram.Sample_ID.ToString() + "的result_status结果状态为\"O\"");
                 }
-                else if (!atmp.is_reject)
+                else if (!apiResult.is_reject)
                 {
-                    if (atmp.result_sd > 2)
+                    if (apiResult.result_sd > 2)
                     {
                         new TestProgramBll().UpdateTestProgramStatus("W", currenttestprogram.Auto_Rerun,
                             currenttestprogram.test_program_code.ToString(),
@@ -888,11 +888,11 @@ namespace SMARTQC.Services
                 }
 
 
-                if (new Bll.LocalSQLite.LocalResult().Add(atmp) > 0)
+                if (new Bll.LocalSQLite.LocalResult().Add(apiResult) > 0)
                 {
                     logger.Info("仪器: " + currentInstrument.instrument_name + "对应质控品ID: " + sampleno + "项目名称：" +
                                 rm.TestName + "质控数据，写入数据，结果是：" + rm.ResultValue);
-                    var sendJson = new ModelToJson<APIResult>().ModelDataToJson(atmp);
+                    var sendJson = new ModelToJson<APIResult>().ModelDataToJson(apiResult);
                     new MyRabbitMQ().SendJson(AppData.Instance.MQConn, "lorvivo.smartqc.receive.insert.result.queue",
                         sendJson);
                 }
@@ -993,11 +993,11 @@ namespace SMARTQC.Services
                     rm.DateTest.ToString(), AppData.Instance.DicGetHeaders);
                 foreach (var other in AppData.Instance.QcSamples.Where(x => x.instrument_code == thisinstrument.instrument_code && x.qc_sample_code != qcsamples[0].qc_sample_code))//不同水平的质控结果
                     qcresult.AddRange(new QcResultBll().APIGetResultList(thisinstrument.instrument_code, other.qc_sample_code, currentqcleveltestitem.test_name_id.ToString(), rm.DateTest.ToString(), AppData.Instance.DicGetHeaders));
-                APIResult atmp = new WestgardBll().APIAddResultSimens(rm, thisinstrument,
+                APIResult apiResult = new WestgardBll().APIAddResultSimens(rm, thisinstrument,
                     AppData.Instance.QcSamples,
                     sampleno, thistestprogram, currentqcleveltestitem, currentwestgard, qcresult);
                 bool isRerun = false;
-                if (atmp.is_reject && qcsamples[0].only_send_vir == false && thistestprogram.Auto_Rerun == false)
+                if (apiResult.is_reject && qcsamples[0].only_send_vir == false && thistestprogram.Auto_Rerun == false)
                 {
                     if (currentwestgard.Auto_Rerun)
                     {
@@ -1023,11 +1023,11 @@ namespace SMARTQC.Services
                 }
                 else
                 {
-                    logger.Info("质控不会重做，因为" + atmp.is_reject + "," + qcsamples[0].only_send_vir + "," +
+                    logger.Info("质控不会重做，因为" + apiResult.is_reject + "," + qcsamples[0].only_send_vir + "," +
                                 thistestprogram.Auto_Rerun);
                 }
 
-                if (atmp.is_reject && !isRerun)//已发重做任务时保留重做状态
+                if (apiResult.is_reject && !isRerun)//已发重做任务时保留重做状态
                 {
                     new TestProgramBll().UpdateTestProgramStatus("O", thistestprogram.Auto_Rerun,
                         thistestprogram.test_program_code,
@@ -1035,9 +1035,9 @@ namespace SMARTQC.Services
                     logger.Info("更新TestProgram中" + thistestprogram.ID.ToString() + "," +
                                 thistestprogram.Sample_ID.ToString() + "的result_status结果状态为\"O\"");
                 }
-                else if (!atmp.is_reject)
+                else if (!apiResult.is_reject)
                 {
-                    if (atmp.result_sd > 2)
+                    if (apiResult.result_sd > 2)
                     {
                         new TestProgramBll().UpdateTestProgramStatus("W", thistestprogram.Auto_Rerun,
                             thistestprogram.test_program_code,
@@ -1056,11 +1056,11 @@ namespace SMARTQC.Services
                 }
 
 
-                if (new Bll.LocalSQLite.LocalResult().Add(atmp) > 0)
+                if (new Bll.LocalSQLite.LocalResult().Add(apiResult) > 0)
                 {
                     logger.Info("仪器: " + thisinstrument.instrument_name + "对应质控品ID: " + qcsamples[0].qc_sample_code +
                                 "项目名称：" + rm.ManufacturersCode + "质控数据，写入数据，结果是：" + rm.DataValue);
-                    var sendJson = new ModelToJson<APIResult>().ModelDataToJson(atmp);
+                    var sendJson = new ModelToJson<APIResult>().ModelDataToJson(apiResult);
                     new MyRabbitMQ().SendJson(AppData.Instance.MQConn, "lorvivo.smartqc.receive.insert.result.queue",
                         sendJson);
                 }
@@ -1160,10 +1160,10 @@ namespace SMARTQC.Services
                 List<QcResult> qcresult = new QcResultBll().APIGetResultList(thisinstrument.instrument_code, qcsamples[0].qc_sample_code.ToString(), currentqcleveltestitem.test_name_id.ToString(), rm.DateTimeTestCompleted.ToString(), AppData.Instance.DicGetHeaders);
                 foreach (var other in AppData.Instance.QcSamples.Where(x => x.instrument_code == thisinstrument.instrument_code && x.qc_sample_code != qcsamples[0].qc_sample_code))//不同水平的质控结果
                     qcresult.AddRange(new QcResultBll().APIGetResultList(thisinstrument.instrument_code, other.qc_sample_code, currentqcleveltestitem.test_name_id.ToString(), rm.DateTimeTestCompleted.ToString(), AppData.Instance.DicGetHeaders));
-                APIResult atmp = new WestgardBll().APIAddResultSolraVel(rm, thisinstrument, AppData.Instance.QcSamples,
+                APIResult apiResult = new WestgardBll().APIAddResultSolraVel(rm, thisinstrument, AppData.Instance.QcSamples,
                     sampleno, thistestprogram, currentqcleveltestitem, currentwestgard, qcresult);
                 bool isRerun = false;
-                if (atmp.is_reject && qcsamples[0].only_send_vir == false && thistestprogram.Auto_Rerun == false)
+                if (apiResult.is_reject && qcsamples[0].only_send_vir == false && thistestprogram.Auto_Rerun == false)
                 {
                     if (currentwestgard.Auto_Rerun)
                     {
@@ -1187,16 +1187,16 @@ namespace SMARTQC.Services
                 }
                 else
                 {
-                    logger.Info("质控不会重做，因为" + atmp.is_reject + "," + qcsamples[0].only_send_vir + "," + thistestprogram.Auto_Rerun);
+                    logger.Info("质控不会重做，因为" + apiResult.is_reject + "," + qcsamples[0].only_send_vir + "," + thistestprogram.Auto_Rerun);
                 }
-                if (atmp.is_reject && !isRerun)//已发重做任务时保留重做状态
+                if (apiResult.is_reject && !isRerun)//已发重做任务时保留重做状态
                 {
                     new TestProgramBll().UpdateTestProgramStatus("O", thistestprogram.Auto_Rerun, thistestprogram.test_program_code.ToString(), thistestprogram.Sample_ID.ToString(), AppData.Instance.DicGetHeaders);
                     logger.Info("更新TestProgram中" + thistestprogram.test_program_code.ToString() + "," + thistestprogram.Sample_ID.ToString() + "的result_status结果状态为\"O\"");
                 }
-                else if (!atmp.is_reject)
+                else if (!apiResult.is_reject)
                 {
-                    if (atmp.result_sd > 2)
+                    if (apiResult.result_sd > 2)
                     {
                         new TestProgramBll().UpdateTestProgramStatus("W", thistestprogram.Auto_Rerun, thistestprogram.test_program_code.ToString(), thistestprogram.Sample_ID.ToString(), AppData.Instance.DicGetHeaders);
                         logger.Info("更新TestProgram中" + thistestprogram.test_program_code.ToString() + "," + thistestprogram.Sample_ID.ToString() + "的result_status结果状态为\"W\"");
@@ -1208,7 +1208,7 @@ namespace SMARTQC.Services
                     }
                 }
 
-                if (new Bll.LocalSQLite.LocalResult().Add(atmp) > 0)
+                if (new Bll.LocalSQLite.LocalResult().Add(apiResult) > 0)
                 {
                     logger.Info("仪器: " + thisinstrument.instrument_name + "对应质控品ID: " + qcsamples[0].qc_sample_code + "项目名称：" + rm.UniversalTestID + "质控数据，写入数据，结果是：" + rm.DataorMeasurementValue);
                 }
